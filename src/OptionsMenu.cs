@@ -202,7 +202,7 @@ public class OptionsMenu : MonoBehaviour {
 
     // A non-numeric or empty XP field parses to 0 and overwrites stored XP with zero.
     int newXP = 0;
-    Int32.TryParse(XPTextField.text, out newXP);
+    Int32.TryParse(XPTextField.Text, out newXP);
     The.One.persistenceMgr.xp = newXP;
 
     The.One.persistenceMgr.SavePrefs();
@@ -227,7 +227,7 @@ public class OptionsMenu : MonoBehaviour {
 
     // Battle buttons appear only during the player's turn of an existing battle. Outside battle,
     // or on the computer's turn, the general set appears.
-    if (!The.One.battleMgrExists || The.One.battleMgr.turnMgr.currentTeam == TurnMgr.Team.Computer) {
+    if (!The.One.battleMgrExists || The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam) {
       Util.MoveOffParent(ButtonWrapperBattle);
       Util.CenterOnParent(ButtonWrapperOther);
     }
@@ -296,7 +296,7 @@ public class OptionsMenu : MonoBehaviour {
 
     // Pauses the game only during the player's battle turn. Hide, restart, quit and draw again all
     // restore timeScale to 1.
-    if (The.One.battleMgrExists && The.One.battleMgr.turnMgr.currentTeam != TurnMgr.Team.Computer) {
+    if (The.One.battleMgrExists && The.One.battleMgr.turnMgr.currentTeam != Team.YellowTeam) {
       Time.timeScale = 0;
     }
   }
@@ -356,7 +356,7 @@ public class OptionsMenu : MonoBehaviour {
     Util.CenterOnParent(DevOptionsGO);
     Util.MoveOffParent(NormalOptionsGO);
 
-    if (!The.One.battleMgrExists || The.One.battleMgr.turnMgr.currentTeam == TurnMgr.Team.Computer) {
+    if (!The.One.battleMgrExists || The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam) {
       Util.MoveOffParent(ButtonWrapperBattleDev);
       Util.CenterOnParent(ButtonWrapperOtherDev);
     }

@@ -2309,6 +2309,11 @@ public class TroopSprite : MonoBehaviour {
 				}
 			}
 		}
+		else
+		{
+			// nowhere to retreat to (already at the end of the lane)
+			_state = State.Default;
+		}
 	}
 	
 	/// <summary>

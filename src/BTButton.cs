@@ -1,0 +1,11 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>The game's own UIButton subclass (name probably "bordered/tiled button"): adds a
+/// texture tiling offset; otherwise used exactly like UIButton.</summary>
+public class BTButton : UIButton
+{
+	public Vector2 tilingOffset;
+}

@@ -1,0 +1,1 @@
+public enum BuffDebuffType { AP, HP }

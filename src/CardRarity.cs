@@ -1,0 +1,1 @@
+public enum CardRarity { None, Common, Rare, SuperRare, Numeral }

@@ -1,0 +1,1 @@
+public enum CardRole { None, Offensive, Push, Tactic, Structure }

@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The.One.persistenceMgr: the player's settings and records kept in PlayerPrefs (loaded in Awake
+/// so they are ready for everyone) and the save files (ES2).
+/// </summary>
+public class PersistenceMgr : MonoBehaviour
+{
+	public bool isTurboMode;
+	public bool credits;
+	public bool tutorialPointsGot;
+	public int xp;
+	public int deckEditorOverviewStep;
+	public bool unlockAllEnemies;
+	public bool payAnyNumeral;
+	public bool pacifistCommanders;
+	/// <summary>
+	/// Store items paid for. Nothing records a purchase, so it starts empty on every run and the
+	/// prefs do not touch it.
+	/// </summary>
+	public List<string> ownedSkus;
+
+	public void Awake()
+	{
+		ownedSkus = new List<string>();
+		LoadPrefs();
+	}
+
+	/// <summary>
+	/// Reads every setting back from PlayerPrefs; a first run gets everything off, no XP and the
+	/// deck editor overview at its first step.
+	/// </summary>
+	public void LoadPrefs()
+	{
+		isTurboMode = PlayerPrefs.GetInt("player1_turbo_mode", 0) == 1;
+		unlockAllEnemies = PlayerPrefs.GetInt("player1_unlock_all_enemies", 0) == 1;
+		payAnyNumeral = PlayerPrefs.GetInt("player1_pay_any_numeral", 0) == 1;
+		pacifistCommanders = PlayerPrefs.GetInt("player1_pacifist_commanders", 0) == 1;
+		xp = PlayerPrefs.GetInt("player1_xp", 0);
+		credits = PlayerPrefs.GetInt("player1_credits", 0) == 1;
+		tutorialPointsGot = PlayerPrefs.GetInt("player1_tutorial_points_got", 0) == 1;
+		deckEditorOverviewStep = PlayerPrefs.GetInt("player1_deck_editor_overview_step", 1);
+	}
+
+	public void SavePrefs()
+	{
+		PlayerPrefs.SetInt("player1_turbo_mode", isTurboMode ? 1 : 0);
+		PlayerPrefs.SetInt("player1_unlock_all_enemies", unlockAllEnemies ? 1 : 0);
+		PlayerPrefs.SetInt("player1_pay_any_numeral", payAnyNumeral ? 1 : 0);
+		PlayerPrefs.SetInt("player1_pacifist_commanders", pacifistCommanders ? 1 : 0);
+		PlayerPrefs.SetInt("player1_xp", xp);
+		PlayerPrefs.SetInt("player1_credits", credits ? 1 : 0);
+		PlayerPrefs.SetInt("player1_tutorial_points_got", tutorialPointsGot ? 1 : 0);
+		PlayerPrefs.SetInt("player1_deck_editor_overview_step", deckEditorOverviewStep);
+		PlayerPrefs.Save();
+	}
+	public ES2Reader GetAutoSaveReader()
+	{
+		throw new NotImplementedException("PersistenceMgr.GetAutoSaveReader: Save and resume");
+	}
+	/// <summary>Called with no argument (the autosave "asg.txt" presumably) and with a file name
+	/// (OptionsMenu snapshot): one optional parameter or two overloads.</summary>
+	public void SaveGameInProgress(string filename = null)
+	{
+		throw new NotImplementedException("PersistenceMgr.SaveGameInProgress: Save and resume");
+	}
+	public void SaveVictoryInProgress()
+	{
+		throw new NotImplementedException("PersistenceMgr.SaveVictoryInProgress: Save and resume");
+	}
+}

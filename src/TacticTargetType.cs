@@ -1,0 +1,2 @@
+/// <summary>Only used as a Card property type; no value is spelled in src.</summary>
+public enum TacticTargetType { }

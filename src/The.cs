@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Global service locator: `The.One.xxx`. Screens that are unloaded (main menu, battle confirm,
+/// deck editor) and the battle are prefabs loaded on first use; UnloadX destroys them.
+/// </summary>
+public class The : MonoBehaviour
+{
+	public static The One;
+
+	public void Awake()
+	{
+		One = this;
+	}
+
+	/// <summary>
+	/// The game starts on the title: lays it out and plays its intro over the main theme.
+	/// </summary>
+	public void Start()
+	{
+		soundMgr.RestartLoopedTheme(SoundMgr.SoundName.ThemeMain);
+		title.InitLayout();
+		title.StartCoroutine(title.PlayAnim());
+	}
+
+	public MainCamera mainCamera;
+	public GameMgr gameMgr;
+	public SoundMgr soundMgr;
+	public PersistenceMgr persistenceMgr;
+	public CsvMgr csvMgr;
+	public MedalMgr medalMgr;
+	public DeckMgr deckMgr;
+	public XPMgr xpMgr;
+	public SpeechManager speechMgr;
+	public Starfield starfield;
+	public VersusScreen vs;
+	public Store store;
+	public FunctionMode functionMode;
+	public Title title;
+
+	// types that do exist in src:
+	public GameLogMgr gameLogMgr;
+	public CombatCardExpanded expandedCard;
+	public OptionsMenu optionsMenu;
+	public Debrief debrief;
+	public Credits ending;
+	public TapToContinue tapToContinue;
+	public BattleTransitionManager battleTransitionMgr;
+	public PrivacyInfoMgr privacyInfoMgr;
+	public Pooler combatCardPool;
+	public Pooler combatCardYellowPool;
+	public Pooler bombEffectPool;
+	public Pooler cardListItemPool;
+	public Pooler cardListItemMiniPool;
+	public Pooler cardAbilityPool;
+	public Pooler troopPool;
+
+	private BattleMgr _battleMgr;
+	private MainMenu _mainMenu;
+	private BattleConfirm _battleConfirm;
+	private DeckEditor _deckEditor;
+
+	public BattleMgr battleMgr { get { return Load(ref _battleMgr, "Battle"); } }
+	public bool battleMgrExists { get { return _battleMgr != null; } }
+	public MainMenu mainMenu { get { return Load(ref _mainMenu, "MainMenu"); } }
+	public BattleConfirm battleConfirm { get { return Load(ref _battleConfirm, "BattleConfirm"); } }
+	public DeckEditor deckEditor { get { return Load(ref _deckEditor, "DeckEditor"); } }
+
+	/// <summary>
+	/// Loads the screen's prefab into the scene the first time it is asked for.
+	/// </summary>
+	private T Load<T>(ref T loaded, string prefabName) where T : Component
+	{
+		if (loaded == null)
+		{
+			GameObject go = (GameObject)Instantiate(Resources.Load("Prefabs/" + prefabName));
+			go.name = prefabName;
+			loaded = go.GetComponent<T>();
+		}
+		return loaded;
+	}
+
+	private void Unload<T>(ref T loaded) where T : Component
+	{
+		if (loaded != null)
+		{
+			Destroy(loaded.gameObject);
+			loaded = null;
+		}
+	}
+
+	public void UnloadTitle()
+	{
+		Unload(ref title);
+	}
+	public void UnloadMainMenu()
+	{
+		Unload(ref _mainMenu);
+	}
+	public void UnloadDeckEditor()
+	{
+		Unload(ref _deckEditor);
+	}
+	public void UnloadBattleConfirm()
+	{
+		Unload(ref _battleConfirm);
+	}
+}
