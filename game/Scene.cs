@@ -39,7 +39,7 @@ public static partial class Scene
 	/// <summary>SceneScreens.cs: title, main menu and battle confirm prefabs, versus doors,
 	/// starfield, sound, the pools.</summary>
 	static partial void BuildScreens();
-	/// <summary>SceneOptions.cs: options menu, credits, privacy panel, exit prompt, tap to continue.</summary>
+	/// <summary>SceneOptions.cs: options menu, credits, privacy panel.</summary>
 	static partial void BuildOptions();
 	/// <summary>SceneDebrief.cs: the debrief and the store.</summary>
 	static partial void BuildDebrief();

@@ -11,7 +11,6 @@ public static partial class Scene
 		CardHandNumbers numbers = right.dashboardBottom.cardHandNumbers;
 		CalculatorLogic calcLogic = Child<CalculatorLogic>(battleMgr.gameObject, "CalculatorLogic");
 		calcLogic.cardHandNumbers = numbers;
-		calcLogic.dashboardRight = right;
 		calcLogic.valueLabel = Child<SpriteText>(numbers.gameObject, "valueLabel");
 		calcLogic.valueLabel.transform.localPosition = new Vector3(4f, 4f, -20f);
 		battleMgr.calcLogic = calcLogic;
@@ -19,14 +18,12 @@ public static partial class Scene
 		// DashboardRight.Start points the clear button at ClearTapped. The operators toggle: the
 		// normal button selects, the selected one switches back off.
 		right.calculatorLogic = calcLogic;
-		foreach (DashboardButton button in new DashboardButton[] { right.clearButton, right.addButton, right.subtractButton, right.multiplyButton })
+		right.clearButton.calculatorLogic = calcLogic;
+		foreach (DashboardButton button in new DashboardButton[] { right.addButton, right.subtractButton, right.multiplyButton })
 		{
 			button.calculatorLogic = calcLogic;
-			if (button != right.clearButton)
-			{
-				Wire(button.uiButton, button, "Tapped");
-				Wire(button.uiButtonSelected, button, "ActiveTapped");
-			}
+			Wire(button.uiButton, button, "Tapped");
+			Wire(button.uiButtonSelected, button, "ActiveTapped");
 		}
 
 		// Each numeral card sits on its projector, which the grid's layout places.

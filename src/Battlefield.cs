@@ -277,8 +277,8 @@ public class Battlefield : MonoBehaviour
 
 	/// <summary>
 	/// Advancement phase: every troop of the current team moves one zone forward where it can,
-	/// front troops first, and DOUBLE TIME troops once more; enemy mines stepped on go off.
-	/// Then the pushing phase starts.
+	/// front troops first, then DOUBLE TIME troops once more; after each step enemy mines
+	/// stepped on go off. Then the pushing phase starts.
 	/// </summary>
 	public IEnumerator AdvanceTroops()
 	{
@@ -306,10 +306,10 @@ public class Battlefield : MonoBehaviour
 			{
 				troopSprite.StopShouting();
 			}
-		}
-		if (CheckForLandMines())
-		{
-			yield return StartCoroutine(ProcessLandMines());
+			if (CheckForLandMines())
+			{
+				yield return StartCoroutine(ProcessLandMines());
+			}
 		}
 		The.One.battleMgr.turnMgr.BeginPushingPhase();
 	}
@@ -418,6 +418,10 @@ public class Battlefield : MonoBehaviour
 			}
 			foreach (TroopSprite healer in patient.GetHealers())
 			{
+				if (healer.team != patient.team)
+				{
+					continue;
+				}
 				int missing = patient.maxHealth - patient.troop.healthPoints;
 				int points = patient.card.troopType == Troop.Type.Soldier ? healer.bandagePoints
 					: patient.card.troopType == Troop.Type.Vehicle ? healer.repairPoints : healer.mutateFeederPoints;

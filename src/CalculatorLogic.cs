@@ -14,7 +14,6 @@ using UnityEngine;
 public class CalculatorLogic : MonoBehaviour
 {
 	public CardHandNumbers cardHandNumbers;
-	public DashboardRight dashboardRight;
 	public SpriteText valueLabel;
 
 	public int numeralsUsedThisTurn;
@@ -75,7 +74,8 @@ public class CalculatorLogic : MonoBehaviour
 		for (int i = 0; i < _numeralCount; i++) {
 			cardHandNumbers.numerals[i].isUsed = used[i] == 1;
 		}
-		RefreshNumerals();
+		// The turn read back before this resumes: blue's numerals take taps again.
+		TurnStartedEventHandler();
 	}
 
 	#endregion ES2 Serialization
@@ -211,6 +211,7 @@ public class CalculatorLogic : MonoBehaviour
 	/// outside blue's deployment or while a card is being played are refused.
 	/// </summary>
 	public void NumeralTapped(Numeral numeral) {
+		DashboardRight dashboardRight = cardHandNumbers.dashboardRight;
 		int result = numeral.value;
 		if (_tappedCount > 0 && _operatorButton == dashboardRight.addButton) {
 			result = _value + numeral.value;

@@ -21,6 +21,8 @@ public class CsvCard
 	public AI.HandPriority handPriority;
 	/// <summary>Ability names with their values; -1 where the ability has none.</summary>
 	public Dictionary<string, int> abilityValues;
+	/// <summary>The yellow AI's lane rules, shared by every Card made from this row.</summary>
+	public List<Dictionary<AI.LanePriority, string>> lanePriorities;
 
 	public CardRole cardRole
 	{

@@ -86,9 +86,35 @@ public class CsvMgr : MonoBehaviour
 					csvCard.abilityValues[ability] = -1;
 				}
 			}
+			csvCard.lanePriorities = ParseLanePriorities(row["lane_priorities"]);
 			cards.Add(csvCard);
 			_cardDict[csvCard.name] = csvCard;
 		}
+	}
+
+	/// <summary>
+	/// "With enemies &amp; Most enemies; Fewest friendlies": rules separated by ';', each a set of
+	/// AI.LanePriority names followed by a lane count, joined by '&amp;'.
+	/// </summary>
+	static List<Dictionary<AI.LanePriority, string>> ParseLanePriorities(string text)
+	{
+		List<Dictionary<AI.LanePriority, string>> lanePriorities = new List<Dictionary<AI.LanePriority, string>>();
+		foreach (string ruleText in text.Split(';'))
+		{
+			if (ruleText.Trim() == string.Empty)
+			{
+				continue;
+			}
+			Dictionary<AI.LanePriority, string> rule = new Dictionary<AI.LanePriority, string>();
+			foreach (string condition in ruleText.Split('&'))
+			{
+				string trimmed = condition.Trim();
+				int space = trimmed.IndexOf(' ');
+				rule[(AI.LanePriority)Enum.Parse(typeof(AI.LanePriority), trimmed.Substring(0, space))] = trimmed.Substring(space + 1).Trim();
+			}
+			lanePriorities.Add(rule);
+		}
+		return lanePriorities;
 	}
 
 	void LoadAbilities()
@@ -332,6 +358,7 @@ public class CsvMgr : MonoBehaviour
 		card.rarity = csvCard.rarity;
 		card.owner = csvCard.owner;
 		card.handPriority = csvCard.handPriority;
+		card.lanePriorities = csvCard.lanePriorities;
 		foreach (KeyValuePair<string, int> kvp in csvCard.abilityValues)
 		{
 			card.AddAbility(kvp.Key, kvp.Value);

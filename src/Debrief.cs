@@ -619,7 +619,7 @@ public class Debrief : MonoBehaviour
 		// at most 0.83, so it gives Rare. The chances are about 65% Common, 18% Rare, 9% SuperRare
 		// and 8% Numeral.
 		float roll = UnityEngine.Random.Range( 0f, 1f );
-		if( rarity == CardRarity.None )
+		if( rarity == CardRarity.None && cardName == string.Empty )
 		{
 			if( roll <= rarityConfigDict[CardRarity.Common] )
 				rarity = CardRarity.Common;

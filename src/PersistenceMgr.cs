@@ -57,18 +57,73 @@ public class PersistenceMgr : MonoBehaviour
 		PlayerPrefs.SetInt("player1_deck_editor_overview_step", deckEditorOverviewStep);
 		PlayerPrefs.Save();
 	}
+
+	#region Save files
+
+	/// <summary>
+	/// The battle in progress, written after each play and read back by TransitionIntoSavedBattle.
+	/// </summary>
+	public const string autoSaveFile = "asg.txt";
+
+	/// <summary>
+	/// A won battle whose debrief is not finished, read back by TransitionIntoSavedVictory.
+	/// </summary>
+	public const string victorySaveFile = "dbv.txt";
+
 	public ES2Reader GetAutoSaveReader()
 	{
-		throw new NotImplementedException("PersistenceMgr.GetAutoSaveReader: Save and resume");
+		return ES2Reader.Create(autoSaveFile);
 	}
-	/// <summary>Called with no argument (the autosave "asg.txt" presumably) and with a file name
-	/// (OptionsMenu snapshot): one optional parameter or two overloads.</summary>
-	public void SaveGameInProgress(string filename = null)
+
+	public void SaveGameInProgress()
 	{
-		throw new NotImplementedException("PersistenceMgr.SaveGameInProgress: Save and resume");
+		SaveGameInProgress(autoSaveFile);
 	}
+
+	/// <summary>
+	/// Writes the game state, then every part of the battle in the order that
+	/// BattleTransitionManager.TransitionIntoSavedBattle reads them.
+	/// </summary>
+	public void SaveGameInProgress(string fileName)
+	{
+		BattleMgr battleMgr = The.One.battleMgr;
+		using (ES2Writer writer = ES2Writer.Create(fileName))
+		{
+			The.One.gameMgr.SaveState(writer);
+			battleMgr.battlefield.SaveState(writer);
+			battleMgr.CommanderBlue.SaveState(writer);
+			battleMgr.CommanderYellow.SaveState(writer);
+			battleMgr.turnMgr.SaveState(writer);
+			battleMgr.scoreMgr.SaveState(writer);
+			The.One.medalMgr.SaveState(writer);
+			battleMgr.cardPileMgr.SaveState(writer);
+			battleMgr.cardHand.SaveState(writer);
+			battleMgr.cardHandYellow.SaveState(writer);
+			battleMgr.calculordRatingMgr.SaveState(writer);
+			battleMgr.AI.SaveState(writer);
+			battleMgr.calcLogic.SaveState(writer);
+			writer.Save();
+		}
+	}
+
+	/// <summary>
+	/// Writes the game state, then the debrief's parts in the order that
+	/// BattleTransitionManager.TransitionIntoSavedVictory reads them.
+	/// </summary>
 	public void SaveVictoryInProgress()
 	{
-		throw new NotImplementedException("PersistenceMgr.SaveVictoryInProgress: Save and resume");
+		BattleMgr battleMgr = The.One.battleMgr;
+		using (ES2Writer writer = ES2Writer.Create(victorySaveFile))
+		{
+			The.One.gameMgr.SaveState(writer);
+			The.One.debrief.SaveState(writer);
+			battleMgr.turnMgr.SaveState(writer);
+			The.One.medalMgr.SaveState(writer);
+			battleMgr.scoreMgr.SaveState(writer);
+			battleMgr.calculordRatingMgr.SaveState(writer);
+			writer.Save();
+		}
 	}
+
+	#endregion
 }

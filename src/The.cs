@@ -17,13 +17,27 @@ public class The : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The game starts on the title: lays it out and plays its intro over the main theme.
+	/// The game starts where the player left it: the debrief of a won battle, a battle in
+	/// progress, or else the title with its intro over the main theme.
 	/// </summary>
 	public void Start()
 	{
 		soundMgr.RestartLoopedTheme(SoundMgr.SoundName.ThemeMain);
-		title.InitLayout();
-		title.StartCoroutine(title.PlayAnim());
+		if (ES2.Exists(PersistenceMgr.victorySaveFile))
+		{
+			UnloadTitle();
+			battleTransitionMgr.StartCoroutine(battleTransitionMgr.TransitionIntoSavedVictory());
+		}
+		else if (ES2.Exists(PersistenceMgr.autoSaveFile))
+		{
+			UnloadTitle();
+			battleTransitionMgr.StartCoroutine(battleTransitionMgr.TransitionIntoSavedBattle());
+		}
+		else
+		{
+			title.InitLayout();
+			title.StartCoroutine(title.PlayAnim());
+		}
 	}
 
 	public MainCamera mainCamera;

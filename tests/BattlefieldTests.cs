@@ -100,6 +100,9 @@ public class BoardTests
 	[Fact]
 	public void PushTroopPushesTheChainAndTheFrontShoots()
 	{
+		// animated, on the laid-out board
+		The.One.persistenceMgr.isTurboMode = false;
+		bf.battleLanes.InitLayout();
 		TroopSprite pillbug = Place(Team.BlueTeam, "COSMIUM PILLBUG", LaneID.A, ZoneID.Blue2);
 		TroopSprite grunt = Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Blue1);
 		TroopSprite first = Place(Team.YellowTeam, "SMC GRUNT", LaneID.A, ZoneID.Midway);
@@ -113,6 +116,7 @@ public class BoardTests
 		Assert.Null(first.card);
 		Assert.Same(The.One.troopPool.transform, first.transform.parent);
 		Assert.Equal(2, second.troop.healthPoints);
+		Assert.Equal(Z(LaneID.A, ZoneID.Midway).transform.position.x, grunt.transform.position.x);
 	}
 
 	[Fact]
@@ -177,6 +181,9 @@ public class BoardTests
 			Assert.Equal("MUTATE SWARM", Z(LaneID.A, zone).Occupant.card.cardName);
 			Assert.Equal(Team.YellowTeam, Z(LaneID.A, zone).Occupant.team);
 		}
+		Run(bf, bf.DeployPhalanx(The.One.csvMgr.GetCard("COSMO WRECKER")));
+		Assert.Equal("COSMO WRECKER", Z(LaneID.A, ZoneID.YellowTube).Occupant.card.cardName);
+		Assert.Equal("COSMO WRECKER", Z(LaneID.C, ZoneID.YellowTube).Occupant.card.cardName);
 
 		Run(bf, bf.DeployTroop(The.One.csvMgr.GetCard("SMC TITAN"), LaneID.B, Team.BlueTeam));
 		TroopSprite titan = Z(LaneID.B, ZoneID.BlueTube).Occupant;
@@ -245,6 +252,8 @@ public class BoardTests
 		Assert.Equal(29, bm.CommanderYellow.currentHp);
 		Assert.Equal(26, bm.CommanderBlue.currentHp);
 		Assert.False(bm.tactics.phasersYellow2[2].gameObject.activeSelf);
+		Cast(Team.YellowTeam, "MUTATE BIOWEAPON");
+		Assert.Single(bm.cardHand.InstancesOfCard("MUTATE INTRUDER!"));
 	}
 
 	[Fact]

@@ -1,0 +1,153 @@
+// The debrief (the result of a battle: the defeat, or the victory with its drops, points, medals,
+// XP and level-ups), its number card prefab, and the store that its fun club teaser opens.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scene
+{
+	/// <summary>Every medal MedalMgr can award in one battle, so every one gets a place.</summary>
+	const int _debriefMedalCount = 11;
+
+	static partial void BuildDebrief()
+	{
+		the.debrief = BuildDebriefScreen();
+		the.store = BuildStore();
+	}
+
+	/// <summary>
+	/// The debrief, laid out for the default screen as InitLayout would: the enemy's portrait and
+	/// line at the top, then either the defeat (red haze, tap anywhere) or the victory (loot on
+	/// the left, the scoreboard on the right, the buttons at the bottom).
+	/// </summary>
+	static Debrief BuildDebriefScreen()
+	{
+		GameObject root = new GameObject("Debrief");
+		root.transform.position = new Vector3(0f, 0f, -20f);
+		Away(root);
+		Debrief debrief = root.AddComponent<Debrief>();
+
+		// One portrait of each kind for every commander index (the arrays are indexed by the
+		// commander's value).
+		debrief.enemyGO = DebriefGroup(root, "enemyGO", 0f, 320f);
+		int commanderCount = Enum.GetValues(typeof(EnemyCommander)).Length;
+		debrief.defeatedPortraits = new PackedSprite[commanderCount];
+		debrief.victoriousPortraits = new PackedSprite[commanderCount];
+		for (int i = 0; i < commanderCount; i++)
+		{
+			debrief.defeatedPortraits[i] = DebriefPart<PackedSprite>(debrief.enemyGO, "defeated " + (EnemyCommander)i, 0f, -70f);
+			debrief.victoriousPortraits[i] = DebriefPart<PackedSprite>(debrief.enemyGO, "victorious " + (EnemyCommander)i, 0f, -70f);
+		}
+		debrief.avatarSpeechText = DebriefPart<SpriteText>(debrief.enemyGO, "avatarSpeechText", 0f, -130f);
+
+		// Defeat: the haze is sized to the screen by Defeat; a tap anywhere leaves.
+		debrief.defeatGO = DebriefGroup(root, "defeatGO", 0f, 0f);
+		debrief.redHazeButton = DebriefPart<UIButton>(debrief.defeatGO, "redHazeButton", 0f, 0f, 2f);
+		debrief.redHazeButton.Text = "DEFEAT";
+		debrief.tapAnywhereButton = DebriefPart<UIButton>(debrief.defeatGO, "tapAnywhereButton", 0f, 0f, -2f);
+		debrief.tapAnywhereButton.SetSize(960f, 640f);
+		debrief.tapAnywhereLabelGO = DebriefGroup(debrief.defeatGO, "tapAnywhereLabelGO", 0f, -320f);
+		debrief.tapAnywhereLabelGO.AddComponent<SpriteText>().Text = "TAP ANYWHERE TO CONTINUE";
+
+		// Victory.
+		GameObject victory = debrief.victoryGO = DebriefGroup(root, "victoryGO", 0f, 0f);
+		debrief.blueBackground = DebriefPart<BTButton>(victory, "blueBackground", 0f, 0f, 4f);
+		debrief.blueBackground.SetSize(960f, 640f);
+		debrief.scoreboardBackground = DebriefPart<BTButton>(victory, "scoreboardBackground", 240f, 0f, 3f);
+		debrief.scoreboardBackground.SetSize(440f, 560f);
+		debrief.victoryBanner = DebriefPart<PackedSprite>(victory, "victoryBanner", -240f, 250f);
+
+		// The loot: DropCard's slots are local to lootGO; the third is the fun club slot, where
+		// the club teaser and its join button show.
+		debrief.lootGO = DebriefGroup(victory, "lootGO", -160f, 40f);
+		debrief.clubButton = DebriefGroup(debrief.lootGO, "clubButton", 41f, -1f);
+		debrief.FunClubJoinButton = DebriefPart<UIButton>(debrief.clubButton, "FunClubJoinButton", 0f, 0f);
+		debrief.FunClubJoinButton.Text = "JOIN THE FUN CLUB";
+		debrief.FunClubJoinButton.SetSize(80f, 79f);
+		debrief.extraLootLabel = DebriefPart<SpriteText>(debrief.lootGO, "extraLootLabel", -70f, -30f);
+		debrief.extraLootLabel.Text = "BONUS CARD";
+
+		// The scoreboard: points, medals (the mini texts are for a squished screen), the XP sum.
+		debrief.combatPointsText = DebriefPart<SpriteText>(victory, "combatPointsText", 240f, 230f);
+		debrief.combatPointsTextMini = DebriefPart<SpriteText>(victory, "combatPointsTextMini", 240f, 230f);
+		debrief.victoryPointsText = DebriefPart<SpriteText>(victory, "victoryPointsText", 240f, 205f);
+		debrief.victoryPointsTextMini = DebriefPart<SpriteText>(victory, "victoryPointsTextMini", 240f, 205f);
+		debrief.combatPointsTextMini.gameObject.SetActive(false);
+		debrief.victoryPointsTextMini.gameObject.SetActive(false);
+		debrief.medalSprites = new List<PackedSprite>();
+		debrief.medalTexts = new List<SpriteText>();
+		debrief.medalTextsMini = new List<SpriteText>();
+		// Nothing shows a new medal apart from the medals awarded, so there are none of these.
+		debrief.newMedalSprites = new List<PackedSprite>();
+		for (int i = 0; i < _debriefMedalCount; i++)
+		{
+			float x = 90f + i % 4 * 100f;
+			float y = 160f - i / 4 * 55f;
+			debrief.medalSprites.Add(DebriefPart<PackedSprite>(victory, "medalSprite" + (i + 1), x, y));
+			debrief.medalTexts.Add(DebriefPart<SpriteText>(victory, "medalText" + (i + 1), x, y - 22f));
+			debrief.medalTextsMini.Add(DebriefPart<SpriteText>(victory, "medalTextMini" + (i + 1), x, y - 22f));
+		}
+		debrief.finalScoreLeftText = DebriefPart<SpriteText>(victory, "finalScoreLeftText", 150f, -110f);
+		debrief.finalScoreRightText = DebriefPart<SpriteText>(victory, "finalScoreRightText", 390f, -110f);
+
+		debrief.levelUpGO = DebriefGroup(victory, "levelUpGO", -240f, -200f);
+		debrief.levelUpGO.AddComponent<SpriteText>().Text = "LEVEL UP!";
+		debrief.levelUpNewLevelText = DebriefPart<SpriteText>(debrief.levelUpGO, "levelUpNewLevelText", 0f, -25f);
+		debrief.levelUpLootText = DebriefPart<SpriteText>(debrief.levelUpGO, "levelUpLootText", 0f, -50f);
+
+		// The way out once the results are in (Awake wires the main menu, club and tap anywhere
+		// buttons): the deck editor button shows with the main menu button.
+		debrief.MainMenuButton = DebriefPart<UIButton>(victory, "MainMenuButton", 330f, -275f);
+		debrief.MainMenuButton.Text = "MAIN MENU";
+		UIButton deckEditorButton = Wire(DebriefPart<UIButton>(debrief.MainMenuButton.gameObject, "deckEditorButton", -180f, 0f), debrief, "DeckEditorTapped");
+		deckEditorButton.Text = "DECK EDITOR";
+
+		debrief.numberCardPrefab = BuildNumberCardPrefab();
+		return debrief;
+	}
+
+	/// <summary>
+	/// A numeral dropped in the debrief: a button showing the number. DropCard instantiates it;
+	/// Reset finds the copies by "Numeral" in their names.
+	/// </summary>
+	static GameObject BuildNumberCardPrefab()
+	{
+		GameObject root = PrefabRoot("NumeralCard");
+		root.AddComponent<UIButton>().SetSize(40f, 39f);
+		Resources.Register("Prefabs/NumeralCard", root);
+		return root;
+	}
+
+	/// <summary>
+	/// The store stand-in: the fun club offer, a buy button that is always refused, a way back.
+	/// </summary>
+	static Store BuildStore()
+	{
+		GameObject root = new GameObject("Store");
+		root.transform.position = new Vector3(0f, 0f, -30f);
+		Away(root);
+		Store store = Fill(root.AddComponent<Store>());
+		store.offerText.Text = "JOIN THE FUN CLUB: A THIRD CARD WITH EVERY VICTORY";
+		store.offerText.transform.localPosition = new Vector3(0f, 100f, -1f);
+		store.answerText.transform.localPosition = new Vector3(0f, 40f, -1f);
+		Wire(store.buyButton, store, "BuyTapped").Text = "JOIN";
+		store.buyButton.transform.localPosition = new Vector3(-80f, -40f, -1f);
+		Wire(store.closeButton, store, "CloseTapped").Text = "CLOSE";
+		store.closeButton.transform.localPosition = new Vector3(80f, -40f, -1f);
+		return store;
+	}
+
+	static GameObject DebriefGroup(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = Child(parent, name, typeof(GameObject)).gameObject;
+		go.transform.localPosition = new Vector3(x, y, -1f);
+		return go;
+	}
+
+	static T DebriefPart<T>(GameObject parent, string name, float x, float y, float z = -1f) where T : Component
+	{
+		T part = Child<T>(parent, name);
+		part.transform.localPosition = new Vector3(x, y, z);
+		return part;
+	}
+}

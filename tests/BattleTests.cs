@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A battle through the scene: from the main menu to the player's turn, playing a card, Fight,
+/// and a base falling; then the rules of the piles and the hand.
+/// </summary>
+public class BattleTests
+{
+	const string HandPath = "Battle/Dashboard/DashboardBottom/CardHandBlue/CardHand";
+
+	static BattleMgr Battle
+	{
+		get { return The.One.battleMgr; }
+	}
+
+	static void Run(string line)
+	{
+		Program.Command(line, TextWriter.Null);
+	}
+
+	/// <summary>
+	/// A player past the tutorial with every commander open picks the commander on the main menu
+	/// and confirms the fight.
+	/// </summary>
+	static void StartBattle(EnemyCommander commander, bool turbo)
+	{
+		Application.persistentDataPath = Boot.NewDataFolder();
+		PlayerPrefs.SetInt("tutorial_complete", 1);
+		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
+		PlayerPrefs.SetInt("player1_turbo_mode", turbo ? 1 : 0);
+		PlayerPrefs.Save();
+		Boot.Again(Application.persistentDataPath);
+		Run("wait 1");
+		Run("tap Title/overlayButton");
+		Run("tap MainMenu/" + commander);
+		Run("tap BattleConfirm/okButton");
+	}
+
+	/// <summary>
+	/// Runs frames until the condition holds, tapping to continue whenever the computer shows the
+	/// card it plays; the number of such taps.
+	/// </summary>
+	static int RunUntil(Func<bool> condition, float seconds = 300f)
+	{
+		int continues = 0;
+		for (int frame = 0; frame < seconds * 60f && !condition(); frame++)
+		{
+			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
+			{
+				Run("tap TapToContinue/button");
+				continues++;
+			}
+			EngineLoop.Step();
+		}
+		Assert.True(condition(), "condition not reached in " + seconds + " s");
+		Assert.Equal(0, EngineLoop.errorCount);
+		return continues;
+	}
+
+	static bool IsPlayersTurn()
+	{
+		return Battle.turnMgr.currentTeam == Team.BlueTeam && Battle.turnMgr.phase == TurnManager.Phase.Deployment
+			&& Battle.dashboard.fightButton.controlIsEnabled;
+	}
+
+	static List<CombatCard> CardsInHand()
+	{
+		return Battle.cardHand.GetComponentsInChildren<CombatCard>().ToList();
+	}
+
+	[Fact]
+	public void BattleRunsFromTheDoorsToThePlayersFirstTurn()
+	{
+		StartBattle(EnemyCommander.Fancybot, false);
+		int continues = RunUntil(IsPlayersTurn);
+
+		Assert.True(continues > 0);
+		Assert.Equal(1, Battle.turnMgr.currentTurnCounts[2]);
+		Assert.Equal(0, Battle.turnMgr.currentTurnCounts[1]);
+		Assert.True(EngineLoop.IsOnScreen(Battle.gameObject));
+		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, CardsInHand().Count);
+		Assert.All(CardsInHand(), card => Assert.True(card.tapEnabled));
+		Assert.NotEmpty(Battle.cardHandYellow.GetComponentsInChildren<CombatCardYellow>());
+		Assert.Equal(The.One.xpMgr.levelInfo.startingHealth, Battle.CommanderBlue.currentHp);
+		Assert.Equal("FANCYBOT idle", Battle.CommanderYellow.avatar.sprite.CurAnimName);
+		Assert.False(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
+	}
+
+	[Fact]
+	public void PaidCardPlaysIntoTheTappedLane()
+	{
+		StartBattle(EnemyCommander.Fancybot, true);
+		RunUntil(IsPlayersTurn);
+		CombatCard combatCard = CardsInHand().First(card => card.card.role != CardRole.Tactic && card.card.cost <= 9);
+		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
+		GameObject laneA = Battle.deploymentMgr.laneAButton.gameObject;
+
+		// Unpaid, the card stays in the hand.
+		Run("tap " + cardPath);
+		Assert.False(EngineLoop.IsOnScreen(laneA));
+		Run("wait 1");
+
+		Numeral numeral = Battle.calcLogic.cardHandNumbers.numerals.First(n => n.button.Text == combatCard.card.cost.ToString());
+		Run("tap " + EngineLoop.PathOf(numeral.gameObject));
+		Run("tap " + cardPath);
+		Assert.True(EngineLoop.IsOnScreen(laneA));
+		Assert.Same(combatCard.gameObject, Battle.cardPileMgr.selectedCardGO);
+		Assert.Equal(combatCard.card.cardName, The.One.expandedCard.GetComponentInChildren<CombatCard>().card.cardName);
+
+		Run("tap Battle/DeploymentMgr/laneAButton");
+		RunUntil(() => Battle.cardPileMgr.selectedCardGO == null && IsPlayersTurn());
+		Assert.Contains(The.One.gameMgr.allTroopSprites, troop => troop.team == Team.BlueTeam && troop.zone.LaneID == LaneID.A
+			&& troop.card.cardName == combatCard.card.cardName);
+		Assert.DoesNotContain(combatCard, CardsInHand());
+		Assert.Contains(combatCard.gameObject, Battle.cardPileMgr.discardPiles[Team.BlueTeam]);
+		Assert.True(Battle.scoreMgr.currentScore > 0);
+		Assert.False(EngineLoop.IsOnScreen(laneA));
+		Assert.True(CardsInHand().All(card => card.tapEnabled));
+	}
+
+	[Fact]
+	public void FightHandsTheTurnToTheComputerAndBack()
+	{
+		StartBattle(EnemyCommander.Stardog, true);
+		RunUntil(IsPlayersTurn);
+		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		RunUntil(() => IsPlayersTurn() && Battle.turnMgr.currentTurnCounts[1] == 1);
+		Assert.Equal(2, Battle.turnMgr.currentTurnCounts[2]);
+		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, CardsInHand().Count);
+	}
+
+	[Fact]
+	public void YellowBaseFallingOpensTheVictoryDebrief()
+	{
+		StartBattle(EnemyCommander.Fancybot, true);
+		RunUntil(IsPlayersTurn);
+		Battle.CommanderYellow.currentHp = 0;
+		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		RunUntil(() => EngineLoop.IsOnScreen(The.One.debrief.gameObject));
+
+		Assert.True(The.One.gameMgr.isGameOver);
+		Assert.True(The.One.debrief.victoryGO.activeSelf);
+		Assert.False(EngineLoop.IsOnScreen(Battle.gameObject));
+		Assert.Equal("FANCYBOT defeated", Battle.CommanderYellow.avatar.sprite.CurAnimName);
+	}
+
+	[Fact]
+	public void PlayerBaseFallingOpensTheDefeatDebrief()
+	{
+		StartBattle(EnemyCommander.Fancybot, true);
+		RunUntil(IsPlayersTurn);
+		Battle.CommanderBlue.currentHp = 1;
+		Battle.CommanderBlue.StartCoroutine(Battle.CommanderBlue.Damage(3));
+		RunUntil(() => EngineLoop.IsOnScreen(The.One.debrief.gameObject));
+
+		Assert.True(The.One.gameMgr.isGameOver);
+		Assert.True(The.One.debrief.defeatGO.activeSelf);
+		Assert.False(The.One.debrief.victoryGO.activeSelf);
+		Assert.False(Battle.dashboard.fightButton.controlIsEnabled);
+	}
+
+	/// <summary>
+	/// A loaded battle away from the screen with the starter deck as the player's piles.
+	/// </summary>
+	static CardPileMgr StarterPiles()
+	{
+		Boot.Fresh();
+		CardPileMgr piles = Battle.cardPileMgr;
+		Battle.StartCoroutine(piles.LoadCSVDeck("STARTER DECK", Team.BlueTeam));
+		EngineLoop.Step();
+		return piles;
+	}
+
+	[Fact]
+	public void DrawReshufflesTheDiscardsOnceThePileRunsOut()
+	{
+		CardPileMgr piles = StarterPiles();
+		List<string> deck = The.One.csvMgr.GetDeck("STARTER DECK");
+		List<GameObject> drawn = deck.Select(name => piles.Draw(Team.BlueTeam)).ToList();
+		Assert.Equal(deck.OrderBy(n => n), drawn.Select(go => go.GetComponent<CombatCard>().card.cardName).OrderBy(n => n));
+		Assert.Null(piles.Draw(Team.BlueTeam));
+
+		Battle.cardHand.Discard(drawn[0]);
+		Battle.cardHand.Discard(drawn[1]);
+		Battle.cardHand.Discard(drawn[2]);
+		// A discard that went back to the pool meanwhile is not drawn again.
+		drawn[2].GetComponent<CombatCard>().Recycle();
+		List<string> again = new List<string> {
+			piles.Draw(Team.BlueTeam).GetComponent<CombatCard>().card.cardName,
+			piles.Draw(Team.BlueTeam).GetComponent<CombatCard>().card.cardName
+		};
+		Assert.Equal(new[] { drawn[0], drawn[1] }.Select(go => go.GetComponent<CombatCard>().card.cardName).OrderBy(n => n), again.OrderBy(n => n));
+		Assert.Null(piles.Draw(Team.BlueTeam));
+		Assert.Empty(piles.discardPiles[Team.BlueTeam]);
+	}
+
+	[Fact]
+	public void TrapCardsGoBackToThePoolInsteadOfTheDiscardPile()
+	{
+		StarterPiles();
+		Battle.StartCoroutine(Battle.cardHand.InsertTrapCard("SPACE GARBAGE"));
+		EngineLoop.Step();
+		CombatCard trap = Battle.cardHand.InstancesOfCard("SPACE GARBAGE").Single();
+		Assert.Contains(trap, The.One.gameMgr.allCombatCards);
+
+		Battle.cardHand.Discard(trap.gameObject);
+		Assert.Same(The.One.combatCardPool.transform, trap.transform.parent);
+		Assert.Empty(Battle.cardPileMgr.discardPiles[Team.BlueTeam]);
+		Assert.DoesNotContain(trap, The.One.gameMgr.allCombatCards);
+		Assert.True(Battle.cardHand.IsEmpty());
+	}
+
+	[Fact]
+	public void DealFillsTheHandToTheLevelsLimit()
+	{
+		StarterPiles();
+		Battle.StartCoroutine(Battle.cardHand.Deal());
+		Program.Wait(1f);
+		Assert.Equal(4, CardsInHand().Count);
+
+		The.One.persistenceMgr.xp = The.One.csvMgr.GetLevel(4).xp;
+		The.One.xpMgr.RefreshLevelInfo();
+		List<CombatCard> before = CardsInHand();
+		Battle.StartCoroutine(Battle.cardHand.Deal());
+		Program.Wait(1f);
+		Assert.Equal(5, CardsInHand().Count);
+		Assert.Subset(new HashSet<CombatCard>(CardsInHand()), new HashSet<CombatCard>(before));
+	}
+}

@@ -1,0 +1,255 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The calculator in the battle as the scene builds it: blue's deployment with the starter
+/// numerals 1..9 (Numeral0 holds 1 ... Numeral8 holds 9), driven by typed taps.
+/// </summary>
+public class CalculatorTests
+{
+	const string Numbers = "Battle/Dashboard/DashboardBottom/CardHandNumbers/";
+	const string Right = "Battle/Dashboard/DashboardRight/";
+
+	readonly BattleMgr _battleMgr;
+	readonly CalculatorLogic _calc;
+
+	public CalculatorTests()
+	{
+		Boot.Fresh();
+		_battleMgr = The.One.battleMgr;
+		_battleMgr.InitLayout();
+		Util.CenterOnScreen(_battleMgr.gameObject);
+		_calc = _battleMgr.calcLogic;
+		_calc.Reset();
+		_calc.StartCoroutine(_calc.LoadCSVDeck("STARTER NUMERALS"));
+		_battleMgr.turnMgr.currentTeam = Team.BlueTeam;
+		_battleMgr.turnMgr.phase = TurnManager.Phase.Deployment;
+		_calc.TurnStartedEventHandler();
+		_battleMgr.dashboard.EnableAll();
+		Program.Wait(0.5f);
+	}
+
+	static string Run(params string[] commands)
+	{
+		StringWriter output = new StringWriter();
+		foreach (string command in commands)
+		{
+			Program.Command(command, output);
+		}
+		return output.ToString();
+	}
+
+	/// <summary>Taps the numerals holding these values, with an operator ("+", "-", "x") between.</summary>
+	static string Enter(params string[] keys)
+	{
+		StringWriter output = new StringWriter();
+		foreach (string key in keys)
+		{
+			string op = key == "+" ? "addButton" : key == "-" ? "subtractButton" : key == "x" ? "multiplyButton" : null;
+			int i = op == null ? int.Parse(key) - 1 : 0;
+			Program.Command(op != null ? "tap " + Right + op + "/uiButton" : "tap " + Numbers + "projector" + i + "/Numeral" + i, output);
+		}
+		return output.ToString();
+	}
+
+	static bool Shown(int value)
+	{
+		return Run("show " + Numbers.TrimEnd('/')).Contains("/Numeral" + (value - 1) + "  \"" + value + "\"");
+	}
+
+	CombatCard DealOneCard()
+	{
+		_battleMgr.cardPileMgr.StartCoroutine(_battleMgr.cardPileMgr.LoadCSVDeck("STARTER DECK", Team.BlueTeam));
+		Program.Wait(0.2f);
+		_battleMgr.cardHand.StartCoroutine(_battleMgr.cardHand.Deal());
+		Program.Wait(3f);
+		_battleMgr.cardHand.EnableAllCards();
+		return _battleMgr.cardHand.GetComponentInChildren<CombatCard>();
+	}
+
+	[Fact]
+	public void PayingTheCostFromTheDashboardPlaysTheCard()
+	{
+		CombatCard combatCard = DealOneCard();
+		int cost = combatCard.card.cost;
+		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
+
+		Enter((cost + 1).ToString(), "-", "1");
+		Assert.Equal(cost.ToString(), _calc.valueLabel.Text);
+		Run("tap " + cardPath);
+		Assert.Equal(combatCard.gameObject, _battleMgr.cardPileMgr.selectedCardGO);
+		Run("tap Battle/DeploymentMgr/laneAButton", "wait 5");
+
+		Assert.Null(EngineLoop.FindPath(cardPath));
+		Assert.False(Shown(1));
+		Assert.False(Shown(cost + 1));
+		Assert.True(Shown(2));
+		Assert.Equal(2, _calc.numeralsUsedThisTurn);
+		Assert.Equal("", _calc.valueLabel.Text);
+		Assert.Null(_battleMgr.cardPileMgr.selectedCardGO);
+	}
+
+	[Theory]
+	[InlineData("5", "+", "2", 7)]
+	[InlineData("5", "-", "2", 3)]
+	[InlineData("2", "-", "5", -3)]
+	[InlineData("5", "x", "2", 10)]
+	public void EachOperatorCombinesTheValueWithTheNextNumeral(string a, string op, string b, int expected)
+	{
+		Enter(a, op);
+		Assert.Equal(a + " " + op, _calc.valueLabel.Text);
+		Enter(b);
+		Assert.Equal(expected.ToString(), _calc.valueLabel.Text);
+		Assert.True(_calc.Pays(expected));
+		Assert.False(_battleMgr.dashboardRight.addButton.uiButtonSelected.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void OperatorsApplyLeftToRightAsEachNumeralComesIn()
+	{
+		Enter("2", "+", "3", "x", "4", "-", "6");
+		Assert.Equal("14", _calc.valueLabel.Text);
+	}
+
+	[Fact]
+	public void AnOperatorNeedsANumeralBeforeItAndTheNextNumeralNeedsAnOperator()
+	{
+		DashboardRight right = _battleMgr.dashboardRight;
+		Enter("+");
+		Assert.True(right.addButton.uiButton.gameObject.activeSelf);
+		Assert.Equal("", _calc.valueLabel.Text);
+
+		Enter("5", "3");
+		Assert.Equal("5", _calc.valueLabel.Text);
+		Enter("+", "x");
+		Assert.Equal("5 x", _calc.valueLabel.Text);
+		Assert.True(right.addButton.uiButton.gameObject.activeSelf);
+		Run("tap " + Right + "multiplyButton/uiButtonSelected");
+		Assert.Equal("5", _calc.valueLabel.Text);
+		// 3 wants an operator first; 5 is already in the value.
+		Enter("3", "-", "5");
+		Assert.Equal("5 -", _calc.valueLabel.Text);
+	}
+
+	[Fact]
+	public void ClearDropsTheValueAndFreesItsNumerals()
+	{
+		The.One.medalMgr.isPerfectionist = true;
+		Run("tap " + Right + "clearButton/uiButton");
+		Assert.True(The.One.medalMgr.isPerfectionist);
+
+		Enter("4", "+");
+		Run("tap " + Right + "clearButton/uiButton");
+		Assert.Equal("", _calc.valueLabel.Text);
+		Assert.True(_battleMgr.dashboardRight.addButton.uiButton.gameObject.activeSelf);
+		Assert.False(The.One.medalMgr.isPerfectionist);
+		Assert.False(_calc.Pays(4));
+		Enter("4");
+		Assert.Equal("4", _calc.valueLabel.Text);
+	}
+
+	[Fact]
+	public void AValueOtherThanTheCostPaysNoCard()
+	{
+		CombatCard combatCard = DealOneCard();
+		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
+		Run("tap " + cardPath, "wait 1");
+		Assert.Null(_battleMgr.cardPileMgr.selectedCardGO);
+
+		Enter((combatCard.card.cost + 1).ToString());
+		Run("tap " + cardPath, "wait 1");
+		Assert.Null(_battleMgr.cardPileMgr.selectedCardGO);
+		Assert.Equal((combatCard.card.cost + 1).ToString(), _calc.valueLabel.Text);
+	}
+
+	[Fact]
+	public void PayAnyNumeralLetsAnyValuePay()
+	{
+		CombatCard combatCard = DealOneCard();
+		The.One.persistenceMgr.payAnyNumeral = true;
+		Run("tap " + EngineLoop.PathOf(combatCard.button.gameObject));
+		Assert.Equal(combatCard.gameObject, _battleMgr.cardPileMgr.selectedCardGO);
+	}
+
+	[Fact]
+	public void SpentNumeralsStayUsedUntilBluesTurnEnds()
+	{
+		Enter("3", "+", "4");
+		_calc.CardSuccessfullyUsedEventHandler(new Card());
+		Assert.False(Shown(3));
+		Assert.False(Shown(4));
+		Assert.Contains("ignored", Enter("3"));
+		Assert.Equal("", _calc.valueLabel.Text);
+		Assert.Equal(2, _calc.numeralsUsedThisTurn);
+
+		_calc.ResetAllNumerals();
+		Assert.True(Shown(3));
+		Assert.Equal(0, _calc.numeralsUsedThisTurn);
+		_battleMgr.turnMgr.currentTeam = Team.YellowTeam;
+		_calc.TurnStartedEventHandler();
+		Assert.Contains("disabled", Enter("3"));
+	}
+
+	/// <summary>Spends every numeral on one card: 1 + 2 + ... + 9.</summary>
+	void SpendAll()
+	{
+		Enter("1", "+", "2", "+", "3", "+", "4", "+", "5", "+", "6", "+", "7", "+", "8", "+", "9");
+		Assert.Equal("45", _calc.valueLabel.Text);
+		_calc.CardSuccessfullyUsedEventHandler(new Card());
+	}
+
+	[Fact]
+	public void AValuePastTheCalculatorSizeIsRefusedUntilTheCalculordBonus()
+	{
+		Enter("9", "x", "8", "x", "7");
+		Assert.Equal("72 x", _calc.valueLabel.Text);
+		Run("tap " + Right + "clearButton/uiButton");
+
+		SpendAll();
+		Enter("9", "x", "8", "x", "7");
+		Assert.Equal("504", _calc.valueLabel.Text);
+	}
+
+	[Fact]
+	public void UsingEveryNumeralDealsThemAgainThenEarnsTheDoubleBonus()
+	{
+		CardHandNumbers numbers = _calc.cardHandNumbers;
+		SpendAll();
+		Assert.True(Shown(1) && Shown(9));
+		Assert.True(numbers.calculordBonusButton.gameObject.activeSelf);
+		Assert.False(_battleMgr.bonusMgr.doubleCalculordBonus);
+
+		SpendAll();
+		Assert.False(Shown(1) || Shown(9));
+		Assert.Equal(18, _calc.numeralsUsedThisTurn);
+		Assert.True(_battleMgr.bonusMgr.doubleCalculordBonus);
+		Assert.True(numbers.doubleCalculordBonusButton.gameObject.activeSelf);
+		Run("wait 2");
+		Assert.False(numbers.doubleCalculordBonusButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void RestoreStateReadsBackWhatSaveStateWrote()
+	{
+		SpendAll();
+		Enter("1", "+", "2");
+		_calc.CardSuccessfullyUsedEventHandler(new Card());
+		using (ES2Writer writer = ES2Writer.Create("calc.txt"))
+		{
+			_calc.SaveState(writer);
+			writer.Save();
+		}
+		_calc.Reset();
+		using (ES2Reader reader = ES2Reader.Create("calc.txt"))
+		{
+			_calc.RestoreState(reader);
+		}
+
+		Assert.Equal(11, _calc.numeralsUsedThisTurn);
+		Assert.False(Shown(1) || Shown(2));
+		Enter("9", "x", "8", "x", "7");
+		Assert.Equal("504", _calc.valueLabel.Text);
+	}
+
+}

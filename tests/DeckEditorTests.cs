@@ -1,0 +1,389 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The deck editor through the scene: opened from the main menu, cards and numerals moved between
+/// library and deck, sorting, saving, loading, Escape and exit; then its rules.
+/// </summary>
+public class DeckEditorTests
+{
+	static DeckEditor Editor
+	{
+		get { return The.One.deckEditor; }
+	}
+
+	static void Run(string line)
+	{
+		Program.Command(line, TextWriter.Null);
+	}
+
+	/// <summary>
+	/// Boots a player past the tutorial; setup runs once the scene is up (the stored decks exist).
+	/// Without the overview the editor opens straight on deck 1.
+	/// </summary>
+	static string Begin(bool overview = false, Action setup = null)
+	{
+		string dir = Boot.Fresh();
+		PlayerPrefs.SetInt("tutorial_complete", 1);
+		PlayerPrefs.SetInt("player1_deck_editor_overview_step", overview ? 1 : 8);
+		setup?.Invoke();
+		Run("wait 1");
+		Run("tap Title/overlayButton");
+		Run("wait 2");
+		return dir;
+	}
+
+	static void Open()
+	{
+		Run("tap MainMenu/deckEditorButton");
+		Run("wait 1");
+	}
+
+	static List<string> Names(UIScrollList list)
+	{
+		return Enumerable.Range(0, list.Count).Select(i => Row(list, i).cardName).ToList();
+	}
+
+	static CombatCardListItem Row(UIScrollList list, int i)
+	{
+		return ((UIListItemContainer)list.GetItem(i)).GetComponentInChildren<CombatCardListItem>();
+	}
+
+	static CombatCardListItem Row(UIScrollList list, string cardName)
+	{
+		return Enumerable.Range(0, list.Count).Select(i => Row(list, i)).FirstOrDefault(row => row.cardName == cardName);
+	}
+
+	static void TapCard(UIScrollList list, string cardName)
+	{
+		Run("tap " + EngineLoop.PathOf(Row(list, cardName).containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
+	}
+
+	static List<string> Numerals(UIScrollList list)
+	{
+		return Enumerable.Range(0, list.Count).Select(i => ((UIListItemContainer)list.GetItem(i)).GetComponentInChildren<UIButton>().Text).ToList();
+	}
+
+	static void TapNumeral(UIScrollList list, string numeral)
+	{
+		int i = Numerals(list).IndexOf(numeral);
+		Run("tap " + EngineLoop.PathOf(((UIListItemContainer)list.GetItem(i)).GetComponentInChildren<UIButton>().gameObject));
+	}
+
+	static string[] Stats()
+	{
+		return new[] { Editor.deckStatsPushCountLabel.Text, Editor.deckStatsOffensiveCountLabel.Text, Editor.deckStatsTacticCountLabel.Text, Editor.deckStatsTotalCountLabel.Text };
+	}
+
+	static bool Shows(Component c)
+	{
+		return EngineLoop.IsOnScreen(c.gameObject);
+	}
+
+	static readonly string[] roleOrder = { "COMMANDO", "COSMO CAT", "SECTION EIGHTER", "SMC GRUNT", "COSMIUM PILLBUG", "GUNG HO!", "MAN UP!" };
+
+	[Fact]
+	public void FirstVisitStepsThroughTheOverviewThenLoadsDeckOne()
+	{
+		Begin(overview: true);
+		Open();
+		for (int step = 1; step <= 7; step++)
+		{
+			Assert.Equal(new[] { "overview" + step }, Editor.overviewSprites.Where(Shows).Select(s => s.name));
+			Assert.Equal(0, Editor.combatCardDeckScrollList.Count);
+			Run("tap DeckEditor/overviewOverlayButton");
+		}
+		Run("wait 1");
+
+		Assert.False(Shows(Editor.overviewOverlayButton));
+		Assert.Equal(roleOrder, Names(Editor.combatCardDeckScrollList));
+		Assert.Equal(3, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
+		Assert.Equal(1, Row(Editor.combatCardDeckScrollList, "COSMO CAT").qty);
+		Assert.Empty(Names(Editor.combatCardLibraryScrollList));
+		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
+		Assert.Equal("DECK 1", Editor.currentlyLoadedDeckNameLabel.Text);
+		Assert.True(Shows(Editor.sortIndicatorDutyGO.transform));
+		Assert.True(Shows(Row(Editor.combatCardDeckScrollList, "MAN UP!").containerGO.GetComponentInChildren<CombatCard>()));
+		Assert.False(Shows(Editor.numeralDeckScrollList));
+
+		// The step is kept: the next visit opens on the deck at once.
+		Run("tap DeckEditor/exitButton");
+		Open();
+		Assert.False(Shows(Editor.overviewOverlayButton));
+		Assert.Equal(7, Editor.combatCardDeckScrollList.Count);
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void TappedCardsMoveBetweenDeckAndLibrary()
+	{
+		Begin();
+		Open();
+		TapCard(Editor.combatCardDeckScrollList, "SMC GRUNT");
+		Assert.Equal(2, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
+		Assert.Equal(new[] { "SMC GRUNT" }, Names(Editor.combatCardLibraryScrollList));
+		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "SMC GRUNT").qty);
+		Assert.Equal(new[] { "2", "8", "4", "14" }, Stats());
+
+		TapCard(Editor.combatCardLibraryScrollList, "SMC GRUNT");
+		Assert.Empty(Names(Editor.combatCardLibraryScrollList));
+		Assert.Equal(3, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
+		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void SortCyclesThroughFourOrders()
+	{
+		Begin();
+		Open();
+		var steps = new[] {
+			(Editor.sortIndicatorTypeGO, roleOrder),
+			(Editor.sortIndicatorAlphaGO, new[] { "COMMANDO", "COSMIUM PILLBUG", "COSMO CAT", "GUNG HO!", "MAN UP!", "SECTION EIGHTER", "SMC GRUNT" }),
+			(Editor.sortIndicatorCostGO, new[] { "GUNG HO!", "MAN UP!", "SMC GRUNT", "COSMO CAT", "COMMANDO", "COSMIUM PILLBUG", "SECTION EIGHTER" }),
+			(Editor.sortIndicatorDutyGO, roleOrder),
+		};
+		foreach (var (indicator, order) in steps)
+		{
+			Run("tap DeckEditor/sortButton");
+			Run("wait 0.2");
+			Assert.Equal(new[] { indicator.name }, Editor.sortButton.GetComponentsInChildren<SpriteText>().Select(s => s.name));
+			Assert.Equal(order, Names(Editor.combatCardDeckScrollList));
+		}
+		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
+	}
+
+	[Fact]
+	public void NumeralEditorMovesNumeralsBothWays()
+	{
+		Begin();
+		Open();
+		Run("tap DeckEditor/numberEditorButton");
+		Assert.Equal(DeckEditor.State.NumberEditor, Editor.state);
+		Assert.True(Shows(Editor.numeralDeckScrollList));
+		Assert.False(Shows(Editor.combatCardDeckScrollList));
+		Assert.False(Shows(Editor.sortButton));
+		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList));
+
+		TapNumeral(Editor.numeralDeckScrollList, "3");
+		Assert.Equal(new[] { "3" }, Numerals(Editor.numeralLibraryScrollList));
+		Assert.Equal("12456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList));
+
+		TapNumeral(Editor.numeralLibraryScrollList, "3");
+		Assert.Empty(Numerals(Editor.numeralLibraryScrollList));
+		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList).OrderBy(n => n));
+
+		Run("tap DeckEditor/backToDeckEditorButton");
+		Assert.Equal(DeckEditor.State.Default, Editor.state);
+		Assert.True(Shows(Editor.combatCardDeckScrollList));
+		Assert.False(Shows(Editor.numeralDeckScrollList));
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void SavedDeckLoadsAfterARestart()
+	{
+		string dir = Begin();
+		Open();
+		TapCard(Editor.combatCardDeckScrollList, "COSMO CAT");
+		Run("tap DeckEditor/numberEditorButton");
+		TapNumeral(Editor.numeralDeckScrollList, "9");
+		Run("tap DeckEditor/backToDeckEditorButton");
+		Run("tap DeckEditor/saveButton");
+		Assert.Equal(DeckEditor.State.Popup, Editor.state);
+		Assert.True(Shows(Editor.saveDeckOkButton));
+		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
+		Assert.False(Editor.popupContainer.gameObject.activeSelf);
+
+		Boot.Again(dir);
+		Run("wait 1");
+		Run("tap Title/overlayButton");
+		Run("wait 2");
+		Open();
+		Assert.Equal(roleOrder.Where(n => n != "COSMO CAT"), Names(Editor.combatCardDeckScrollList));
+		Assert.Equal(new[] { "COSMO CAT" }, Names(Editor.combatCardLibraryScrollList));
+		Assert.Equal(new[] { "9" }, Numerals(Editor.numeralLibraryScrollList));
+		Assert.Equal(new[] { "2", "8", "4", "14" }, Stats());
+	}
+
+	[Fact]
+	public void LoadAsksToConfirmAndCancelGoesBackToTheChoice()
+	{
+		Begin(setup: () => The.One.deckMgr.SaveDeck(new List<string> { "SMC GRUNT", "GUNG HO!", "SMC GRUNT" }, "player1_deck2", 3));
+		Open();
+		Run("tap DeckEditor/loadButton");
+		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
+		Assert.Equal(DeckEditor.State.PopupLoadConfirm, Editor.state);
+		Assert.StartsWith("Load Deck 2?", Editor.loadChosenDeckLabel.Text);
+
+		Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckCancelButton");
+		Assert.True(Shows(Editor.loadDeck2Button));
+		Assert.False(Shows(Editor.loadChosenDeckOkButton));
+		Assert.Equal(DeckEditor.defaultLoadChosenDeckLabelText, Editor.loadChosenDeckLabel.Text);
+		Assert.Equal(7, Editor.combatCardDeckScrollList.Count);
+
+		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
+		Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckOkButton");
+		Run("wait 0.2");
+		Assert.False(Editor.popupContainer.gameObject.activeSelf);
+		Assert.Equal(new[] { "SMC GRUNT", "GUNG HO!" }, Names(Editor.combatCardDeckScrollList));
+		Assert.Equal(new[] { "0", "2", "1", "3" }, Stats());
+		Assert.Equal("DECK 2", Editor.currentlyLoadedDeckNameLabel.Text);
+		Assert.True(Shows(Editor.deckBackground2));
+		Assert.False(Editor.deckBackground1.gameObject.activeSelf);
+		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "SMC GRUNT").qty);
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void EscapeBacksOutOfEachState()
+	{
+		Begin(overview: true);
+		Open();
+		Run("key Escape");
+		Assert.Null(EngineLoop.FindPath("DeckEditor"));
+		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
+
+		PlayerPrefs.SetInt("player1_deck_editor_overview_step", 8);
+		Open();
+		Run("tap DeckEditor/saveButton");
+		Run("key Escape");
+		Assert.False(Editor.popupContainer.gameObject.activeSelf);
+
+		Run("tap DeckEditor/loadButton");
+		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck3Button");
+		Run("key Escape");
+		Assert.True(Shows(Editor.loadDeck3Button));
+		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeckCancelButton");
+		Assert.False(Editor.popupContainer.gameObject.activeSelf);
+
+		Run("tap DeckEditor/numberEditorButton");
+		Run("key Escape");
+		Assert.True(Shows(Editor.sortButton));
+		Assert.False(Shows(Editor.numeralDeckScrollList));
+
+		// What a double tap on a card does in the editor.
+		The.One.expandedCard.Show(Row(Editor.combatCardDeckScrollList, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().card, true);
+		Editor.state = DeckEditor.State.CardDetail;
+		Run("key Escape");
+		Assert.False(Shows(The.One.expandedCard));
+		Assert.Equal(DeckEditor.State.Default, Editor.state);
+		Assert.True(Shows(Editor.exitButton));
+
+		Run("key Escape");
+		Assert.Null(EngineLoop.FindPath("DeckEditor"));
+		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
+		Assert.False(The.One.mainMenu.exitConfirm.overlayButton.gameObject.activeSelf);
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void ExitReturnsToTheMainMenu()
+	{
+		Begin();
+		Open();
+		Assert.True(The.One.starfield.isFlying);
+		Run("tap DeckEditor/exitButton");
+		Assert.Null(EngineLoop.FindPath("DeckEditor"));
+		Assert.False(The.One.starfield.isFlying);
+		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
+	}
+
+	[Fact]
+	public void BattleStartedAfterwardsUsesTheSavedDeck()
+	{
+		Begin(setup: () => PlayerPrefs.SetInt("player1_unlock_all_enemies", 1));
+		Open();
+		foreach (string name in roleOrder.Where(n => n != "SMC GRUNT"))
+		{
+			while (Row(Editor.combatCardDeckScrollList, name) != null)
+			{
+				TapCard(Editor.combatCardDeckScrollList, name);
+			}
+		}
+		Run("tap DeckEditor/saveButton");
+		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
+		Run("tap DeckEditor/exitButton");
+		Run("tap MainMenu/Fancybot");
+		Run("tap BattleConfirm/okButton");
+		List<CombatCard> hand = new List<CombatCard>();
+		for (int frame = 0; frame < 60 * 60 && hand.Count < 3; frame++)
+		{
+			EngineLoop.Step();
+			hand = The.One.battleMgrExists ? The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().ToList() : hand;
+		}
+		Assert.Equal(new[] { "SMC GRUNT", "SMC GRUNT", "SMC GRUNT" }, hand.Select(c => c.card.cardName));
+	}
+
+	[Fact]
+	public void MovingTheLastCopyRemovesTheRowAndPoolsItsParts()
+	{
+		Begin();
+		Open();
+		CombatCardListItem row = Row(Editor.combatCardDeckScrollList, "COSMO CAT");
+		GameObject container = row.containerGO;
+		CombatCard card = container.GetComponentInChildren<CombatCard>();
+		TapCard(Editor.combatCardDeckScrollList, "COSMO CAT");
+
+		Assert.Null(Row(Editor.combatCardDeckScrollList, "COSMO CAT"));
+		Assert.Equal(6, Editor.combatCardDeckScrollList.Count);
+		Assert.True(container == null);
+		// The row and its card left the container before it was destroyed: both are pooled again.
+		Assert.True(row != null && card != null);
+		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "COSMO CAT").qty);
+	}
+
+	[Fact]
+	public void DeckTakesNoTenthNumeral()
+	{
+		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
+		Open();
+		Run("tap DeckEditor/numberEditorButton");
+		TapNumeral(Editor.numeralLibraryScrollList, "5");
+		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
+		Assert.Equal(new[] { "5" }, Numerals(Editor.numeralLibraryScrollList));
+
+		TapNumeral(Editor.numeralDeckScrollList, "1");
+		TapNumeral(Editor.numeralLibraryScrollList, "5");
+		Assert.Equal(2, Numerals(Editor.numeralDeckScrollList).Count(n => n == "5"));
+		TapNumeral(Editor.numeralLibraryScrollList, "1");
+		Assert.Equal(new[] { "1" }, Numerals(Editor.numeralLibraryScrollList));
+		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
+	}
+
+	[Fact]
+	public void SaveWritesEveryCopy()
+	{
+		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
+		Open();
+		Run("tap DeckEditor/numberEditorButton");
+		TapNumeral(Editor.numeralDeckScrollList, "1");
+		TapNumeral(Editor.numeralLibraryScrollList, "5");
+		Run("tap DeckEditor/backToDeckEditorButton");
+		Run("tap DeckEditor/saveButton");
+		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
+
+		Dictionary<string, int> deck = The.One.deckMgr.LoadDeckAsCardDict("player1_deck1").ToDictionary(kvp => kvp.Key.cardName, kvp => kvp.Value);
+		Assert.Equal(3, deck["SMC GRUNT"]);
+		Assert.Equal(15, deck.Values.Sum());
+		Dictionary<int, int> numerals = The.One.deckMgr.LoadDeckAsIntDict("player1_deck1_numerals");
+		Assert.Equal(2, numerals[5]);
+		Assert.False(numerals.ContainsKey(1));
+		Assert.Equal(1, PlayerPrefs.GetInt("player1_deck1_edited", 0));
+	}
+
+	[Fact]
+	public void DeckNumeralMissingFromTheLibraryStaysInTheDeck()
+	{
+		Begin(setup: () => The.One.deckMgr.SaveDeck(new List<string> { "1", "2", "3", "4", "5", "6", "7", "8", "12" }, "player1_deck1_numerals", 3));
+		Open();
+		Assert.Equal(new[] { "9" }, Numerals(Editor.numeralLibraryScrollList));
+		Assert.Contains("12", Numerals(Editor.numeralDeckScrollList));
+		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+}
