@@ -11,6 +11,7 @@ public static partial class Scene
 
 	static partial void BuildDeckEditorPrefab()
 	{
+		// The mini rows are for squished screens, where cards are shorter (MainCamera.cardHeight).
 		BuildCardListItemPrefab("CardListItem", 39f);
 		BuildCardListItemPrefab("CardListItemMini", 32f);
 
@@ -20,7 +21,7 @@ public static partial class Scene
 		editor.numeralListItemPrefab = BuildNumeralListItemPrefab();
 		editor.numeralCardPrefab = BuildNumeralCardPrefab();
 
-		// Strip backgrounds behind the lists; the deck's is tinted by the loaded deck.
+		// Strip backgrounds behind the lists, and behind the deck one background for each deck slot.
 		editor.deckEditorLayout.LibrarySliderBackground.transform.localPosition = new Vector3(0f, deckEditorLibraryY, 6f);
 		editor.deckEditorLayout.DeckSliderBackground.transform.localPosition = new Vector3(0f, deckEditorDeckY, 6f);
 		editor.deckBackground1 = EditorDeckBackground(root, "deckBackground1", true);
@@ -79,7 +80,6 @@ public static partial class Scene
 
 		BuildDeckEditorPopups(editor);
 		BuildDeckEditorOverview(editor);
-		Fill(editor);
 		Resources.Register("Prefabs/DeckEditor", root);
 	}
 
@@ -129,7 +129,6 @@ public static partial class Scene
 		{
 			editor.overviewSprites[i] = Child<PackedSprite>(editor.overviewOverlayButton.gameObject, "overview" + (i + 1));
 			editor.overviewSprites[i].transform.localPosition = new Vector3(0f, 0f, -1f);
-			editor.overviewSprites[i].PlayAnim("step " + (i + 1));
 		}
 		editor.overviewOverlayButton.gameObject.SetActive(false);
 	}
@@ -142,8 +141,8 @@ public static partial class Scene
 	{
 		GameObject root = PrefabRoot(name);
 		CombatCardListItem item = root.AddComponent<CombatCardListItem>();
-		item.emptyCard2 = EditorBlankCard(root, "emptyCard2", 1, cardHeight);
-		item.emptyCard3 = EditorBlankCard(root, "emptyCard3", 2, cardHeight);
+		item.emptyCard2 = EditorBlankCard(root, "emptyCard2", 1, 40f, cardHeight, -8f);
+		item.emptyCard3 = EditorBlankCard(root, "emptyCard3", 2, 40f, cardHeight, -8f);
 		Resources.Register("Prefabs/" + name, root);
 	}
 
@@ -155,13 +154,13 @@ public static partial class Scene
 		GameObject root = PrefabRoot("NumeralListItem");
 		root.AddComponent<UIListItemContainer>();
 		NumeralCardListItem item = root.AddComponent<NumeralCardListItem>();
-		item.emptyCard2 = EditorBlankCard(root, "emptyCard2", 1, 40f);
-		item.emptyCard3 = EditorBlankCard(root, "emptyCard3", 2, 40f);
-		item.emptyCard4 = EditorBlankCard(root, "emptyCard4", 3, 40f);
-		item.emptyCard5 = EditorBlankCard(root, "emptyCard5", 4, 40f);
-		item.emptyCard6 = EditorBlankCard(root, "emptyCard6", 5, 40f);
-		item.emptyCard7 = EditorBlankCard(root, "emptyCard7", 6, 40f);
-		item.emptyCard8 = EditorBlankCard(root, "emptyCard8", 7, 40f);
+		item.emptyCard2 = EditorBlankCard(root, "emptyCard2", 1, 32f, 40f, -14f);
+		item.emptyCard3 = EditorBlankCard(root, "emptyCard3", 2, 32f, 40f, -14f);
+		item.emptyCard4 = EditorBlankCard(root, "emptyCard4", 3, 32f, 40f, -14f);
+		item.emptyCard5 = EditorBlankCard(root, "emptyCard5", 4, 32f, 40f, -14f);
+		item.emptyCard6 = EditorBlankCard(root, "emptyCard6", 5, 32f, 40f, -14f);
+		item.emptyCard7 = EditorBlankCard(root, "emptyCard7", 6, 32f, 40f, -14f);
+		item.emptyCard8 = EditorBlankCard(root, "emptyCard8", 7, 32f, 40f, -14f);
 		Resources.Register("Prefabs/NumeralListItem", root);
 		return root;
 	}
@@ -178,11 +177,15 @@ public static partial class Scene
 		return root;
 	}
 
-	static PackedSprite EditorBlankCard(GameObject parent, string name, int copy, float cardHeight)
+	/// <summary>
+	/// A blank card standing for one more copy, a little up and to the right of the row's card (at
+	/// y in the row), behind it.
+	/// </summary>
+	static PackedSprite EditorBlankCard(GameObject parent, string name, int copy, float width, float height, float y)
 	{
 		PackedSprite sprite = Child<PackedSprite>(parent, name);
-		sprite.SetSize(cardHeight, cardHeight);
-		sprite.transform.localPosition = new Vector3(3f * copy, -8f + 3f * copy, copy);
+		sprite.SetSize(width, height);
+		sprite.transform.localPosition = new Vector3(3f * copy, y + 3f * copy, copy);
 		sprite.Hide(true);
 		return sprite;
 	}

@@ -177,15 +177,11 @@ public class CombatCard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the card large; in the deck editor that is the card detail state.
+	/// Shows the card large.
 	/// </summary>
 	private void DoubleTapped()
 	{
 		The.One.expandedCard.Show(card, true);
-		if (deckEditor)
-		{
-			The.One.deckEditor.state = DeckEditor.State.CardDetail;
-		}
 	}
 
 	private bool IsInPlayerHand()

@@ -43,6 +43,16 @@ public class MainMenu : MonoBehaviour
 	{
 		The.One.xpMgr.RefreshLevelInfo();
 		The.One.persistenceMgr.LoadPrefs();
+		Refresh();
+		Util.CenterOnScreen(gameObject);
+		_isShowing = true;
+	}
+
+	/// <summary>
+	/// Shows the player's level and which commanders are open.
+	/// </summary>
+	public void Refresh()
+	{
 		levelLabel.Text = "LEVEL " + The.One.xpMgr.levelInfo.level;
 		for (int i = 0; i < commanderButtons.Length; i++)
 		{
@@ -51,8 +61,6 @@ public class MainMenu : MonoBehaviour
 			commanderButtons[i].Text = The.One.csvMgr.GetCommanderInfo(commander).name + (isOpen ? "" : " (LOCKED)");
 			commanderButtons[i].controlIsEnabled = isOpen;
 		}
-		Util.CenterOnScreen(gameObject);
-		_isShowing = true;
 	}
 
 	public void Hide()
@@ -67,11 +75,18 @@ public class MainMenu : MonoBehaviour
 			|| The.One.xpMgr.levelInfo.level >= The.One.csvMgr.GetCommanderInfo(commander).level;
 	}
 
+	/// <summary>
+	/// Options changed over the menu (level, unlock all enemies) show at once.
+	/// </summary>
 	public void Update()
 	{
-		if (_isShowing && Input.GetKeyDown(KeyCode.Escape))
+		if (_isShowing)
 		{
-			exitConfirm.overlayButton.gameObject.SetActive(true);
+			Refresh();
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				exitConfirm.overlayButton.gameObject.SetActive(true);
+			}
 		}
 	}
 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 /// </summary>
 public class OptionsMenu : MonoBehaviour {
   public Spinner spinner;
+  public BattlefieldTests battlefieldTests;
 
   public GameObject modalWaitPanelGO;
   public SpriteText modalWaitLabel;
@@ -396,6 +397,8 @@ public class OptionsMenu : MonoBehaviour {
   }
 
   public void BattlefieldTestButtonTapped() {
+    Hide();
+    battlefieldTests.StartCoroutine(battlefieldTests.OpenDevBattlefield());
   }
 
   /// <summary>

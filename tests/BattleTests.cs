@@ -107,6 +107,14 @@ public class BattleTests
 
 		Numeral numeral = Battle.calcLogic.cardHandNumbers.numerals.First(n => n.button.Text == combatCard.card.cost.ToString());
 		Run("tap " + EngineLoop.PathOf(numeral.gameObject));
+		// Paid, a double tap still only shows the card.
+		Run("tap2 " + cardPath);
+		Assert.True(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
+		Assert.False(EngineLoop.IsOnScreen(laneA));
+		Assert.Null(Battle.cardPileMgr.selectedCardGO);
+		Run("tap ExpandedCard/overlayButton");
+		Run("wait 1");
+
 		Run("tap " + cardPath);
 		Assert.True(EngineLoop.IsOnScreen(laneA));
 		Assert.Same(combatCard.gameObject, Battle.cardPileMgr.selectedCardGO);

@@ -40,29 +40,69 @@ public class DebriefTests
 
 	#region Jobs
 
+	/// <summary>
+	/// A battle against the commander, picked on the main menu by a player past the tutorial (turbo
+	/// on), up to the player's first turn.
+	/// </summary>
+	static BattleMgr StartBattle(EnemyCommander commander)
+	{
+		Application.persistentDataPath = Boot.NewDataFolder();
+		PlayerPrefs.SetInt("tutorial_complete", 1);
+		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
+		PlayerPrefs.SetInt("player1_turbo_mode", 1);
+		PlayerPrefs.Save();
+		Boot.Again(Application.persistentDataPath);
+		Run("wait 1");
+		Run("tap Title/overlayButton");
+		Run("tap MainMenu/" + commander);
+		Run("tap BattleConfirm/okButton");
+		BattleMgr battle = The.One.battleMgr;
+		RunUntil(() => battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
+			&& battle.dashboard.fightButton.controlIsEnabled);
+		return battle;
+	}
+
+	/// <summary>Runs frames until the condition holds, tapping to continue when asked.</summary>
+	static void RunUntil(System.Func<bool> condition)
+	{
+		for (int frame = 0; frame < 120 * 60 && !condition(); frame++)
+		{
+			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
+			{
+				Run("tap TapToContinue/button");
+			}
+			EngineLoop.Step();
+		}
+		Assert.True(condition());
+	}
+
 	[Fact]
 	public void VictoryListsDropsPointsMedalsAndXpWithALevelUpThenMainMenu()
 	{
-		Boot.Fresh();
+		BattleMgr battle = StartBattle(EnemyCommander.Fancybot);
 		int copiesBefore = LibraryCopies();
-		Win();
+		battle.CommanderYellow.currentHp = 0;
+		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		RunUntil(() => OnScreen(Debrief.MainMenuButton));
 
-		Assert.True(Debrief.defeatedPortraits[(int)EnemyCommander.ShadowNerd].gameObject.activeInHierarchy);
+		Assert.True(OnScreen(Debrief.defeatedPortraits[(int)EnemyCommander.Fancybot]));
 		Assert.False(Debrief.defeatGO.activeSelf);
 		// Two drops join the library; the third slot is the club teaser, as nothing is owned.
 		Assert.Equal(2, Debrief.lootGO.transform.Cast<Transform>().Count(t => t.name.Contains("CardShell") || t.name.Contains("Numeral")));
 		Assert.Equal(copiesBefore + 2, LibraryCopies());
-		Assert.True(Debrief.clubButton.activeSelf);
+		Assert.True(OnScreen(Debrief.FunClubJoinButton));
 		Assert.Empty(Scene.the.persistenceMgr.ownedSkus);
 
-		Assert.Equal("COMBAT POINTS: 0", Debrief.combatPointsText.Text);
-		Assert.Equal("TURN 0 VICTORY: 1000", Debrief.victoryPointsText.Text);
-		string[] medals = { "BORDER GUARD", "INDESTRUCTIBLE", "PERFECTIONIST", "EPIC STAR NERD", "TRUE CALCULORD" };
-		Assert.Equal(medals, Debrief.medalTexts.Where(t => t.gameObject.activeSelf).Select(t => t.Text));
-		Assert.Equal(medals, Scene.the.medalMgr.medalsWon[EnemyCommander.ShadowNerd]);
-		Assert.Equal("1000\nX 1\nX 1\n\n1000", Debrief.finalScoreRightText.Text.Replace(System.Environment.NewLine, "\n"));
+		Assert.Equal("COMBAT POINTS: " + battle.scoreMgr.currentScore, Debrief.combatPointsText.Text);
+		Assert.StartsWith("TURN " + battle.turnMgr.currentTurnCounts[1] + " VICTORY: ", Debrief.victoryPointsText.Text);
+		Assert.NotEmpty(Scene.the.medalMgr.medalsWon[EnemyCommander.Fancybot]);
+		Assert.Equal(Scene.the.medalMgr.medalsWon[EnemyCommander.Fancybot], Debrief.medalTexts.Where(t => OnScreen(t)).Select(t => t.Text));
+		string[] left = Debrief.finalScoreLeftText.Text.Split(System.Environment.NewLine);
+		string[] right = Debrief.finalScoreRightText.Text.Split(System.Environment.NewLine);
+		Assert.Equal(new[] { "XP SUBTOTAL:", "CALCULORD RATING OF 0:", "PLAYER LEVEL MODIFIER:", "", "TOTAL XP EARNED:" }, left);
+		Assert.Equal(new[] { "X 1", "X 1", "" }, right.Skip(1).Take(3));
 
-		Assert.Equal(1000, Scene.the.persistenceMgr.xp);
+		Assert.Equal(int.Parse(right[4]), Scene.the.persistenceMgr.xp);
 		Assert.True(OnScreen(Debrief.levelUpNewLevelText));
 		Assert.Equal("2", Debrief.levelUpNewLevelText.Text);
 		Assert.Equal("+1 STARTING HEALTH", Debrief.levelUpLootText.Text);
@@ -78,14 +118,15 @@ public class DebriefTests
 	[Fact]
 	public void DefeatShowsTheWinnerAndATapAnywhereLeadsToTheMenu()
 	{
-		Boot.Fresh();
-		Scene.the.gameMgr.opposingCommander = EnemyCommander.Stardog;
-		Debrief.StartCoroutine(Debrief.Defeat());
+		BattleMgr battle = StartBattle(EnemyCommander.Fancybot);
+		battle.CommanderBlue.currentHp = 1;
+		battle.CommanderBlue.StartCoroutine(battle.CommanderBlue.Damage(3));
+		RunUntil(() => OnScreen(Debrief));
 		EngineLoop.Run(4f);
 
-		Assert.True(Debrief.victoriousPortraits[(int)EnemyCommander.Stardog].gameObject.activeInHierarchy);
+		Assert.True(OnScreen(Debrief.victoriousPortraits[(int)EnemyCommander.Fancybot]));
 		Assert.False(Debrief.victoryGO.activeSelf);
-		Assert.Equal("WHO'S A GOOD COMMANDER? ME!", Debrief.avatarSpeechText.Text);
+		Assert.Equal("YOU HAVE BEEN OUT-COMPUTED.", Debrief.avatarSpeechText.Text);
 		Assert.Equal(0, Scene.the.persistenceMgr.xp);
 
 		Assert.Equal("", Run("tap Debrief/defeatGO/tapAnywhereButton"));

@@ -16,6 +16,11 @@ public class DeckEditorTests
 		get { return The.One.deckEditor; }
 	}
 
+	static UIScrollList Deck { get { return Editor.combatCardDeckScrollList; } }
+	static UIScrollList Library { get { return Editor.combatCardLibraryScrollList; } }
+	static UIScrollList NumeralDeck { get { return Editor.numeralDeckScrollList; } }
+	static UIScrollList NumeralLibrary { get { return Editor.numeralLibraryScrollList; } }
+
 	static void Run(string line)
 	{
 		Program.Command(line, TextWriter.Null);
@@ -94,27 +99,27 @@ public class DeckEditorTests
 		for (int step = 1; step <= 7; step++)
 		{
 			Assert.Equal(new[] { "overview" + step }, Editor.overviewSprites.Where(Shows).Select(s => s.name));
-			Assert.Equal(0, Editor.combatCardDeckScrollList.Count);
+			Assert.Equal(0, Deck.Count);
 			Run("tap DeckEditor/overviewOverlayButton");
 		}
 		Run("wait 1");
 
 		Assert.False(Shows(Editor.overviewOverlayButton));
-		Assert.Equal(roleOrder, Names(Editor.combatCardDeckScrollList));
-		Assert.Equal(3, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
-		Assert.Equal(1, Row(Editor.combatCardDeckScrollList, "COSMO CAT").qty);
-		Assert.Empty(Names(Editor.combatCardLibraryScrollList));
+		Assert.Equal(roleOrder, Names(Deck));
+		Assert.Equal(3, Row(Deck, "SMC GRUNT").qty);
+		Assert.Equal(1, Row(Deck, "COSMO CAT").qty);
+		Assert.Empty(Names(Library));
 		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
 		Assert.Equal("DECK 1", Editor.currentlyLoadedDeckNameLabel.Text);
 		Assert.True(Shows(Editor.sortIndicatorDutyGO.transform));
-		Assert.True(Shows(Row(Editor.combatCardDeckScrollList, "MAN UP!").containerGO.GetComponentInChildren<CombatCard>()));
-		Assert.False(Shows(Editor.numeralDeckScrollList));
+		Assert.True(Shows(Row(Deck, "MAN UP!").containerGO.GetComponentInChildren<CombatCard>()));
+		Assert.False(Shows(NumeralDeck));
 
 		// The step is kept: the next visit opens on the deck at once.
 		Run("tap DeckEditor/exitButton");
 		Open();
 		Assert.False(Shows(Editor.overviewOverlayButton));
-		Assert.Equal(7, Editor.combatCardDeckScrollList.Count);
+		Assert.Equal(7, Deck.Count);
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 
@@ -123,15 +128,15 @@ public class DeckEditorTests
 	{
 		Begin();
 		Open();
-		TapCard(Editor.combatCardDeckScrollList, "SMC GRUNT");
-		Assert.Equal(2, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
-		Assert.Equal(new[] { "SMC GRUNT" }, Names(Editor.combatCardLibraryScrollList));
-		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "SMC GRUNT").qty);
+		TapCard(Deck, "SMC GRUNT");
+		Assert.Equal(2, Row(Deck, "SMC GRUNT").qty);
+		Assert.Equal(new[] { "SMC GRUNT" }, Names(Library));
+		Assert.Equal(1, Row(Library, "SMC GRUNT").qty);
 		Assert.Equal(new[] { "2", "8", "4", "14" }, Stats());
 
-		TapCard(Editor.combatCardLibraryScrollList, "SMC GRUNT");
-		Assert.Empty(Names(Editor.combatCardLibraryScrollList));
-		Assert.Equal(3, Row(Editor.combatCardDeckScrollList, "SMC GRUNT").qty);
+		TapCard(Library, "SMC GRUNT");
+		Assert.Empty(Names(Library));
+		Assert.Equal(3, Row(Deck, "SMC GRUNT").qty);
 		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
@@ -152,7 +157,7 @@ public class DeckEditorTests
 			Run("tap DeckEditor/sortButton");
 			Run("wait 0.2");
 			Assert.Equal(new[] { indicator.name }, Editor.sortButton.GetComponentsInChildren<SpriteText>().Select(s => s.name));
-			Assert.Equal(order, Names(Editor.combatCardDeckScrollList));
+			Assert.Equal(order, Names(Deck));
 		}
 		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
 	}
@@ -164,23 +169,23 @@ public class DeckEditorTests
 		Open();
 		Run("tap DeckEditor/numberEditorButton");
 		Assert.Equal(DeckEditor.State.NumberEditor, Editor.state);
-		Assert.True(Shows(Editor.numeralDeckScrollList));
-		Assert.False(Shows(Editor.combatCardDeckScrollList));
+		Assert.True(Shows(NumeralDeck));
+		Assert.False(Shows(Deck));
 		Assert.False(Shows(Editor.sortButton));
-		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList));
+		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(NumeralDeck));
 
-		TapNumeral(Editor.numeralDeckScrollList, "3");
-		Assert.Equal(new[] { "3" }, Numerals(Editor.numeralLibraryScrollList));
-		Assert.Equal("12456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList));
+		TapNumeral(NumeralDeck, "3");
+		Assert.Equal(new[] { "3" }, Numerals(NumeralLibrary));
+		Assert.Equal("12456789".Select(c => c.ToString()), Numerals(NumeralDeck));
 
-		TapNumeral(Editor.numeralLibraryScrollList, "3");
-		Assert.Empty(Numerals(Editor.numeralLibraryScrollList));
-		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(Editor.numeralDeckScrollList).OrderBy(n => n));
+		TapNumeral(NumeralLibrary, "3");
+		Assert.Empty(Numerals(NumeralLibrary));
+		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(NumeralDeck).OrderBy(n => n));
 
 		Run("tap DeckEditor/backToDeckEditorButton");
 		Assert.Equal(DeckEditor.State.Default, Editor.state);
-		Assert.True(Shows(Editor.combatCardDeckScrollList));
-		Assert.False(Shows(Editor.numeralDeckScrollList));
+		Assert.True(Shows(Deck));
+		Assert.False(Shows(NumeralDeck));
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 
@@ -189,9 +194,9 @@ public class DeckEditorTests
 	{
 		string dir = Begin();
 		Open();
-		TapCard(Editor.combatCardDeckScrollList, "COSMO CAT");
+		TapCard(Deck, "COSMO CAT");
 		Run("tap DeckEditor/numberEditorButton");
-		TapNumeral(Editor.numeralDeckScrollList, "9");
+		TapNumeral(NumeralDeck, "9");
 		Run("tap DeckEditor/backToDeckEditorButton");
 		Run("tap DeckEditor/saveButton");
 		Assert.Equal(DeckEditor.State.Popup, Editor.state);
@@ -204,9 +209,9 @@ public class DeckEditorTests
 		Run("tap Title/overlayButton");
 		Run("wait 2");
 		Open();
-		Assert.Equal(roleOrder.Where(n => n != "COSMO CAT"), Names(Editor.combatCardDeckScrollList));
-		Assert.Equal(new[] { "COSMO CAT" }, Names(Editor.combatCardLibraryScrollList));
-		Assert.Equal(new[] { "9" }, Numerals(Editor.numeralLibraryScrollList));
+		Assert.Equal(roleOrder.Where(n => n != "COSMO CAT"), Names(Deck));
+		Assert.Equal(new[] { "COSMO CAT" }, Names(Library));
+		Assert.Equal(new[] { "9" }, Numerals(NumeralLibrary));
 		Assert.Equal(new[] { "2", "8", "4", "14" }, Stats());
 	}
 
@@ -224,18 +229,18 @@ public class DeckEditorTests
 		Assert.True(Shows(Editor.loadDeck2Button));
 		Assert.False(Shows(Editor.loadChosenDeckOkButton));
 		Assert.Equal(DeckEditor.defaultLoadChosenDeckLabelText, Editor.loadChosenDeckLabel.Text);
-		Assert.Equal(7, Editor.combatCardDeckScrollList.Count);
+		Assert.Equal(7, Deck.Count);
 
 		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
 		Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckOkButton");
 		Run("wait 0.2");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
-		Assert.Equal(new[] { "SMC GRUNT", "GUNG HO!" }, Names(Editor.combatCardDeckScrollList));
+		Assert.Equal(new[] { "SMC GRUNT", "GUNG HO!" }, Names(Deck));
 		Assert.Equal(new[] { "0", "2", "1", "3" }, Stats());
 		Assert.Equal("DECK 2", Editor.currentlyLoadedDeckNameLabel.Text);
 		Assert.True(Shows(Editor.deckBackground2));
 		Assert.False(Editor.deckBackground1.gameObject.activeSelf);
-		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "SMC GRUNT").qty);
+		Assert.Equal(1, Row(Library, "SMC GRUNT").qty);
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 
@@ -264,10 +269,10 @@ public class DeckEditorTests
 		Run("tap DeckEditor/numberEditorButton");
 		Run("key Escape");
 		Assert.True(Shows(Editor.sortButton));
-		Assert.False(Shows(Editor.numeralDeckScrollList));
+		Assert.False(Shows(NumeralDeck));
 
 		// What a double tap on a card does in the editor.
-		The.One.expandedCard.Show(Row(Editor.combatCardDeckScrollList, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().card, true);
+		The.One.expandedCard.Show(Row(Deck, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().card, true);
 		Editor.state = DeckEditor.State.CardDetail;
 		Run("key Escape");
 		Assert.False(Shows(The.One.expandedCard));
@@ -300,9 +305,9 @@ public class DeckEditorTests
 		Open();
 		foreach (string name in roleOrder.Where(n => n != "SMC GRUNT"))
 		{
-			while (Row(Editor.combatCardDeckScrollList, name) != null)
+			while (Row(Deck, name) != null)
 			{
-				TapCard(Editor.combatCardDeckScrollList, name);
+				TapCard(Deck, name);
 			}
 		}
 		Run("tap DeckEditor/saveButton");
@@ -324,17 +329,17 @@ public class DeckEditorTests
 	{
 		Begin();
 		Open();
-		CombatCardListItem row = Row(Editor.combatCardDeckScrollList, "COSMO CAT");
+		CombatCardListItem row = Row(Deck, "COSMO CAT");
 		GameObject container = row.containerGO;
 		CombatCard card = container.GetComponentInChildren<CombatCard>();
-		TapCard(Editor.combatCardDeckScrollList, "COSMO CAT");
+		TapCard(Deck, "COSMO CAT");
 
-		Assert.Null(Row(Editor.combatCardDeckScrollList, "COSMO CAT"));
-		Assert.Equal(6, Editor.combatCardDeckScrollList.Count);
+		Assert.Null(Row(Deck, "COSMO CAT"));
+		Assert.Equal(6, Deck.Count);
 		Assert.True(container == null);
 		// The row and its card left the container before it was destroyed: both are pooled again.
 		Assert.True(row != null && card != null);
-		Assert.Equal(1, Row(Editor.combatCardLibraryScrollList, "COSMO CAT").qty);
+		Assert.Equal(1, Row(Library, "COSMO CAT").qty);
 	}
 
 	[Fact]
@@ -343,16 +348,16 @@ public class DeckEditorTests
 		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
 		Open();
 		Run("tap DeckEditor/numberEditorButton");
-		TapNumeral(Editor.numeralLibraryScrollList, "5");
-		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
-		Assert.Equal(new[] { "5" }, Numerals(Editor.numeralLibraryScrollList));
+		TapNumeral(NumeralLibrary, "5");
+		Assert.Equal(9, NumeralDeck.Count);
+		Assert.Equal(new[] { "5" }, Numerals(NumeralLibrary));
 
-		TapNumeral(Editor.numeralDeckScrollList, "1");
-		TapNumeral(Editor.numeralLibraryScrollList, "5");
-		Assert.Equal(2, Numerals(Editor.numeralDeckScrollList).Count(n => n == "5"));
-		TapNumeral(Editor.numeralLibraryScrollList, "1");
-		Assert.Equal(new[] { "1" }, Numerals(Editor.numeralLibraryScrollList));
-		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
+		TapNumeral(NumeralDeck, "1");
+		TapNumeral(NumeralLibrary, "5");
+		Assert.Equal(2, Numerals(NumeralDeck).Count(n => n == "5"));
+		TapNumeral(NumeralLibrary, "1");
+		Assert.Equal(new[] { "1" }, Numerals(NumeralLibrary));
+		Assert.Equal(9, NumeralDeck.Count);
 	}
 
 	[Fact]
@@ -361,8 +366,8 @@ public class DeckEditorTests
 		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
 		Open();
 		Run("tap DeckEditor/numberEditorButton");
-		TapNumeral(Editor.numeralDeckScrollList, "1");
-		TapNumeral(Editor.numeralLibraryScrollList, "5");
+		TapNumeral(NumeralDeck, "1");
+		TapNumeral(NumeralLibrary, "5");
 		Run("tap DeckEditor/backToDeckEditorButton");
 		Run("tap DeckEditor/saveButton");
 		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
@@ -381,9 +386,9 @@ public class DeckEditorTests
 	{
 		Begin(setup: () => The.One.deckMgr.SaveDeck(new List<string> { "1", "2", "3", "4", "5", "6", "7", "8", "12" }, "player1_deck1_numerals", 3));
 		Open();
-		Assert.Equal(new[] { "9" }, Numerals(Editor.numeralLibraryScrollList));
-		Assert.Contains("12", Numerals(Editor.numeralDeckScrollList));
-		Assert.Equal(9, Editor.numeralDeckScrollList.Count);
+		Assert.Equal(new[] { "9" }, Numerals(NumeralLibrary));
+		Assert.Contains("12", Numerals(NumeralDeck));
+		Assert.Equal(9, NumeralDeck.Count);
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 }
