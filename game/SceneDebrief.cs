@@ -11,7 +11,7 @@ public static partial class Scene
 
 	static partial void BuildDebrief()
 	{
-		the.debrief = BuildDebriefScreen();
+		BuildDebriefPrefab();
 		the.store = BuildStore();
 	}
 
@@ -20,11 +20,10 @@ public static partial class Scene
 	/// line at the top, then either the defeat (red haze, tap anywhere) or the victory (loot on
 	/// the left, the scoreboard on the right, the buttons at the bottom).
 	/// </summary>
-	static Debrief BuildDebriefScreen()
+	static void BuildDebriefPrefab()
 	{
-		GameObject root = new GameObject("Debrief");
-		root.transform.position = new Vector3(0f, 0f, -20f);
-		Away(root);
+		GameObject root = PrefabRoot("Debrief");
+		root.transform.position = new Vector3(root.transform.position.x, root.transform.position.y, -20f);
 		Debrief debrief = root.AddComponent<Debrief>();
 
 		// One portrait of each kind for every commander index (the arrays are indexed by the
@@ -103,7 +102,7 @@ public static partial class Scene
 		deckEditorButton.Text = "DECK EDITOR";
 
 		debrief.numberCardPrefab = BuildNumberCardPrefab();
-		return debrief;
+		Resources.Register("Prefabs/Debrief", root);
 	}
 
 	/// <summary>

@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Global service locator: `The.One.xxx`. Screens that are unloaded (main menu, battle confirm,
-/// deck editor) and the battle are prefabs loaded on first use; UnloadX destroys them.
+/// deck editor), the battle and the debrief are prefabs loaded on first use; UnloadX destroys them.
+/// (The debrief deletes the autosave when it wakes, so it must not wake before a resume reads it.)
 /// </summary>
 public class The : MonoBehaviour
 {
@@ -59,7 +60,6 @@ public class The : MonoBehaviour
 	public GameLogMgr gameLogMgr;
 	public CombatCardExpanded expandedCard;
 	public OptionsMenu optionsMenu;
-	public Debrief debrief;
 	public Credits ending;
 	public TapToContinue tapToContinue;
 	public BattleTransitionManager battleTransitionMgr;
@@ -76,12 +76,14 @@ public class The : MonoBehaviour
 	private MainMenu _mainMenu;
 	private BattleConfirm _battleConfirm;
 	private DeckEditor _deckEditor;
+	private Debrief _debrief;
 
 	public BattleMgr battleMgr { get { return Load(ref _battleMgr, "Battle"); } }
 	public bool battleMgrExists { get { return _battleMgr != null; } }
 	public MainMenu mainMenu { get { return Load(ref _mainMenu, "MainMenu"); } }
 	public BattleConfirm battleConfirm { get { return Load(ref _battleConfirm, "BattleConfirm"); } }
 	public DeckEditor deckEditor { get { return Load(ref _deckEditor, "DeckEditor"); } }
+	public Debrief debrief { get { return Load(ref _debrief, "Debrief"); } }
 
 	/// <summary>
 	/// Loads the screen's prefab into the scene the first time it is asked for.

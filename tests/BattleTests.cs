@@ -20,57 +20,27 @@ public class BattleTests
 
 	static void Run(string line)
 	{
-		Program.Command(line, TextWriter.Null);
+		Boot.Run(line);
 	}
 
-	/// <summary>
-	/// A player past the tutorial with every commander open picks the commander on the main menu
-	/// and confirms the fight.
-	/// </summary>
 	static void StartBattle(EnemyCommander commander, bool turbo)
 	{
-		Application.persistentDataPath = Boot.NewDataFolder();
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
-		PlayerPrefs.SetInt("player1_turbo_mode", turbo ? 1 : 0);
-		PlayerPrefs.Save();
-		Boot.Again(Application.persistentDataPath);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-		Run("tap MainMenu/" + commander);
-		Run("tap BattleConfirm/okButton");
+		Boot.StartBattle(commander, turbo);
 	}
 
-	/// <summary>
-	/// Runs frames until the condition holds, tapping to continue whenever the computer shows the
-	/// card it plays; the number of such taps.
-	/// </summary>
 	static int RunUntil(Func<bool> condition, float seconds = 300f)
 	{
-		int continues = 0;
-		for (int frame = 0; frame < seconds * 60f && !condition(); frame++)
-		{
-			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
-			{
-				Run("tap TapToContinue/button");
-				continues++;
-			}
-			EngineLoop.Step();
-		}
-		Assert.True(condition(), "condition not reached in " + seconds + " s");
-		Assert.Equal(0, EngineLoop.errorCount);
-		return continues;
+		return Boot.RunUntil(condition, seconds);
 	}
 
 	static bool IsPlayersTurn()
 	{
-		return Battle.turnMgr.currentTeam == Team.BlueTeam && Battle.turnMgr.phase == TurnManager.Phase.Deployment
-			&& Battle.dashboard.fightButton.controlIsEnabled;
+		return Boot.IsPlayersTurn();
 	}
 
 	static List<CombatCard> CardsInHand()
 	{
-		return Battle.cardHand.GetComponentsInChildren<CombatCard>().ToList();
+		return Boot.CardsInHand();
 	}
 
 	[Fact]

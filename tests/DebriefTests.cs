@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// The debrief after a battle (drops, points, medals, XP, level-ups) and the store stand-in it
-/// opens. The debrief is started as its callers start it (GameMgr.GameOverMan, the dev option
-/// "victory now").
+/// opens: won and lost battles, then the debrief started directly as the dev option "victory now"
+/// starts it.
 /// </summary>
 public class DebriefTests
 {
@@ -20,10 +20,10 @@ public class DebriefTests
 		return output.ToString();
 	}
 
-	/// <summary>Wins against the commander and waits until the results are in.</summary>
-	static void Win(EnemyCommander commander = EnemyCommander.ShadowNerd)
+	/// <summary>Wins against Shadow Nerd as "victory now" does and waits until the results are in.</summary>
+	static void Win()
 	{
-		Scene.the.gameMgr.opposingCommander = commander;
+		Scene.the.gameMgr.opposingCommander = EnemyCommander.ShadowNerd;
 		Util.MoveOffParent(The.One.battleMgr.gameObject);
 		Debrief.StartCoroutine(Debrief.Victory());
 		EngineLoop.Run(12f);

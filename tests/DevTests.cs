@@ -128,13 +128,8 @@ public class DevTests
 	[Fact]
 	public void SaveStateAndVictoryNowDuringThePlayersTurn()
 	{
-		ToMainMenu(true, true);
-		Run("tap MainMenu/SgtSlam", "tap BattleConfirm/okButton");
-		for (int i = 0; i < 60 * 60 && !(The.One.battleMgrExists && The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam
-			&& The.One.battleMgr.dashboard.fightButton.controlIsEnabled); i++)
-		{
-			EngineLoop.Step();
-		}
+		Boot.StartBattle(EnemyCommander.Fancybot, true, true);
+		Boot.RunUntil(Boot.IsPlayersTurn);
 		Run("key Escape", "wait 0.1", "tap " + Normal + "DevOptionsButton", "tap " + Dev + "ButtonWrapperBattleDev/SaveStateButton");
 		Assert.Contains("CURRENT GAME STATE SAVED TO FILE: sg", Run("show OptionsMenu"));
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "asg.txt")));
