@@ -1,13 +1,11 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>The.One.battleMgr.tutorialMgr: the tutorial battle against Sgt. Slam. On rails it
 /// deals the hands and leads the player's first turn one step at a time (pay for a card, play it
 /// into a lane, tap Fight), each step with its line from the speech data over the board and only
-/// the controls it needs; then it hands the turn to Sgt. Slam and the battle goes on as any other.
-/// Winning it marks the tutorial complete, so the title opens the main menu from then on.</summary>
+/// the controls it needs; then it hands the turn to Sgt. Slam and the battle goes on as any other
+/// (its debrief grants the tutorial's drops and points and marks the tutorial done).</summary>
 public class TutorialMgr : MonoBehaviour
 {
 	/// <summary>Sgt. Slam's line for the step under way, over the board.</summary>
@@ -24,37 +22,57 @@ public class TutorialMgr : MonoBehaviour
 	#region Steps
 
 	/// <summary>
-	/// Started by the battle transition once the doors open; runs until the battle ends.
+	/// Started by the battle transition once the doors open.
 	/// </summary>
 	public IEnumerator DoTutorial()
 	{
-		BattleMgr battleMgr = The.One.battleMgr;
-		GameMgr gameMgr = The.One.gameMgr;
 		_continueTapped = false;
 		_cardUsed = false;
 		_fightTapped = false;
 		_enemyTroopDeployed = false;
+		yield return StartCoroutine(Steps());
+		Hush();
+	}
+
+	/// <summary>
+	/// The steps in turn. Each waits for its answer or for the end of the battle (won, lost or
+	/// left), checked in the same frame: a restart clears isGameOver again soon after.
+	/// </summary>
+	IEnumerator Steps()
+	{
+		BattleMgr battleMgr = The.One.battleMgr;
+		GameMgr gameMgr = The.One.gameMgr;
 
 		// The transition deals no hands in the tutorial: the tutorial deals them and hands on the
 		// first turns itself.
 		gameMgr.isOnRailsTutorial = true;
 		battleMgr.cardHandYellow.StartCoroutine(battleMgr.cardHandYellow.Deal());
 		yield return battleMgr.cardHand.StartCoroutine(battleMgr.cardHand.Deal());
+		if (gameMgr.isGameOver)
+		{
+			yield break;
+		}
 
 		// Intro: nothing but the prompt takes a tap.
 		Say("TUTORIAL INTRO");
 		The.One.tapToContinue.Show(this, "TapToContinue", -_hintY);
-		yield return StartCoroutine(Until(() => _continueTapped));
+		while (!_continueTapped && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
 		The.One.tapToContinue.Hide();
 		if (gameMgr.isGameOver)
 		{
-			Hush();
 			yield break;
 		}
 
 		// The player goes first. The turn start enables the hand; numerals and the dashboard stay
 		// off on rails until a step turns them on.
 		yield return battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginDeploymentPhase(Team.BlueTeam));
+		if (gameMgr.isGameOver)
+		{
+			yield break;
+		}
 
 		// Pay for a card, then choose its lane; cancelling the lane puts the card back and the
 		// payment starts over.
@@ -62,24 +80,34 @@ public class TutorialMgr : MonoBehaviour
 		{
 			Say("TUTORIAL PAY");
 			EnablePayControls();
-			yield return StartCoroutine(Until(() => battleMgr.cardPileMgr.selectedCardGO != null));
+			while (battleMgr.cardPileMgr.selectedCardGO == null && !gameMgr.isGameOver)
+			{
+				yield return null;
+			}
 			if (gameMgr.isGameOver)
 			{
-				Hush();
 				yield break;
 			}
-
 			Say("TUTORIAL LANE");
-			yield return StartCoroutine(Until(() => _cardUsed || battleMgr.cardPileMgr.selectedCardGO == null));
+			while (!_cardUsed && battleMgr.cardPileMgr.selectedCardGO != null && !gameMgr.isGameOver)
+			{
+				yield return null;
+			}
 			if (gameMgr.isGameOver)
 			{
-				Hush();
 				yield break;
 			}
 		}
 
-		// Fight: only the fight button (and the options) take taps, once the card has played out.
-		yield return StartCoroutine(Until(() => battleMgr.cardPileMgr.selectedCardGO == null));
+		// Fight: once the card has played out, only the fight button (and the options) take taps.
+		while (battleMgr.cardPileMgr.selectedCardGO != null && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
+		if (gameMgr.isGameOver)
+		{
+			yield break;
+		}
 		Say("TUTORIAL FIGHT");
 		battleMgr.calcLogic.DisableAllNumerals();
 		battleMgr.cardHand.DisableAllCards();
@@ -87,38 +115,51 @@ public class TutorialMgr : MonoBehaviour
 		battleMgr.dashboard.optionButton.controlIsEnabled = true;
 		battleMgr.dashboard.fightButton.controlIsEnabled = true;
 		_fightTapped = false;
-		yield return StartCoroutine(Until(() => _fightTapped));
+		while (!_fightTapped && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
 		if (gameMgr.isGameOver)
 		{
-			Hush();
 			yield break;
 		}
 
 		// The player's troops march and fight; on rails the turn then stops.
 		Say("TUTORIAL MARCH");
-		yield return StartCoroutine(Until(() => battleMgr.turnMgr.phase == TurnManager.Phase.None));
+		while (battleMgr.turnMgr.phase != TurnManager.Phase.None && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
 		if (gameMgr.isGameOver)
 		{
-			Hush();
 			yield break;
 		}
 
 		// Off the rails: the player's hand is topped up as the advancement would have, and Sgt.
 		// Slam takes his turn as in any battle.
 		yield return battleMgr.cardHand.StartCoroutine(battleMgr.cardHand.Deal());
+		if (gameMgr.isGameOver)
+		{
+			yield break;
+		}
 		gameMgr.isOnRailsTutorial = false;
 		Say("TUTORIAL ENEMY TURN");
 		_enemyTroopDeployed = false;
 		battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginDeploymentPhase(Team.YellowTeam));
-		yield return StartCoroutine(Until(() => _enemyTroopDeployed || IsPlayersTurn()));
+		while (!_enemyTroopDeployed && !IsPlayersTurn() && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
 		if (_enemyTroopDeployed)
 		{
 			Say("TUTORIAL ENEMY TROOP");
 		}
-		yield return StartCoroutine(Until(IsPlayersTurn));
+		while (!IsPlayersTurn() && !gameMgr.isGameOver)
+		{
+			yield return null;
+		}
 		if (gameMgr.isGameOver)
 		{
-			Hush();
 			yield break;
 		}
 
@@ -126,28 +167,7 @@ public class TutorialMgr : MonoBehaviour
 		Say("TUTORIAL ON YOUR OWN");
 		_cardUsed = false;
 		_fightTapped = false;
-		yield return StartCoroutine(Until(() => _cardUsed || _fightTapped));
-		Hush();
-
-		while (!gameMgr.isGameOver)
-		{
-			yield return null;
-		}
-		// Leaving the battle also ends it, with both bases standing: only a fallen yellow base
-		// with the player's standing is a win.
-		if (battleMgr.CommanderBlue.currentHp > 0 && battleMgr.CommanderYellow.currentHp <= 0)
-		{
-			PlayerPrefs.SetInt("tutorial_complete", 1);
-			PlayerPrefs.Save();
-		}
-	}
-
-	/// <summary>
-	/// Waits until the step is answered or the battle is over (won, lost or left).
-	/// </summary>
-	IEnumerator Until(Func<bool> answered)
-	{
-		while (!answered() && !The.One.gameMgr.isGameOver)
+		while (!_cardUsed && !_fightTapped && !gameMgr.isGameOver)
 		{
 			yield return null;
 		}

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,16 +12,17 @@ public class CalculatorTests
 	const string Numbers = "Battle/Dashboard/DashboardBottom/CardHandNumbers/";
 	const string Right = "Battle/Dashboard/DashboardRight/";
 
-	readonly BattleMgr _battleMgr;
-	readonly CalculatorLogic _calc;
+	BattleMgr _battleMgr;
+	CalculatorLogic _calc;
 
-	public CalculatorTests()
+	/// <summary>The battle on screen at blue's deployment, without the rest of a battle's start.</summary>
+	void BlueDeployment()
 	{
 		Boot.Fresh();
 		_battleMgr = The.One.battleMgr;
+		_calc = _battleMgr.calcLogic;
 		_battleMgr.InitLayout();
 		Util.CenterOnScreen(_battleMgr.gameObject);
-		_calc = _battleMgr.calcLogic;
 		_calc.Reset();
 		_calc.StartCoroutine(_calc.LoadCSVDeck("STARTER NUMERALS"));
 		_battleMgr.turnMgr.currentTeam = Team.BlueTeam;
@@ -71,23 +73,27 @@ public class CalculatorTests
 	[Fact]
 	public void PayingTheCostFromTheDashboardPlaysTheCard()
 	{
-		CombatCard combatCard = DealOneCard();
+		Boot.StartBattle(EnemyCommander.Fancybot, true);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		BattleMgr battleMgr = The.One.battleMgr;
+		CalculatorLogic calc = battleMgr.calcLogic;
+		CombatCard combatCard = Boot.CardsInHand().First(c => c.card.cost <= 8);
 		int cost = combatCard.card.cost;
 		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
 
 		Enter((cost + 1).ToString(), "-", "1");
-		Assert.Equal(cost.ToString(), _calc.valueLabel.Text);
+		Assert.Equal(cost.ToString(), calc.valueLabel.Text);
 		Run("tap " + cardPath);
-		Assert.Equal(combatCard.gameObject, _battleMgr.cardPileMgr.selectedCardGO);
-		Run("tap Battle/DeploymentMgr/laneAButton", "wait 5");
+		Assert.Equal(combatCard.gameObject, battleMgr.cardPileMgr.selectedCardGO);
+		Run("tap Battle/DeploymentMgr/laneAButton");
+		Boot.RunUntil(() => battleMgr.cardPileMgr.selectedCardGO == null && Boot.IsPlayersTurn());
 
-		Assert.Null(EngineLoop.FindPath(cardPath));
+		Assert.DoesNotContain(combatCard, Boot.CardsInHand());
 		Assert.False(Shown(1));
 		Assert.False(Shown(cost + 1));
 		Assert.True(Shown(2));
-		Assert.Equal(2, _calc.numeralsUsedThisTurn);
-		Assert.Equal("", _calc.valueLabel.Text);
-		Assert.Null(_battleMgr.cardPileMgr.selectedCardGO);
+		Assert.Equal(2, calc.numeralsUsedThisTurn);
+		Assert.Equal("", calc.valueLabel.Text);
 	}
 
 	[Theory]
@@ -97,17 +103,20 @@ public class CalculatorTests
 	[InlineData("5", "x", "2", 10)]
 	public void EachOperatorCombinesTheValueWithTheNextNumeral(string a, string op, string b, int expected)
 	{
+		BlueDeployment();
 		Enter(a, op);
 		Assert.Equal(a + " " + op, _calc.valueLabel.Text);
 		Enter(b);
 		Assert.Equal(expected.ToString(), _calc.valueLabel.Text);
 		Assert.True(_calc.Pays(expected));
-		Assert.False(_battleMgr.dashboardRight.addButton.uiButtonSelected.gameObject.activeSelf);
+		DashboardRight right = _battleMgr.dashboardRight;
+		Assert.All(new[] { right.addButton, right.subtractButton, right.multiplyButton }, button => Assert.False(button.uiButtonSelected.gameObject.activeSelf));
 	}
 
 	[Fact]
 	public void OperatorsApplyLeftToRightAsEachNumeralComesIn()
 	{
+		BlueDeployment();
 		Enter("2", "+", "3", "x", "4", "-", "6");
 		Assert.Equal("14", _calc.valueLabel.Text);
 	}
@@ -115,6 +124,7 @@ public class CalculatorTests
 	[Fact]
 	public void AnOperatorNeedsANumeralBeforeItAndTheNextNumeralNeedsAnOperator()
 	{
+		BlueDeployment();
 		DashboardRight right = _battleMgr.dashboardRight;
 		Enter("+");
 		Assert.True(right.addButton.uiButton.gameObject.activeSelf);
@@ -135,6 +145,7 @@ public class CalculatorTests
 	[Fact]
 	public void ClearDropsTheValueAndFreesItsNumerals()
 	{
+		BlueDeployment();
 		The.One.medalMgr.isPerfectionist = true;
 		Run("tap " + Right + "clearButton/uiButton");
 		Assert.True(The.One.medalMgr.isPerfectionist);
@@ -152,6 +163,7 @@ public class CalculatorTests
 	[Fact]
 	public void AValueOtherThanTheCostPaysNoCard()
 	{
+		BlueDeployment();
 		CombatCard combatCard = DealOneCard();
 		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
 		Run("tap " + cardPath, "wait 1");
@@ -166,6 +178,7 @@ public class CalculatorTests
 	[Fact]
 	public void PayAnyNumeralLetsAnyValuePay()
 	{
+		BlueDeployment();
 		CombatCard combatCard = DealOneCard();
 		The.One.persistenceMgr.payAnyNumeral = true;
 		Run("tap " + EngineLoop.PathOf(combatCard.button.gameObject));
@@ -175,6 +188,7 @@ public class CalculatorTests
 	[Fact]
 	public void SpentNumeralsStayUsedUntilBluesTurnEnds()
 	{
+		BlueDeployment();
 		Enter("3", "+", "4");
 		_calc.CardSuccessfullyUsedEventHandler(new Card());
 		Assert.False(Shown(3));
@@ -202,6 +216,7 @@ public class CalculatorTests
 	[Fact]
 	public void AValuePastTheCalculatorSizeIsRefusedUntilTheCalculordBonus()
 	{
+		BlueDeployment();
 		Enter("9", "x", "8", "x", "7");
 		Assert.Equal("72 x", _calc.valueLabel.Text);
 		Run("tap " + Right + "clearButton/uiButton");
@@ -214,6 +229,7 @@ public class CalculatorTests
 	[Fact]
 	public void UsingEveryNumeralDealsThemAgainThenEarnsTheDoubleBonus()
 	{
+		BlueDeployment();
 		CardHandNumbers numbers = _calc.cardHandNumbers;
 		SpendAll();
 		Assert.True(Shown(1) && Shown(9));
@@ -232,6 +248,7 @@ public class CalculatorTests
 	[Fact]
 	public void RestoreStateReadsBackWhatSaveStateWrote()
 	{
+		BlueDeployment();
 		SpendAll();
 		Enter("1", "+", "2");
 		_calc.CardSuccessfullyUsedEventHandler(new Card());
