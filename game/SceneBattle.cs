@@ -27,6 +27,7 @@ public static partial class Scene
 		battleMgr.calculordRatingMgr = Child<CalculordRatingMgr>(root, "CalculordRatingMgr");
 		battleMgr.bonusMgr = Child<BonusMgr>(root, "BonusMgr");
 		battleMgr.tutorialMgr = Child<TutorialMgr>(root, "TutorialMgr");
+		BuildTutorial(battleMgr);
 		battleMgr.AI = Child<PlayerAI>(root, "AI");
 		battleMgr.tactics = Child<Tactics>(root, "Tactics");
 		BuildDashboard(battleMgr);

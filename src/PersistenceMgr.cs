@@ -41,7 +41,7 @@ public class PersistenceMgr : MonoBehaviour
 		pacifistCommanders = PlayerPrefs.GetInt("player1_pacifist_commanders", 0) == 1;
 		xp = PlayerPrefs.GetInt("player1_xp", 0);
 		credits = PlayerPrefs.GetInt("player1_credits", 0) == 1;
-		tutorialPointsGot = PlayerPrefs.GetInt("player1_tutorial_points_got", 0) == 1;
+		tutorialPointsGot = PlayerPrefs.GetInt("tutorial_complete", 0) == 1;
 		deckEditorOverviewStep = PlayerPrefs.GetInt("player1_deck_editor_overview_step", 1);
 	}
 
@@ -53,7 +53,7 @@ public class PersistenceMgr : MonoBehaviour
 		PlayerPrefs.SetInt("player1_pacifist_commanders", pacifistCommanders ? 1 : 0);
 		PlayerPrefs.SetInt("player1_xp", xp);
 		PlayerPrefs.SetInt("player1_credits", credits ? 1 : 0);
-		PlayerPrefs.SetInt("player1_tutorial_points_got", tutorialPointsGot ? 1 : 0);
+		PlayerPrefs.SetInt("tutorial_complete", tutorialPointsGot ? 1 : 0);
 		PlayerPrefs.SetInt("player1_deck_editor_overview_step", deckEditorOverviewStep);
 		PlayerPrefs.Save();
 	}

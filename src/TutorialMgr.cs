@@ -146,14 +146,6 @@ public class TutorialMgr : MonoBehaviour
 		Say("TUTORIAL ENEMY TURN");
 		_enemyTroopDeployed = false;
 		battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginDeploymentPhase(Team.YellowTeam));
-		while (!_enemyTroopDeployed && !IsPlayersTurn() && !gameMgr.isGameOver)
-		{
-			yield return null;
-		}
-		if (_enemyTroopDeployed)
-		{
-			Say("TUTORIAL ENEMY TROOP");
-		}
 		while (!IsPlayersTurn() && !gameMgr.isGameOver)
 		{
 			yield return null;
@@ -163,8 +155,9 @@ public class TutorialMgr : MonoBehaviour
 			yield break;
 		}
 
-		// The player's second turn: the last line stays until a card is played or Fight tapped.
-		Say("TUTORIAL ON YOUR OWN");
+		// The player's second turn: the last line, which points out Sgt. Slam's troop if one landed,
+		// stays until a card is played or Fight tapped.
+		Say(_enemyTroopDeployed ? "TUTORIAL ENEMY TROOP" : "TUTORIAL ON YOUR OWN");
 		_cardUsed = false;
 		_fightTapped = false;
 		while (!_cardUsed && !_fightTapped && !gameMgr.isGameOver)
