@@ -25,12 +25,16 @@ public static partial class Scene
 		the.cardListItemMiniPool = Pool("CardListItemMini", 40);
 	}
 
+	/// <summary>
+	/// A pool keeps its instances inactive: its own object is inactive, so whatever is added to it
+	/// stops (its coroutines too) until it is popped out again.
+	/// </summary>
 	static Pooler Pool(string prefabPath, int poolSize)
 	{
 		Pooler pool = Add<Pooler>(prefabPath + "Pool");
 		pool.prefabPath = prefabPath;
 		pool.poolSize = poolSize;
-		Util.MoveOffParent(pool.gameObject);
+		pool.gameObject.SetActive(false);
 		return pool;
 	}
 
