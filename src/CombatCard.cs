@@ -129,7 +129,7 @@ public class CombatCard : MonoBehaviour
 				_pickedByLastTap = false;
 				DoubleTapped();
 			}
-			else if (doubleTapEnabled)
+			else if (doubleTapEnabled || deckEditor)
 			{
 				DoubleTapped();
 			}
@@ -177,11 +177,15 @@ public class CombatCard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the card large.
+	/// Shows the card large; in the deck editor that is its card detail state, which Escape leaves.
 	/// </summary>
 	private void DoubleTapped()
 	{
 		The.One.expandedCard.Show(card, true);
+		if (deckEditor)
+		{
+			The.One.deckEditor.state = DeckEditor.State.CardDetail;
+		}
 	}
 
 	private bool IsInPlayerHand()

@@ -271,9 +271,10 @@ public class DeckEditorTests
 		Assert.True(Shows(Editor.sortButton));
 		Assert.False(Shows(NumeralDeck));
 
-		// What a double tap on a card does in the editor.
-		The.One.expandedCard.Show(Row(Deck, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().card, true);
-		Editor.state = DeckEditor.State.CardDetail;
+		// A double tap on a card shows its detail.
+		Run("tap2 " + EngineLoop.PathOf(Row(Deck, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
+		Assert.True(Shows(The.One.expandedCard));
+		Assert.Equal(DeckEditor.State.CardDetail, Editor.state);
 		Run("key Escape");
 		Assert.False(Shows(The.One.expandedCard));
 		Assert.Equal(DeckEditor.State.Default, Editor.state);
