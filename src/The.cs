@@ -83,7 +83,17 @@ public class The : MonoBehaviour
 	public MainMenu mainMenu { get { return Load(ref _mainMenu, "MainMenu"); } }
 	public BattleConfirm battleConfirm { get { return Load(ref _battleConfirm, "BattleConfirm"); } }
 	public DeckEditor deckEditor { get { return Load(ref _deckEditor, "DeckEditor"); } }
-	public Debrief debrief { get { return Load(ref _debrief, "Debrief"); } }
+	public Debrief debrief
+	{
+		get
+		{
+			if (_debrief == null)
+			{
+				Load(ref _debrief, "Debrief").InitLayout();
+			}
+			return _debrief;
+		}
+	}
 
 	/// <summary>
 	/// Loads the screen's prefab into the scene the first time it is asked for.
