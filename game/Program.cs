@@ -102,7 +102,15 @@ public static class Program
 				break;
 			}
 			case "key":
-				EngineLoop.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+				KeyCode key;
+				if (Enum.TryParse(rest, true, out key))
+				{
+					EngineLoop.KeyDown(key);
+				}
+				else
+				{
+					output.WriteLine("unknown key: " + rest);
+				}
 				break;
 			case "click":
 				EngineLoop.ClickGUI(rest);

@@ -82,7 +82,7 @@ public static partial class Scene
 		return type == typeof(GameObject) ? go.transform : AddComponent(go, type);
 	}
 
-	public static Component AddComponent(GameObject go, Type type)
+	static Component AddComponent(GameObject go, Type type)
 	{
 		MethodInfo add = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type);
 		return (Component)add.Invoke(go, null);

@@ -13,10 +13,7 @@ public static partial class Scene
 		BuildCardShellYellowPrefab();
 		BuildCardAbilityPrefab();
 		the.expandedCard = BuildExpandedCard();
-		if (the.tapToContinue == null)
-		{
-			the.tapToContinue = BuildTapToContinue();
-		}
+		the.tapToContinue = BuildTapToContinue();
 
 		GameObject root = PrefabRoot("Battle");
 		BattleMgr battleMgr = root.AddComponent<BattleMgr>();

@@ -28,49 +28,49 @@ public static partial class Scene
 
 		// One portrait of each kind for every commander index (the arrays are indexed by the
 		// commander's value).
-		debrief.enemyGO = DebriefGroup(root, "enemyGO", 0f, 320f);
+		debrief.enemyGO = Group(root, "enemyGO", 0f, 320f);
 		int commanderCount = Enum.GetValues(typeof(EnemyCommander)).Length;
 		debrief.defeatedPortraits = new PackedSprite[commanderCount];
 		debrief.victoriousPortraits = new PackedSprite[commanderCount];
 		for (int i = 0; i < commanderCount; i++)
 		{
-			debrief.defeatedPortraits[i] = DebriefPart<PackedSprite>(debrief.enemyGO, "defeated " + (EnemyCommander)i, 0f, -70f);
-			debrief.victoriousPortraits[i] = DebriefPart<PackedSprite>(debrief.enemyGO, "victorious " + (EnemyCommander)i, 0f, -70f);
+			debrief.defeatedPortraits[i] = Part<PackedSprite>(debrief.enemyGO, "defeated " + (EnemyCommander)i, 0f, -70f);
+			debrief.victoriousPortraits[i] = Part<PackedSprite>(debrief.enemyGO, "victorious " + (EnemyCommander)i, 0f, -70f);
 		}
-		debrief.avatarSpeechText = DebriefPart<SpriteText>(debrief.enemyGO, "avatarSpeechText", 0f, -130f);
+		debrief.avatarSpeechText = Part<SpriteText>(debrief.enemyGO, "avatarSpeechText", 0f, -130f);
 
 		// Defeat: the haze is sized to the screen by Defeat; a tap anywhere leaves.
-		debrief.defeatGO = DebriefGroup(root, "defeatGO", 0f, 0f);
-		debrief.redHazeButton = DebriefPart<UIButton>(debrief.defeatGO, "redHazeButton", 0f, 0f, 2f);
+		debrief.defeatGO = Group(root, "defeatGO", 0f, 0f);
+		debrief.redHazeButton = Part<UIButton>(debrief.defeatGO, "redHazeButton", 0f, 0f, 2f);
 		debrief.redHazeButton.Text = "DEFEAT";
-		debrief.tapAnywhereButton = DebriefPart<UIButton>(debrief.defeatGO, "tapAnywhereButton", 0f, 0f, -2f);
+		debrief.tapAnywhereButton = Part<UIButton>(debrief.defeatGO, "tapAnywhereButton", 0f, 0f, -2f);
 		debrief.tapAnywhereButton.SetSize(960f, 640f);
-		debrief.tapAnywhereLabelGO = DebriefGroup(debrief.defeatGO, "tapAnywhereLabelGO", 0f, -320f);
+		debrief.tapAnywhereLabelGO = Group(debrief.defeatGO, "tapAnywhereLabelGO", 0f, -320f);
 		debrief.tapAnywhereLabelGO.AddComponent<SpriteText>().Text = "TAP ANYWHERE TO CONTINUE";
 
 		// Victory.
-		GameObject victory = debrief.victoryGO = DebriefGroup(root, "victoryGO", 0f, 0f);
-		debrief.blueBackground = DebriefPart<BTButton>(victory, "blueBackground", 0f, 0f, 4f);
+		GameObject victory = debrief.victoryGO = Group(root, "victoryGO", 0f, 0f);
+		debrief.blueBackground = Part<BTButton>(victory, "blueBackground", 0f, 0f, 4f);
 		debrief.blueBackground.SetSize(960f, 640f);
-		debrief.scoreboardBackground = DebriefPart<BTButton>(victory, "scoreboardBackground", 240f, 0f, 3f);
+		debrief.scoreboardBackground = Part<BTButton>(victory, "scoreboardBackground", 240f, 0f, 3f);
 		debrief.scoreboardBackground.SetSize(440f, 560f);
-		debrief.victoryBanner = DebriefPart<PackedSprite>(victory, "victoryBanner", -240f, 250f);
+		debrief.victoryBanner = Part<PackedSprite>(victory, "victoryBanner", -240f, 250f);
 
 		// The loot: DropCard's slots are local to lootGO; the third is the fun club slot, where
 		// the club teaser and its join button show.
-		debrief.lootGO = DebriefGroup(victory, "lootGO", -160f, 40f);
-		debrief.clubButton = DebriefGroup(debrief.lootGO, "clubButton", 41f, -1f);
-		debrief.FunClubJoinButton = DebriefPart<UIButton>(debrief.clubButton, "FunClubJoinButton", 0f, 0f);
+		debrief.lootGO = Group(victory, "lootGO", -160f, 40f);
+		debrief.clubButton = Group(debrief.lootGO, "clubButton", 41f, -1f);
+		debrief.FunClubJoinButton = Part<UIButton>(debrief.clubButton, "FunClubJoinButton", 0f, 0f);
 		debrief.FunClubJoinButton.Text = "JOIN THE FUN CLUB";
 		debrief.FunClubJoinButton.SetSize(80f, 79f);
-		debrief.extraLootLabel = DebriefPart<SpriteText>(debrief.lootGO, "extraLootLabel", -70f, -30f);
+		debrief.extraLootLabel = Part<SpriteText>(debrief.lootGO, "extraLootLabel", -70f, -30f);
 		debrief.extraLootLabel.Text = "BONUS CARD";
 
 		// The scoreboard: points, medals (the mini texts are for a squished screen), the XP sum.
-		debrief.combatPointsText = DebriefPart<SpriteText>(victory, "combatPointsText", 240f, 230f);
-		debrief.combatPointsTextMini = DebriefPart<SpriteText>(victory, "combatPointsTextMini", 240f, 230f);
-		debrief.victoryPointsText = DebriefPart<SpriteText>(victory, "victoryPointsText", 240f, 205f);
-		debrief.victoryPointsTextMini = DebriefPart<SpriteText>(victory, "victoryPointsTextMini", 240f, 205f);
+		debrief.combatPointsText = Part<SpriteText>(victory, "combatPointsText", 240f, 230f);
+		debrief.combatPointsTextMini = Part<SpriteText>(victory, "combatPointsTextMini", 240f, 230f);
+		debrief.victoryPointsText = Part<SpriteText>(victory, "victoryPointsText", 240f, 205f);
+		debrief.victoryPointsTextMini = Part<SpriteText>(victory, "victoryPointsTextMini", 240f, 205f);
 		debrief.combatPointsTextMini.gameObject.SetActive(false);
 		debrief.victoryPointsTextMini.gameObject.SetActive(false);
 		debrief.medalSprites = new List<PackedSprite>();
@@ -82,23 +82,23 @@ public static partial class Scene
 		{
 			float x = 90f + i % 4 * 100f;
 			float y = 160f - i / 4 * 55f;
-			debrief.medalSprites.Add(DebriefPart<PackedSprite>(victory, "medalSprite" + (i + 1), x, y));
-			debrief.medalTexts.Add(DebriefPart<SpriteText>(victory, "medalText" + (i + 1), x, y - 22f));
-			debrief.medalTextsMini.Add(DebriefPart<SpriteText>(victory, "medalTextMini" + (i + 1), x, y - 22f));
+			debrief.medalSprites.Add(Part<PackedSprite>(victory, "medalSprite" + (i + 1), x, y));
+			debrief.medalTexts.Add(Part<SpriteText>(victory, "medalText" + (i + 1), x, y - 22f));
+			debrief.medalTextsMini.Add(Part<SpriteText>(victory, "medalTextMini" + (i + 1), x, y - 22f));
 		}
-		debrief.finalScoreLeftText = DebriefPart<SpriteText>(victory, "finalScoreLeftText", 150f, -110f);
-		debrief.finalScoreRightText = DebriefPart<SpriteText>(victory, "finalScoreRightText", 390f, -110f);
+		debrief.finalScoreLeftText = Part<SpriteText>(victory, "finalScoreLeftText", 150f, -110f);
+		debrief.finalScoreRightText = Part<SpriteText>(victory, "finalScoreRightText", 390f, -110f);
 
-		debrief.levelUpGO = DebriefGroup(victory, "levelUpGO", -240f, -200f);
+		debrief.levelUpGO = Group(victory, "levelUpGO", -240f, -200f);
 		debrief.levelUpGO.AddComponent<SpriteText>().Text = "LEVEL UP!";
-		debrief.levelUpNewLevelText = DebriefPart<SpriteText>(debrief.levelUpGO, "levelUpNewLevelText", 0f, -25f);
-		debrief.levelUpLootText = DebriefPart<SpriteText>(debrief.levelUpGO, "levelUpLootText", 0f, -50f);
+		debrief.levelUpNewLevelText = Part<SpriteText>(debrief.levelUpGO, "levelUpNewLevelText", 0f, -25f);
+		debrief.levelUpLootText = Part<SpriteText>(debrief.levelUpGO, "levelUpLootText", 0f, -50f);
 
 		// The way out once the results are in (Awake wires the main menu, club and tap anywhere
 		// buttons): the deck editor button shows with the main menu button.
-		debrief.MainMenuButton = DebriefPart<UIButton>(victory, "MainMenuButton", 330f, -275f);
+		debrief.MainMenuButton = Part<UIButton>(victory, "MainMenuButton", 330f, -275f);
 		debrief.MainMenuButton.Text = "MAIN MENU";
-		UIButton deckEditorButton = Wire(DebriefPart<UIButton>(debrief.MainMenuButton.gameObject, "deckEditorButton", -180f, 0f), debrief, "DeckEditorTapped");
+		UIButton deckEditorButton = Wire(Part<UIButton>(debrief.MainMenuButton.gameObject, "deckEditorButton", -180f, 0f), debrief, "DeckEditorTapped");
 		deckEditorButton.Text = "DECK EDITOR";
 
 		debrief.numberCardPrefab = BuildNumberCardPrefab();
@@ -113,12 +113,12 @@ public static partial class Scene
 	{
 		GameObject root = PrefabRoot("NumeralCard");
 		root.AddComponent<UIButton>().SetSize(40f, 39f);
-		Resources.Register("Prefabs/NumeralCard", root);
+		Resources.Register("Prefabs/DebriefNumeralCard", root);
 		return root;
 	}
 
 	/// <summary>
-	/// The store stand-in: the fun club offer, a buy button that is always refused, a way back.
+	/// The store stand-in: a buy button for the fun club that is always refused, a way back.
 	/// </summary>
 	static Store BuildStore()
 	{
@@ -126,24 +126,29 @@ public static partial class Scene
 		root.transform.position = new Vector3(0f, 0f, -30f);
 		Away(root);
 		Store store = Fill(root.AddComponent<Store>());
-		store.offerText.Text = "JOIN THE FUN CLUB: A THIRD CARD WITH EVERY VICTORY";
-		store.offerText.transform.localPosition = new Vector3(0f, 100f, -1f);
 		store.answerText.transform.localPosition = new Vector3(0f, 40f, -1f);
-		Wire(store.buyButton, store, "BuyTapped").Text = "JOIN";
+		Wire(store.buyButton, store, "BuyTapped").Text = "JOIN THE FUN CLUB";
 		store.buyButton.transform.localPosition = new Vector3(-80f, -40f, -1f);
 		Wire(store.closeButton, store, "CloseTapped").Text = "CLOSE";
 		store.closeButton.transform.localPosition = new Vector3(80f, -40f, -1f);
 		return store;
 	}
 
-	static GameObject DebriefGroup(GameObject parent, string name, float x, float y)
+	/// <summary>
+	/// An empty child object at (x, y) on its parent, z in front of it (the options and the deck
+	/// editor build with it too).
+	/// </summary>
+	static GameObject Group(GameObject parent, string name, float x, float y, float z = -1f)
 	{
 		GameObject go = Child(parent, name, typeof(GameObject)).gameObject;
-		go.transform.localPosition = new Vector3(x, y, -1f);
+		go.transform.localPosition = new Vector3(x, y, z);
 		return go;
 	}
 
-	static T DebriefPart<T>(GameObject parent, string name, float x, float y, float z = -1f) where T : Component
+	/// <summary>
+	/// A child object carrying one component at (x, y) on its parent, z in front of it.
+	/// </summary>
+	static T Part<T>(GameObject parent, string name, float x, float y, float z = -1f) where T : Component
 	{
 		T part = Child<T>(parent, name);
 		part.transform.localPosition = new Vector3(x, y, z);

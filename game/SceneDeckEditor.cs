@@ -41,30 +41,25 @@ public static partial class Scene
 		editor.numeralLibraryScrollList = EditorList(editor.NumberLibraryStuffAnchor, "numeralLibraryScrollList", deckEditorLibraryY, 44f);
 		editor.numeralDeckScrollList = EditorList(editor.NumberDeckStuffAnchor, "numeralDeckScrollList", deckEditorDeckY, 44f);
 
-		editor.libraryLoadingLabel = Child<SpriteText>(root, "libraryLoadingLabel");
-		editor.deckLoadingLabel = Child<SpriteText>(root, "deckLoadingLabel");
-		EditorPlace(editor.libraryLoadingLabel, "LOADING...", 0f, deckEditorLibraryY).gameObject.SetActive(false);
-		EditorPlace(editor.deckLoadingLabel, "LOADING...", 0f, deckEditorDeckY).gameObject.SetActive(false);
+		editor.libraryLoadingLabel = EditorLabel(root, "libraryLoadingLabel", "LOADING...", 0f, deckEditorLibraryY);
+		editor.deckLoadingLabel = EditorLabel(root, "deckLoadingLabel", "LOADING...", 0f, deckEditorDeckY);
+		editor.libraryLoadingLabel.gameObject.SetActive(false);
+		editor.deckLoadingLabel.gameObject.SetActive(false);
 
-		editor.currentlyLoadedDeckNameShadowLabel = Child<SpriteText>(root, "currentlyLoadedDeckNameShadowLabel");
-		editor.currentlyLoadedDeckNameLabel = Child<SpriteText>(root, "currentlyLoadedDeckNameLabel");
-		editor.currentlyLoadedDeckNameShadowLabel.transform.localPosition = new Vector3(1f, deckEditorDeckY + 49f, -1f);
-		editor.currentlyLoadedDeckNameLabel.transform.localPosition = new Vector3(0f, deckEditorDeckY + 50f, -2f);
-		editor.lockedNumerals = Child<PackedSprite>(root, "lockedNumerals");
-		editor.lockedNumerals.transform.localPosition = new Vector3(0f, deckEditorDeckY - 50f, -1f);
+		editor.currentlyLoadedDeckNameShadowLabel = Part<SpriteText>(root, "currentlyLoadedDeckNameShadowLabel", 1f, deckEditorDeckY + 49f);
+		editor.currentlyLoadedDeckNameLabel = Part<SpriteText>(root, "currentlyLoadedDeckNameLabel", 0f, deckEditorDeckY + 50f, -2f);
+		editor.lockedNumerals = Part<PackedSprite>(root, "lockedNumerals", 0f, deckEditorDeckY - 50f);
 		editor.lockedNumerals.gameObject.SetActive(false);
 
-		editor.statsPanelGO = Child(root, "statsPanelGO", typeof(GameObject)).gameObject;
-		editor.statsPanelGO.transform.localPosition = new Vector3(0f, deckEditorDeckY - 90f, -1f);
+		editor.statsPanelGO = Group(root, "statsPanelGO", 0f, deckEditorDeckY - 90f);
 		editor.deckStatsPushCountLabel = EditorStat(editor.statsPanelGO, "deckStatsPushCountLabel", "PUSH", -240f);
 		editor.deckStatsOffensiveCountLabel = EditorStat(editor.statsPanelGO, "deckStatsOffensiveCountLabel", "OFFENSIVE", -80f);
 		editor.deckStatsTacticCountLabel = EditorStat(editor.statsPanelGO, "deckStatsTacticCountLabel", "TACTIC", 80f);
 		editor.deckStatsTotalCountLabel = EditorStat(editor.statsPanelGO, "deckStatsTotalCountLabel", "TOTAL", 240f);
 
-		editor.helpLabel = Child<SpriteText>(root, "helpLabel");
-		editor.numberEditorHelpLabel = Child<SpriteText>(root, "numberEditorHelpLabel");
-		EditorPlace(editor.helpLabel, "TAP A CARD TO MOVE IT BETWEEN THE LIBRARY AND THE DECK", 0f, 270f);
-		EditorPlace(editor.numberEditorHelpLabel, "TAP A NUMERAL TO MOVE IT. A DECK HOLDS 9 NUMERALS", 0f, 270f).gameObject.SetActive(false);
+		editor.helpLabel = EditorLabel(root, "helpLabel", "TAP A CARD TO MOVE IT BETWEEN THE LIBRARY AND THE DECK", 0f, 270f);
+		editor.numberEditorHelpLabel = EditorLabel(root, "numberEditorHelpLabel", "TAP A NUMERAL TO MOVE IT. A DECK HOLDS 9 NUMERALS", 0f, 270f);
+		editor.numberEditorHelpLabel.gameObject.SetActive(false);
 
 		editor.sortButton = EditorButton(root, "sortButton", "SORT", -320f, deckEditorButtonsY);
 		editor.sortIndicatorDutyGO = EditorSortIndicator(editor.sortButton, "sortIndicatorDutyGO", "ROLE");
@@ -89,8 +84,7 @@ public static partial class Scene
 	/// </summary>
 	static void BuildDeckEditorPopups(DeckEditor editor)
 	{
-		editor.popupContainer = Child<UIButton>(editor.gameObject, "popupContainer");
-		editor.popupContainer.transform.localPosition = new Vector3(0f, 0f, -40f);
+		editor.popupContainer = Part<UIButton>(editor.gameObject, "popupContainer", 0f, 0f, -40f);
 		editor.popupContainer.SetSize(980f, 660f);
 		GameObject backdrop = editor.popupContainer.gameObject;
 
@@ -107,8 +101,7 @@ public static partial class Scene
 		editor.loadDeckCancelButton = EditorButton(editor.loadDeckPopupContainer, "loadDeckCancelButton", "CANCEL", 0f, -60f);
 
 		editor.loadChosenDeckPopupContainer = EditorPopup(backdrop, "loadChosenDeckPopupContainer");
-		editor.loadChosenDeckLabel = EditorPlace(Child<SpriteText>(editor.loadChosenDeckPopupContainer, "loadChosenDeckLabel"),
-			DeckEditor.defaultLoadChosenDeckLabelText, 0f, 40f);
+		editor.loadChosenDeckLabel = EditorLabel(editor.loadChosenDeckPopupContainer, "loadChosenDeckLabel", DeckEditor.defaultLoadChosenDeckLabelText, 0f, 40f);
 		editor.loadChosenDeckCancelButton = EditorButton(editor.loadChosenDeckPopupContainer, "loadChosenDeckCancelButton", "CANCEL", -80f, -60f);
 		editor.loadChosenDeckOkButton = EditorButton(editor.loadChosenDeckPopupContainer, "loadChosenDeckOkButton", "OK", 80f, -60f);
 
@@ -121,14 +114,12 @@ public static partial class Scene
 	/// </summary>
 	static void BuildDeckEditorOverview(DeckEditor editor)
 	{
-		editor.overviewOverlayButton = Child<UIButton>(editor.gameObject, "overviewOverlayButton");
-		editor.overviewOverlayButton.transform.localPosition = new Vector3(0f, 0f, -50f);
+		editor.overviewOverlayButton = Part<UIButton>(editor.gameObject, "overviewOverlayButton", 0f, 0f, -50f);
 		editor.overviewOverlayButton.SetSize(980f, 660f);
 		editor.overviewSprites = new PackedSprite[7];
 		for (int i = 0; i < editor.overviewSprites.Length; i++)
 		{
-			editor.overviewSprites[i] = Child<PackedSprite>(editor.overviewOverlayButton.gameObject, "overview" + (i + 1));
-			editor.overviewSprites[i].transform.localPosition = new Vector3(0f, 0f, -1f);
+			editor.overviewSprites[i] = Part<PackedSprite>(editor.overviewOverlayButton.gameObject, "overview" + (i + 1), 0f, 0f);
 		}
 		editor.overviewOverlayButton.gameObject.SetActive(false);
 	}
@@ -183,9 +174,8 @@ public static partial class Scene
 	/// </summary>
 	static PackedSprite EditorBlankCard(GameObject parent, string name, int copy, float width, float height, float y)
 	{
-		PackedSprite sprite = Child<PackedSprite>(parent, name);
+		PackedSprite sprite = Part<PackedSprite>(parent, name, 3f * copy, y + 3f * copy, copy);
 		sprite.SetSize(width, height);
-		sprite.transform.localPosition = new Vector3(3f * copy, y + 3f * copy, copy);
 		sprite.Hide(true);
 		return sprite;
 	}
@@ -205,8 +195,7 @@ public static partial class Scene
 	/// </summary>
 	static UIScrollList EditorList(GameObject anchor, string name, float y, float itemSize)
 	{
-		UIScrollList list = Child<UIScrollList>(anchor, name);
-		list.transform.localPosition = new Vector3(0f, y, 0f);
+		UIScrollList list = Part<UIScrollList>(anchor, name, 0f, y, 0f);
 		list.itemSize = itemSize;
 		list.itemSpacing = 6f;
 		list.viewableArea = new Vector2(Screen.defaultWidth - 40f, itemSize + 20f);
@@ -215,51 +204,48 @@ public static partial class Scene
 
 	static BTButton EditorDeckBackground(GameObject root, string name, bool active)
 	{
-		BTButton background = Child<BTButton>(root, name);
-		background.transform.localPosition = new Vector3(0f, deckEditorDeckY, 5f);
+		BTButton background = Part<BTButton>(root, name, 0f, deckEditorDeckY, 5f);
 		background.gameObject.SetActive(active);
 		return background;
 	}
 
 	static GameObject EditorPopup(GameObject backdrop, string name)
 	{
-		GameObject popup = Child(backdrop, name, typeof(GameObject)).gameObject;
-		popup.transform.localPosition = new Vector3(0f, 0f, -1f);
+		GameObject popup = Group(backdrop, name, 0f, 0f);
 		popup.SetActive(false);
 		return popup;
 	}
 
 	static UIButton EditorButton(GameObject parent, string name, string text, float x, float y)
 	{
-		UIButton button = Child<UIButton>(parent, name);
+		UIButton button = Part<UIButton>(parent, name, x, y);
 		button.Text = text;
 		button.SetSize(120f, 40f);
-		button.transform.localPosition = new Vector3(x, y, -1f);
 		return button;
 	}
 
 	static GameObject EditorSortIndicator(UIButton sortButton, string name, string text)
 	{
-		SpriteText label = EditorPlace(Child<SpriteText>(sortButton.gameObject, name), text, 0f, 30f);
+		SpriteText label = EditorLabel(sortButton.gameObject, name, text, 0f, 30f);
 		label.gameObject.SetActive(false);
 		return label.gameObject;
 	}
 
 	static SpriteText EditorStat(GameObject panel, string name, string caption, float x)
 	{
-		EditorPlace(Child<SpriteText>(panel, caption), caption, x, 12f);
-		return EditorPlace(Child<SpriteText>(panel, name), "0", x, -12f);
+		EditorLabel(panel, caption, caption, x, 12f);
+		return EditorLabel(panel, name, "0", x, -12f);
 	}
 
 	static void EditorCaption(GameObject parent, string text, float y)
 	{
-		EditorPlace(Child<SpriteText>(parent, text), text, 0f, y);
+		EditorLabel(parent, text, text, 0f, y);
 	}
 
-	static SpriteText EditorPlace(SpriteText label, string text, float x, float y)
+	static SpriteText EditorLabel(GameObject parent, string name, string text, float x, float y)
 	{
+		SpriteText label = Part<SpriteText>(parent, name, x, y);
 		label.Text = text;
-		label.transform.localPosition = new Vector3(x, y, -1f);
 		return label;
 	}
 }

@@ -25,13 +25,13 @@ public static partial class Scene
 		menu.overlayButton = OptionsButton(menu.gameObject, "overlayButton", null, menu, "OverlayTapped", 0f, 0f);
 		GameObject overlay = menu.overlayButton.gameObject;
 
-		menu.NormalOptionsGO = Panel(overlay, "NormalOptionsGO", -1f);
+		menu.NormalOptionsGO = Group(overlay, "NormalOptionsGO", 0f, 0f);
 		BuildNormalOptions(menu, menu.NormalOptionsGO);
 
-		menu.DevOptionsGO = Panel(overlay, "DevOptionsGO", -1f);
+		menu.DevOptionsGO = Group(overlay, "DevOptionsGO", 0f, 0f);
 		BuildDevOptions(menu, menu.DevOptionsGO);
 
-		menu.CloudOptionsGO = Panel(overlay, "CloudOptionsGO", -2f);
+		menu.CloudOptionsGO = Group(overlay, "CloudOptionsGO", 0f, 0f, -2f);
 		menu.cloudOptionsOverlayButton = OptionsButton(menu.CloudOptionsGO, "cloudOptionsOverlayButton", null, menu, "CloudSyncCancelPressed", 0f, 0f);
 		menu.SaveToCloudButton = OptionsButton(menu.CloudOptionsGO, "SaveToCloudButton", "SAVE TO CLOUD", menu, "CloudSyncSavePressed", 0f, 20f);
 		menu.LoadFromCloudButton = OptionsButton(menu.CloudOptionsGO, "LoadFromCloudButton", "LOAD FROM CLOUD", menu, "CloudSyncLoadPressed", 0f, -20f);
@@ -65,7 +65,7 @@ public static partial class Scene
 		menu.PopupLoadFromCloudCancelButton = OptionsButton(menu.cloudLoadConfirmDialogGO, "PopupLoadFromCloudCancelButton", "CANCEL", menu, "PopupCancelTapped", 60f, -40f);
 
 		// The modal wait covers everything else; its okay button's method is set when shown.
-		menu.modalWaitPanelGO = Panel(overlay, "modalWaitPanelGO", -5f);
+		menu.modalWaitPanelGO = Group(overlay, "modalWaitPanelGO", 0f, 0f, -5f);
 		menu.modalWaitOverlayButton = Child<UIButton>(menu.modalWaitPanelGO, "modalWaitOverlayButton");
 		menu.modalWaitLabel = Child<SpriteText>(menu.modalWaitPanelGO, "modalWaitLabel");
 		menu.modalWaitLabel.Text = "UNKNOWN ERROR";
@@ -87,28 +87,21 @@ public static partial class Scene
 	/// </summary>
 	static void BuildNormalOptions(OptionsMenu menu, GameObject normal)
 	{
-		menu.MusicVolumeSlider = Child<UISlider>(normal, "MusicVolumeSlider");
-		menu.MusicVolumeSlider.Text = "MUSIC";
-		menu.MusicVolumeSlider.transform.localPosition = new Vector3(0f, 160f, -1f);
-		menu.SoundFXVolumeSlider = Child<UISlider>(normal, "SoundFXVolumeSlider");
-		menu.SoundFXVolumeSlider.Text = "SOUND FX";
-		menu.SoundFXVolumeSlider.transform.localPosition = new Vector3(0f, 120f, -1f);
-		menu.TurboModeToggleBtn = Child<UIStateToggleBtn>(normal, "TurboModeToggleBtn");
+		menu.MusicVolumeSlider = OptionsControl<UISlider>(normal, "MusicVolumeSlider", "MUSIC", 0f, 160f);
+		menu.SoundFXVolumeSlider = OptionsControl<UISlider>(normal, "SoundFXVolumeSlider", "SOUND FX", 0f, 120f);
+		menu.TurboModeToggleBtn = OptionsControl<UIStateToggleBtn>(normal, "TurboModeToggleBtn", "TURBO", 0f, 80f);
 		menu.TurboModeToggleBtn.scriptWithMethodToInvoke = menu;
 		menu.TurboModeToggleBtn.methodToInvoke = "TurboModeToggleTapped";
-		menu.TurboModeToggleBtn.Text = "TURBO";
-		menu.TurboModeToggleBtn.transform.localPosition = new Vector3(0f, 80f, -1f);
-		menu.TurboFlame = Child<PackedSprite>(menu.TurboModeToggleBtn.gameObject, "TurboFlame");
-		menu.TurboFlame.transform.localPosition = new Vector3(80f, 0f, -1f);
+		menu.TurboFlame = Part<PackedSprite>(menu.TurboModeToggleBtn.gameObject, "TurboFlame", 80f, 0f);
 
-		menu.ButtonWrapperBattle = Panel(normal, "ButtonWrapperBattle", -1f);
+		menu.ButtonWrapperBattle = Group(normal, "ButtonWrapperBattle", 0f, 0f);
 		menu.RestartButton = OptionsButton(menu.ButtonWrapperBattle, "RestartButton", "RESTART", menu, "RestartButtonTapped", -100f, 40f);
 		menu.QuitButton = OptionsButton(menu.ButtonWrapperBattle, "QuitButton", "QUIT", menu, "QuitButtonTapped", 100f, 40f);
 		menu.DrawAgainButton = OptionsButton(menu.ButtonWrapperBattle, "DrawAgainButton", "DRAW AGAIN", menu, "DrawAgainTapped", -100f, 0f);
 		menu.FeedbackButtonBattle = OptionsButton(menu.ButtonWrapperBattle, "FeedbackButtonBattle", "FEEDBACK", menu, "FeedbackButtonTapped", 100f, 0f);
 		menu.RateButtonBattle = OptionsButton(menu.ButtonWrapperBattle, "RateButtonBattle", "RATE", menu, "RateButtonTapped", 0f, -40f);
 
-		menu.ButtonWrapperOther = Panel(normal, "ButtonWrapperOther", -1f);
+		menu.ButtonWrapperOther = Group(normal, "ButtonWrapperOther", 0f, 0f);
 		menu.CreditsButton = OptionsButton(menu.ButtonWrapperOther, "CreditsButton", "CREDITS", menu, "ViewCreditsButtonTapped", -100f, 40f);
 		// Pointed at privacyInfoMgr by OptionsMenu.Awake.
 		menu.PrivacyButton = OptionsButton(menu.ButtonWrapperOther, "PrivacyButton", "PRIVACY", null, null, 100f, 40f);
@@ -127,22 +120,15 @@ public static partial class Scene
 	/// </summary>
 	static void BuildDevOptions(OptionsMenu menu, GameObject dev)
 	{
-		menu.UnlockAllEnemiesToggleBtn = Child<UIStateToggleBtn>(dev, "UnlockAllEnemiesToggleBtn");
-		menu.UnlockAllEnemiesToggleBtn.Text = "UNLOCK ALL ENEMIES";
-		menu.UnlockAllEnemiesToggleBtn.transform.localPosition = new Vector3(0f, 160f, -1f);
-		menu.PayAnyNumeralToggleBtn = Child<UIStateToggleBtn>(dev, "PayAnyNumeralToggleBtn");
-		menu.PayAnyNumeralToggleBtn.Text = "PAY ANY NUMERAL";
-		menu.PayAnyNumeralToggleBtn.transform.localPosition = new Vector3(0f, 120f, -1f);
-		menu.PacifistCommandersToggleBtn = Child<UIStateToggleBtn>(dev, "PacifistCommandersToggleBtn");
-		menu.PacifistCommandersToggleBtn.Text = "PACIFIST COMMANDERS";
-		menu.PacifistCommandersToggleBtn.transform.localPosition = new Vector3(0f, 80f, -1f);
-		menu.XPTextField = Child<UITextField>(dev, "XPTextField");
-		menu.XPTextField.transform.localPosition = new Vector3(0f, 40f, -1f);
+		menu.UnlockAllEnemiesToggleBtn = OptionsControl<UIStateToggleBtn>(dev, "UnlockAllEnemiesToggleBtn", "UNLOCK ALL ENEMIES", 0f, 160f);
+		menu.PayAnyNumeralToggleBtn = OptionsControl<UIStateToggleBtn>(dev, "PayAnyNumeralToggleBtn", "PAY ANY NUMERAL", 0f, 120f);
+		menu.PacifistCommandersToggleBtn = OptionsControl<UIStateToggleBtn>(dev, "PacifistCommandersToggleBtn", "PACIFIST COMMANDERS", 0f, 80f);
+		menu.XPTextField = OptionsControl<UITextField>(dev, "XPTextField", null, 0f, 40f);
 
-		menu.ButtonWrapperBattleDev = Panel(dev, "ButtonWrapperBattleDev", -1f);
+		menu.ButtonWrapperBattleDev = Group(dev, "ButtonWrapperBattleDev", 0f, 0f);
 		OptionsButton(menu.ButtonWrapperBattleDev, "VictoryNowButton", "VICTORY NOW", menu, "VictoryNowButtonTapped", -100f, 0f);
 		OptionsButton(menu.ButtonWrapperBattleDev, "SaveStateButton", "SAVE STATE", menu, "SaveStateButtonTapped", 100f, 0f);
-		menu.ButtonWrapperOtherDev = Panel(dev, "ButtonWrapperOtherDev", -1f);
+		menu.ButtonWrapperOtherDev = Group(dev, "ButtonWrapperOtherDev", 0f, 0f);
 		OptionsButton(menu.ButtonWrapperOtherDev, "FillLibraryButton", "FILL LIBRARY", menu, "FillLibraryButtonTapped", -100f, 0f);
 		OptionsButton(menu.ButtonWrapperOtherDev, "NukeLibraryButton", "NUKE LIBRARY", menu, "NukeLibraryButtonTapped", 100f, 0f);
 		OptionsButton(menu.ButtonWrapperOtherDev, "BattlefieldTestButton", "BATTLEFIELD TEST", menu, "BattlefieldTestButtonTapped", 0f, -40f);
@@ -153,21 +139,11 @@ public static partial class Scene
 	}
 
 	/// <summary>
-	/// An empty object at its parent's center, the given depth in front of it.
-	/// </summary>
-	static GameObject Panel(GameObject parent, string name, float z)
-	{
-		GameObject panel = Child(parent, name, typeof(GameObject)).gameObject;
-		panel.transform.localPosition = new Vector3(0f, 0f, z);
-		return panel;
-	}
-
-	/// <summary>
 	/// A dialog in front of the popup overlay, with its question.
 	/// </summary>
 	static GameObject Popup(GameObject parent, string name, string question)
 	{
-		GameObject popup = Panel(parent, name, -4f);
+		GameObject popup = Group(parent, name, 0f, 0f, -4f);
 		if (question != null)
 		{
 			Child<SpriteText>(popup, "question").Text = question;
@@ -176,16 +152,24 @@ public static partial class Scene
 	}
 
 	/// <summary>
+	/// A control at (x, y) on its parent, labelled when a label is given.
+	/// </summary>
+	static T OptionsControl<T>(GameObject parent, string name, string label, float x, float y) where T : EZControl
+	{
+		T control = Part<T>(parent, name, x, y);
+		if (label != null)
+		{
+			control.Text = label;
+		}
+		return control;
+	}
+
+	/// <summary>
 	/// A button at (x, y) on its parent, labelled when a label is given, calling the method.
 	/// </summary>
 	static UIButton OptionsButton(GameObject parent, string name, string label, MonoBehaviour script, string method, float x, float y)
 	{
-		UIButton button = Child<UIButton>(parent, name);
-		button.transform.localPosition = new Vector3(x, y, -1f);
-		if (label != null)
-		{
-			button.Text = label;
-		}
+		UIButton button = OptionsControl<UIButton>(parent, name, label, x, y);
 		if (script != null)
 		{
 			Wire(button, script, method);
@@ -216,8 +200,7 @@ public static partial class Scene
 		PrivacyInfoMgr privacy = new GameObject("PrivacyInfo").AddComponent<PrivacyInfoMgr>();
 		privacy.transform.position = new Vector3(0f, 0f, -95f);
 		privacy.EzUiBlocker = Child<UIButton>(privacy.gameObject, "EzUiBlocker");
-		privacy.privacyInfoCanvasGroup = Child<CanvasGroup>(privacy.EzUiBlocker.gameObject, "privacyInfoPanel");
-		privacy.privacyInfoCanvasGroup.transform.localPosition = new Vector3(0f, 0f, -1f);
+		privacy.privacyInfoCanvasGroup = Part<CanvasGroup>(privacy.EzUiBlocker.gameObject, "privacyInfoPanel", 0f, 0f);
 		GameObject panel = privacy.privacyInfoCanvasGroup.gameObject;
 		OptionsButton(panel, "policyLinkButton", "PRIVACY POLICY", privacy, "GoToPrivacyPolicy", 0f, 0f);
 		OptionsButton(panel, "closeButton", "CLOSE", privacy, "Hide", 0f, -40f);

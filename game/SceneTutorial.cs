@@ -3,11 +3,9 @@ using UnityEngine;
 
 public static partial class Scene
 {
-	/// <summary>SceneTutorial.cs: the tutorial manager's hint label (BuildBattlePrefab calls it
-	/// once BattleMgr's fields are wired).</summary>
-	static partial void BuildTutorial(BattleMgr battleMgr);
-
-	static partial void BuildTutorial(BattleMgr battleMgr)
+	/// <summary>The tutorial manager's hint label (BuildBattlePrefab calls it once BattleMgr's
+	/// fields are wired).</summary>
+	static void BuildTutorial(BattleMgr battleMgr)
 	{
 		TutorialMgr tutorial = Fill(battleMgr.tutorialMgr);
 		tutorial.hintLabel.transform.localPosition = new Vector3(0f, 0f, -65f);

@@ -38,16 +38,11 @@ public class CalculatorLogic : MonoBehaviour
 
 	public void Reset() {
 		StopAllCoroutines();
-		numeralsUsedThisTurn = 0;
 		_numeralCount = 0;
-		_isCalculord = false;
 		_numeralsEnabled = false;
-		foreach (Numeral numeral in cardHandNumbers.numerals) {
-			numeral.isUsed = false;
-		}
 		cardHandNumbers.calculordBonusButton.gameObject.SetActive(false);
 		cardHandNumbers.doubleCalculordBonusButton.gameObject.SetActive(false);
-		ClearSelection();
+		ResetAllNumerals();
 	}
 
 	#region ES2 Serialization

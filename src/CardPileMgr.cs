@@ -51,22 +51,8 @@ public class CardPileMgr : MonoBehaviour
 	/// </summary>
 	private void ReshuffleDiscards(Team team)
 	{
-		Transform discardTransform = DiscardGO(team).transform;
-		List<GameObject> taken = new List<GameObject>();
-		foreach (GameObject cardGO in discardPiles[team])
-		{
-			if (cardGO != null && cardGO.transform.parent == discardTransform && !taken.Contains(cardGO))
-			{
-				taken.Add(cardGO);
-			}
-		}
-		discardPiles[team].Clear();
-
-		foreach (GameObject cardGO in taken)
-		{
-			_drawPiles[team].Add(CardName(team, cardGO));
-			Recycle(team, cardGO);
-		}
+		_drawPiles[team].AddRange(DiscardNames(team));
+		ClearDiscards(team);
 		Shuffle(_drawPiles[team]);
 	}
 
@@ -104,15 +90,28 @@ public class CardPileMgr : MonoBehaviour
 
 	private void ClearDiscards(Team team)
 	{
-		Transform discardTransform = DiscardGO(team).transform;
-		foreach (GameObject cardGO in discardPiles[team])
+		foreach (GameObject cardGO in ParkedDiscards(team))
 		{
-			if (cardGO != null && cardGO.transform.parent == discardTransform)
-			{
-				Recycle(team, cardGO);
-			}
+			Recycle(team, cardGO);
 		}
 		discardPiles[team].Clear();
+	}
+
+	/// <summary>
+	/// The team's discards still parked under its discard object, each once.
+	/// </summary>
+	private List<GameObject> ParkedDiscards(Team team)
+	{
+		Transform discardTransform = DiscardGO(team).transform;
+		List<GameObject> parked = new List<GameObject>();
+		foreach (GameObject cardGO in discardPiles[team])
+		{
+			if (cardGO != null && cardGO.transform.parent == discardTransform && !parked.Contains(cardGO))
+			{
+				parked.Add(cardGO);
+			}
+		}
+		return parked;
 	}
 
 	private GameObject DiscardGO(Team team)
@@ -184,18 +183,7 @@ public class CardPileMgr : MonoBehaviour
 
 	private List<string> DiscardNames(Team team)
 	{
-		Transform discardTransform = DiscardGO(team).transform;
-		List<string> cardNames = new List<string>();
-		List<GameObject> counted = new List<GameObject>();
-		foreach (GameObject cardGO in discardPiles[team])
-		{
-			if (cardGO != null && cardGO.transform.parent == discardTransform && !counted.Contains(cardGO))
-			{
-				counted.Add(cardGO);
-				cardNames.Add(CardName(team, cardGO));
-			}
-		}
-		return cardNames;
+		return ParkedDiscards(team).ConvertAll(cardGO => CardName(team, cardGO));
 	}
 
 	private void RestoreDiscards(Team team, List<string> cardNames)

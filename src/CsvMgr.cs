@@ -23,9 +23,9 @@ public class CsvMgr : MonoBehaviour
 	public Dictionary<string, float> scoreAmountDict;
 
 	/// <summary>Owner of cards and numerals that never drop.</summary>
-	public const string NoOwner = "N/A";
+	const string NoOwner = "N/A";
 
-	Dictionary<string, CsvCard> _cardDict;
+	Dictionary<string, Card> _cardDict;
 	Dictionary<string, Ability> _abilityDict;
 	Dictionary<string, List<string>> _deckDict;
 	Dictionary<EnemyCommander, CommanderInfo> _commanderDict;
@@ -34,9 +34,9 @@ public class CsvMgr : MonoBehaviour
 
 	public void Awake()
 	{
+		LoadTactics();
 		LoadCards();
 		LoadAbilities();
-		LoadTactics();
 		LoadNumbers();
 		LoadDecks();
 		LoadCommanders();
@@ -48,25 +48,37 @@ public class CsvMgr : MonoBehaviour
 
 	#region Loading
 
+	/// <summary>
+	/// Reads each row into a CsvCard for the dev tools and a Card that GetCard duplicates. Tactic
+	/// texts must be read first.
+	/// </summary>
 	void LoadCards()
 	{
 		cards = new List<CsvCard>();
-		_cardDict = new Dictionary<string, CsvCard>();
+		_cardDict = new Dictionary<string, Card>();
 		foreach (Dictionary<string, string> row in ReadRows("cards"))
 		{
 			CsvCard csvCard = new CsvCard();
 			csvCard.name = row["name"];
-			csvCard.cost = ParseInt(row["cost"]);
-			csvCard.metaCost = ParseInt(row["meta_cost"]);
-			csvCard.attackPoints = ParseInt(row["ap"]);
-			csvCard.healthPoints = ParseInt(row["hp"]);
 			csvCard.role = row["role"];
-			csvCard.troopType = (Troop.Type)Enum.Parse(typeof(Troop.Type), row["type"]);
-			csvCard.troopSize = ParseInt(row["size"]);
-			csvCard.rarity = (CardRarity)Enum.Parse(typeof(CardRarity), row["rarity"]);
 			csvCard.owner = row["owner"];
-			csvCard.handPriority = (AI.HandPriority)ParseInt(row["hand_priority"]);
-			csvCard.abilityValues = new Dictionary<string, int>();
+			cards.Add(csvCard);
+
+			Card card = new Card();
+			card.code = csvCard.name;
+			card.cardName = csvCard.name;
+			card.cardDisplayName = csvCard.name;
+			card.cost = ParseInt(row["cost"]);
+			card.metaCost = ParseInt(row["meta_cost"]);
+			card.attackPoints = ParseInt(row["ap"]);
+			card.healthPoints = ParseInt(row["hp"]);
+			card.maxHealthPoints = card.healthPoints;
+			card.role = RoleFor(csvCard.role);
+			card.troopType = (Troop.Type)Enum.Parse(typeof(Troop.Type), row["type"]);
+			card.troopSize = ParseInt(row["size"]);
+			card.rarity = (CardRarity)Enum.Parse(typeof(CardRarity), row["rarity"]);
+			card.owner = csvCard.owner;
+			card.handPriority = (AI.HandPriority)ParseInt(row["hand_priority"]);
 			foreach (string entry in row["abilities"].Split(';'))
 			{
 				string ability = entry.Trim();
@@ -74,21 +86,39 @@ public class CsvMgr : MonoBehaviour
 				{
 					continue;
 				}
-				// "SPLASH 1" carries a value; a bare name is stored with -1, as Card.AddAbility does.
+				// "SPLASH 1" carries a value; a bare name keeps AddAbility's -1.
 				int space = ability.LastIndexOf(' ');
 				int value;
 				if (space > 0 && int.TryParse(ability.Substring(space + 1), out value))
 				{
-					csvCard.abilityValues[ability.Substring(0, space)] = value;
+					card.AddAbility(ability.Substring(0, space), value);
 				}
 				else
 				{
-					csvCard.abilityValues[ability] = -1;
+					card.AddAbility(ability);
 				}
 			}
-			csvCard.lanePriorities = ParseLanePriorities(row["lane_priorities"]);
-			cards.Add(csvCard);
-			_cardDict[csvCard.name] = csvCard;
+			card.lanePriorities = ParseLanePriorities(row["lane_priorities"]);
+			csvCard.lanePriorities = card.lanePriorities;
+			Dictionary<string, string> texts;
+			if (tacticDict.TryGetValue(csvCard.name, out texts))
+			{
+				card.tacticTextSmall = texts["small_card"];
+			}
+			_cardDict[csvCard.name] = card;
+		}
+	}
+
+	/// <summary>The CSV letter: "O" offensive, "P" push, "T" tactic, "S" structure.</summary>
+	static CardRole RoleFor(string letter)
+	{
+		switch (letter)
+		{
+			case "O": return CardRole.Offensive;
+			case "P": return CardRole.Push;
+			case "T": return CardRole.Tactic;
+			case "S": return CardRole.Structure;
+			default: return CardRole.None;
 		}
 	}
 
@@ -337,39 +367,13 @@ public class CsvMgr : MonoBehaviour
 	/// </summary>
 	public Card GetCard(string cardName)
 	{
-		CsvCard csvCard;
-		if (cardName == null || !_cardDict.TryGetValue(cardName, out csvCard))
+		Card card;
+		if (cardName == null || !_cardDict.TryGetValue(cardName, out card))
 		{
 			Debug.LogWarning("card not found: " + cardName);
 			return null;
 		}
-		Card card = new Card();
-		card.code = csvCard.name;
-		card.cardName = csvCard.name;
-		card.cardDisplayName = csvCard.name;
-		card.cost = csvCard.cost;
-		card.metaCost = csvCard.metaCost;
-		card.attackPoints = csvCard.attackPoints;
-		card.healthPoints = csvCard.healthPoints;
-		card.maxHealthPoints = csvCard.healthPoints;
-		card.role = csvCard.cardRole;
-		card.troopType = csvCard.troopType;
-		card.troopSize = csvCard.troopSize;
-		card.rarity = csvCard.rarity;
-		card.owner = csvCard.owner;
-		card.handPriority = csvCard.handPriority;
-		card.lanePriorities = csvCard.lanePriorities;
-		foreach (KeyValuePair<string, int> kvp in csvCard.abilityValues)
-		{
-			card.AddAbility(kvp.Key, kvp.Value);
-		}
-		Dictionary<string, string> texts;
-		if (tacticDict.TryGetValue(csvCard.name, out texts))
-		{
-			card.tacticTextSmall = texts["small_card"];
-			card.tacticTextBig = texts["big_card"];
-		}
-		return card;
+		return card.Duplicate();
 	}
 
 	/// <summary>Null for an unknown ability.</summary>
@@ -459,7 +463,7 @@ public class CsvMgr : MonoBehaviour
 		List<string> names = new List<string>();
 		foreach (CsvCard csvCard in cards)
 		{
-			if (csvCard.owner != NoOwner && (!nonCommonOnly || csvCard.rarity != CardRarity.Common))
+			if (csvCard.owner != NoOwner && (!nonCommonOnly || _cardDict[csvCard.name].rarity != CardRarity.Common))
 			{
 				names.Add(csvCard.name);
 			}
@@ -473,7 +477,7 @@ public class CsvMgr : MonoBehaviour
 		List<string> names = new List<string>();
 		foreach (CsvCard csvCard in cards)
 		{
-			if (csvCard.owner == owner && csvCard.rarity == rarity)
+			if (csvCard.owner == owner && _cardDict[csvCard.name].rarity == rarity)
 			{
 				names.Add(csvCard.name);
 			}

@@ -77,21 +77,12 @@ public class DeckMgr : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
-	/// <summary>Entries that are not whole numbers above 0 are left out.</summary>
 	public void SaveLibraryNumerals(List<string> numerals)
 	{
 		libraryNumeralIntDict = new Dictionary<int, int>();
 		foreach (string numeral in numerals)
 		{
-			int value;
-			if (int.TryParse(numeral, out value) && value > 0)
-			{
-				libraryNumeralIntDict[value] = (libraryNumeralIntDict.ContainsKey(value) ? libraryNumeralIntDict[value] : 0) + 1;
-			}
-			else
-			{
-				Debug.LogWarning("not a numeral: " + numeral);
-			}
+			AddNumeral(numeral);
 		}
 		SaveLibraryNumerals();
 	}
@@ -107,14 +98,14 @@ public class DeckMgr : MonoBehaviour
 	public void AddCardToNumeralLibrary(string numeral)
 	{
 		LoadLibrary();
-		int value;
-		if (!int.TryParse(numeral, out value) || value <= 0)
-		{
-			Debug.LogWarning("not a numeral: " + numeral);
-			return;
-		}
-		libraryNumeralIntDict[value] = (libraryNumeralIntDict.ContainsKey(value) ? libraryNumeralIntDict[value] : 0) + 1;
+		AddNumeral(numeral);
 		SaveLibraryNumerals();
+	}
+
+	void AddNumeral(string numeral)
+	{
+		int value = int.Parse(numeral);
+		libraryNumeralIntDict[value] = (libraryNumeralIntDict.ContainsKey(value) ? libraryNumeralIntDict[value] : 0) + 1;
 	}
 
 	void SaveLibraryNumerals()

@@ -11,7 +11,6 @@ using UnityEngine;
 /// </summary>
 public class Store : MonoBehaviour
 {
-	public SpriteText offerText;
 	/// <summary>The store's answer to a purchase.</summary>
 	public SpriteText answerText;
 	public UIButton buyButton;
@@ -21,11 +20,6 @@ public class Store : MonoBehaviour
 	{
 		answerText.Text = string.Empty;
 		Util.CenterOnScreen(gameObject);
-	}
-
-	public void Hide()
-	{
-		Util.MoveOffScreen(gameObject);
 	}
 
 	/// <summary>
@@ -39,7 +33,7 @@ public class Store : MonoBehaviour
 
 	public void CloseTapped()
 	{
-		Hide();
+		Util.MoveOffScreen(gameObject);
 		The.One.mainMenu.Show();
 	}
 }

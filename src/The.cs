@@ -56,7 +56,6 @@ public class The : MonoBehaviour
 	public FunctionMode functionMode;
 	public Title title;
 
-	// types that do exist in src:
 	public GameLogMgr gameLogMgr;
 	public CombatCardExpanded expandedCard;
 	public OptionsMenu optionsMenu;

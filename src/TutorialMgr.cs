@@ -176,13 +176,8 @@ public class TutorialMgr : MonoBehaviour
 	/// </summary>
 	void EnablePayControls()
 	{
-		Dashboard dashboard = The.One.battleMgr.dashboard;
-		dashboard.optionButton.controlIsEnabled = true;
-		dashboard.fightButton.controlIsEnabled = false;
-		dashboard.clearButton.controlIsEnabled = true;
-		dashboard.addButton.controlIsEnabled = true;
-		dashboard.subtractButton.controlIsEnabled = true;
-		dashboard.multiplyButton.controlIsEnabled = true;
+		The.One.battleMgr.dashboard.EnableAll();
+		The.One.battleMgr.dashboard.fightButton.controlIsEnabled = false;
 		The.One.battleMgr.calcLogic.EnableAllNumerals();
 		The.One.battleMgr.cardHand.EnableAllCards();
 	}

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,11 +12,6 @@ public class AITests
 {
 	BattleMgr bm;
 	Battlefield bf;
-
-	static void Run(string line)
-	{
-		Program.Command(line, TextWriter.Null);
-	}
 
 	/// <summary>
 	/// A fresh scene with the battle loaded against the commander, without starting it; the turn
@@ -71,19 +64,11 @@ public class AITests
 	[Fact]
 	public void YellowTurnShowsEachCardItPlaysThenHandsOverToThePlayer()
 	{
-		Application.persistentDataPath = Boot.NewDataFolder();
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
-		PlayerPrefs.Save();
-		Boot.Again(Application.persistentDataPath);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-		Run("tap MainMenu/CplKrak");
-		Run("tap BattleConfirm/okButton");
+		Boot.StartBattle(EnemyCommander.CplKrak, false);
 		bm = The.One.battleMgr;
 
 		List<Card> shown = new List<Card>();
-		for (int frame = 0; frame < 120 * 60 && !(bm.turnMgr.currentTeam == Team.BlueTeam && bm.turnMgr.phase == TurnManager.Phase.Deployment); frame++)
+		for (int frame = 0; frame < 120 * 60 && !Boot.IsPlayersTurn(); frame++)
 		{
 			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
 			{
@@ -91,7 +76,7 @@ public class AITests
 				Program.Wait(2f);
 				Assert.True(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
 				shown.Add(The.One.expandedCard.GetComponentInChildren<CombatCard>().card);
-				Run("tap TapToContinue/button");
+				Boot.Run("tap TapToContinue/button");
 			}
 			EngineLoop.Step();
 		}

@@ -6,140 +6,77 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A battle through the scene: from the main menu to the player's turn, playing a card, Fight,
-/// and a base falling; then the rules of the piles and the hand.
+/// A battle through the scene: from the main menu to the player's turn, playing a card and Fight
+/// (a base falling is driven by DebriefTests); then the rules of the piles and the hand.
 /// </summary>
 public class BattleTests
 {
-	const string HandPath = "Battle/Dashboard/DashboardBottom/CardHandBlue/CardHand";
-
 	static BattleMgr Battle
 	{
 		get { return The.One.battleMgr; }
 	}
 
-	static void Run(string line)
-	{
-		Boot.Run(line);
-	}
-
-	static void StartBattle(EnemyCommander commander, bool turbo)
-	{
-		Boot.StartBattle(commander, turbo);
-	}
-
-	static int RunUntil(Func<bool> condition, float seconds = 300f)
-	{
-		return Boot.RunUntil(condition, seconds);
-	}
-
-	static bool IsPlayersTurn()
-	{
-		return Boot.IsPlayersTurn();
-	}
-
-	static List<CombatCard> CardsInHand()
-	{
-		return Boot.CardsInHand();
-	}
-
 	[Fact]
-	public void BattleRunsFromTheDoorsToThePlayersFirstTurn()
+	public void BattleRunsFromTheDoorsToThePlayersTurnAndFightHandsItToTheComputerAndBack()
 	{
-		StartBattle(EnemyCommander.Fancybot, false);
-		int continues = RunUntil(IsPlayersTurn);
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		int continues = Boot.RunUntil(Boot.IsPlayersTurn);
 
 		Assert.True(continues > 0);
 		Assert.Equal(1, Battle.turnMgr.currentTurnCounts[2]);
 		Assert.Equal(0, Battle.turnMgr.currentTurnCounts[1]);
 		Assert.True(EngineLoop.IsOnScreen(Battle.gameObject));
-		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, CardsInHand().Count);
-		Assert.All(CardsInHand(), card => Assert.True(card.tapEnabled));
+		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, Boot.CardsInHand().Count);
+		Assert.All(Boot.CardsInHand(), card => Assert.True(card.tapEnabled));
 		Assert.NotEmpty(Battle.cardHandYellow.GetComponentsInChildren<CombatCardYellow>());
 		Assert.Equal(The.One.xpMgr.levelInfo.startingHealth, Battle.CommanderBlue.currentHp);
 		Assert.Equal("FANCYBOT idle", Battle.CommanderYellow.avatar.sprite.CurAnimName);
 		Assert.False(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
+
+		Boot.Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		Boot.RunUntil(() => Boot.IsPlayersTurn() && Battle.turnMgr.currentTurnCounts[1] == 1);
+		Assert.Equal(2, Battle.turnMgr.currentTurnCounts[2]);
+		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, Boot.CardsInHand().Count);
 	}
 
 	[Fact]
 	public void PaidCardPlaysIntoTheTappedLane()
 	{
-		StartBattle(EnemyCommander.Fancybot, true);
-		RunUntil(IsPlayersTurn);
-		CombatCard combatCard = CardsInHand().First(card => card.card.role != CardRole.Tactic && card.card.cost <= 9);
+		Boot.StartBattle(EnemyCommander.Fancybot, true);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		CombatCard combatCard = Boot.CardsInHand().First(card => card.card.role != CardRole.Tactic && card.card.cost <= 9);
 		string cardPath = EngineLoop.PathOf(combatCard.button.gameObject);
 		GameObject laneA = Battle.deploymentMgr.laneAButton.gameObject;
 
 		// Unpaid, the card stays in the hand.
-		Run("tap " + cardPath);
+		Boot.Run("tap " + cardPath);
 		Assert.False(EngineLoop.IsOnScreen(laneA));
-		Run("wait 1");
+		Boot.Run("wait 1");
 
 		Numeral numeral = Battle.calcLogic.cardHandNumbers.numerals.First(n => n.button.Text == combatCard.card.cost.ToString());
-		Run("tap " + EngineLoop.PathOf(numeral.gameObject));
+		Boot.Run("tap " + EngineLoop.PathOf(numeral.gameObject));
 		// Paid, a double tap still only shows the card.
-		Run("tap2 " + cardPath);
+		Boot.Run("tap2 " + cardPath);
 		Assert.True(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
 		Assert.False(EngineLoop.IsOnScreen(laneA));
 		Assert.Null(Battle.cardPileMgr.selectedCardGO);
-		Run("tap ExpandedCard/overlayButton");
-		Run("wait 1");
+		Boot.Run("tap ExpandedCard/overlayButton");
+		Boot.Run("wait 1");
 
-		Run("tap " + cardPath);
+		Boot.Run("tap " + cardPath);
 		Assert.True(EngineLoop.IsOnScreen(laneA));
 		Assert.Same(combatCard.gameObject, Battle.cardPileMgr.selectedCardGO);
 		Assert.Equal(combatCard.card.cardName, The.One.expandedCard.GetComponentInChildren<CombatCard>().card.cardName);
 
-		Run("tap Battle/DeploymentMgr/laneAButton");
-		RunUntil(() => Battle.cardPileMgr.selectedCardGO == null && IsPlayersTurn());
+		Boot.Run("tap Battle/DeploymentMgr/laneAButton");
+		Boot.RunUntil(() => Battle.cardPileMgr.selectedCardGO == null && Boot.IsPlayersTurn());
 		Assert.Contains(The.One.gameMgr.allTroopSprites, troop => troop.team == Team.BlueTeam && troop.zone.LaneID == LaneID.A
 			&& troop.card.cardName == combatCard.card.cardName);
-		Assert.DoesNotContain(combatCard, CardsInHand());
+		Assert.DoesNotContain(combatCard, Boot.CardsInHand());
 		Assert.Contains(combatCard.gameObject, Battle.cardPileMgr.discardPiles[Team.BlueTeam]);
 		Assert.True(Battle.scoreMgr.currentScore > 0);
 		Assert.False(EngineLoop.IsOnScreen(laneA));
-		Assert.True(CardsInHand().All(card => card.tapEnabled));
-	}
-
-	[Fact]
-	public void FightHandsTheTurnToTheComputerAndBack()
-	{
-		StartBattle(EnemyCommander.Stardog, true);
-		RunUntil(IsPlayersTurn);
-		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
-		RunUntil(() => IsPlayersTurn() && Battle.turnMgr.currentTurnCounts[1] == 1);
-		Assert.Equal(2, Battle.turnMgr.currentTurnCounts[2]);
-		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, CardsInHand().Count);
-	}
-
-	[Fact]
-	public void YellowBaseFallingOpensTheVictoryDebrief()
-	{
-		StartBattle(EnemyCommander.Fancybot, true);
-		RunUntil(IsPlayersTurn);
-		Battle.CommanderYellow.currentHp = 0;
-		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
-		RunUntil(() => EngineLoop.IsOnScreen(The.One.debrief.gameObject));
-
-		Assert.True(The.One.gameMgr.isGameOver);
-		Assert.True(The.One.debrief.victoryGO.activeSelf);
-		Assert.False(EngineLoop.IsOnScreen(Battle.gameObject));
-		Assert.Equal("FANCYBOT defeated", Battle.CommanderYellow.avatar.sprite.CurAnimName);
-	}
-
-	[Fact]
-	public void PlayerBaseFallingOpensTheDefeatDebrief()
-	{
-		StartBattle(EnemyCommander.Fancybot, true);
-		RunUntil(IsPlayersTurn);
-		Battle.CommanderBlue.currentHp = 1;
-		Battle.CommanderBlue.StartCoroutine(Battle.CommanderBlue.Damage(3));
-		RunUntil(() => EngineLoop.IsOnScreen(The.One.debrief.gameObject));
-
-		Assert.True(The.One.gameMgr.isGameOver);
-		Assert.True(The.One.debrief.defeatGO.activeSelf);
-		Assert.False(The.One.debrief.victoryGO.activeSelf);
-		Assert.False(Battle.dashboard.fightButton.controlIsEnabled);
+		Assert.True(Boot.CardsInHand().All(card => card.tapEnabled));
 	}
 
 	/// <summary>
@@ -199,14 +136,14 @@ public class BattleTests
 		StarterPiles();
 		Battle.StartCoroutine(Battle.cardHand.Deal());
 		Program.Wait(1f);
-		Assert.Equal(4, CardsInHand().Count);
+		Assert.Equal(4, Boot.CardsInHand().Count);
 
 		The.One.persistenceMgr.xp = The.One.csvMgr.GetLevel(4).xp;
 		The.One.xpMgr.RefreshLevelInfo();
-		List<CombatCard> before = CardsInHand();
+		List<CombatCard> before = Boot.CardsInHand();
 		Battle.StartCoroutine(Battle.cardHand.Deal());
 		Program.Wait(1f);
-		Assert.Equal(5, CardsInHand().Count);
-		Assert.Subset(new HashSet<CombatCard>(CardsInHand()), new HashSet<CombatCard>(before));
+		Assert.Equal(5, Boot.CardsInHand().Count);
+		Assert.Subset(new HashSet<CombatCard>(Boot.CardsInHand()), new HashSet<CombatCard>(before));
 	}
 }

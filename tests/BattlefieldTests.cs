@@ -98,7 +98,7 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void PushTroopPushesTheChainAndTheFrontShoots()
+	public void PushTroopPushesTheChainAndTheFrontShootsButAStructureHolds()
 	{
 		// animated, on the laid-out board
 		The.One.persistenceMgr.isTurboMode = false;
@@ -107,6 +107,8 @@ public class BoardTests
 		TroopSprite grunt = Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Blue1);
 		TroopSprite first = Place(Team.YellowTeam, "SMC GRUNT", LaneID.A, ZoneID.Midway);
 		TroopSprite second = Place(Team.YellowTeam, "SMC GRUNT", LaneID.A, ZoneID.Yellow1);
+		TroopSprite pillbugB = Place(Team.BlueTeam, "COSMIUM PILLBUG", LaneID.B, ZoneID.Blue1);
+		TroopSprite bunker = Place(Team.YellowTeam, "SHADOW BUNKER", LaneID.B, ZoneID.Midway);
 		Turn(Team.BlueTeam);
 		Assert.Same(pillbug, Z(LaneID.A, ZoneID.Blue1).Occupant);
 		Assert.Same(grunt, Z(LaneID.A, ZoneID.Midway).Occupant);
@@ -117,15 +119,8 @@ public class BoardTests
 		Assert.Same(The.One.troopPool.transform, first.transform.parent);
 		Assert.Equal(2, second.troop.healthPoints);
 		Assert.Equal(Z(LaneID.A, ZoneID.Midway).transform.position.x, grunt.transform.position.x);
-	}
-
-	[Fact]
-	public void StructureHoldsAgainstAPush()
-	{
-		TroopSprite pillbug = Place(Team.BlueTeam, "COSMIUM PILLBUG", LaneID.B, ZoneID.Blue1);
-		TroopSprite bunker = Place(Team.YellowTeam, "SHADOW BUNKER", LaneID.B, ZoneID.Midway);
-		Turn(Team.BlueTeam);
-		Assert.Same(pillbug, Z(LaneID.B, ZoneID.Blue1).Occupant);
+		// a structure is not pushed; the pillbug only shoots it
+		Assert.Same(pillbugB, Z(LaneID.B, ZoneID.Blue1).Occupant);
 		Assert.Same(bunker, Z(LaneID.B, ZoneID.Midway).Occupant);
 		Assert.Equal(8, bunker.troop.healthPoints);
 	}

@@ -32,20 +32,33 @@ public static class Boot
 	}
 
 	/// <summary>
+	/// A player past the tutorial, with the given prefs set too, taps the title of a fresh data
+	/// folder: the main menu shows.
+	/// </summary>
+	public static string ToMainMenu(bool dev = false, Action prefs = null)
+	{
+		string dir = NewDataFolder();
+		Application.persistentDataPath = dir;
+		PlayerPrefs.SetInt("tutorial_complete", 1);
+		prefs?.Invoke();
+		PlayerPrefs.Save();
+		Again(dir, dev);
+		Run("wait 1");
+		Run("tap Title/overlayButton");
+		return dir;
+	}
+
+	/// <summary>
 	/// A player past the tutorial with every commander open picks the commander on the main menu
 	/// and confirms the fight.
 	/// </summary>
 	public static string StartBattle(EnemyCommander commander, bool turbo, bool dev = false)
 	{
-		string dir = NewDataFolder();
-		Application.persistentDataPath = dir;
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
-		PlayerPrefs.SetInt("player1_turbo_mode", turbo ? 1 : 0);
-		PlayerPrefs.Save();
-		Again(dir, dev);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
+		string dir = ToMainMenu(dev, () =>
+		{
+			PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
+			PlayerPrefs.SetInt("player1_turbo_mode", turbo ? 1 : 0);
+		});
 		Run("tap MainMenu/" + commander);
 		Run("tap BattleConfirm/okButton");
 		return dir;

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,25 +33,18 @@ public class CalculatorTests
 
 	static string Run(params string[] commands)
 	{
-		StringWriter output = new StringWriter();
-		foreach (string command in commands)
-		{
-			Program.Command(command, output);
-		}
-		return output.ToString();
+		return StartTests.Run(commands);
 	}
 
 	/// <summary>Taps the numerals holding these values, with an operator ("+", "-", "x") between.</summary>
 	static string Enter(params string[] keys)
 	{
-		StringWriter output = new StringWriter();
-		foreach (string key in keys)
+		return Run(keys.Select(key =>
 		{
 			string op = key == "+" ? "addButton" : key == "-" ? "subtractButton" : key == "x" ? "multiplyButton" : null;
 			int i = op == null ? int.Parse(key) - 1 : 0;
-			Program.Command(op != null ? "tap " + Right + op + "/uiButton" : "tap " + Numbers + "projector" + i + "/Numeral" + i, output);
-		}
-		return output.ToString();
+			return op != null ? "tap " + Right + op + "/uiButton" : "tap " + Numbers + "projector" + i + "/Numeral" + i;
+		}).ToArray());
 	}
 
 	static bool Shown(int value)
@@ -161,7 +153,7 @@ public class CalculatorTests
 	}
 
 	[Fact]
-	public void AValueOtherThanTheCostPaysNoCard()
+	public void AValueOtherThanTheCostPaysNoCardUnlessPayAnyNumeralIsOn()
 	{
 		BlueDeployment();
 		CombatCard combatCard = DealOneCard();
@@ -173,15 +165,9 @@ public class CalculatorTests
 		Run("tap " + cardPath, "wait 1");
 		Assert.Null(_battleMgr.cardPileMgr.selectedCardGO);
 		Assert.Equal((combatCard.card.cost + 1).ToString(), _calc.valueLabel.Text);
-	}
 
-	[Fact]
-	public void PayAnyNumeralLetsAnyValuePay()
-	{
-		BlueDeployment();
-		CombatCard combatCard = DealOneCard();
 		The.One.persistenceMgr.payAnyNumeral = true;
-		Run("tap " + EngineLoop.PathOf(combatCard.button.gameObject));
+		Run("tap " + cardPath);
 		Assert.Equal(combatCard.gameObject, _battleMgr.cardPileMgr.selectedCardGO);
 	}
 
@@ -268,5 +254,4 @@ public class CalculatorTests
 		Enter("9", "x", "8", "x", "7");
 		Assert.Equal("504", _calc.valueLabel.Text);
 	}
-
 }

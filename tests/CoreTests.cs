@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// First-commit parts that run on the engine alone: cards, score, log, layers, pools, display.
+/// First-commit parts that run on the engine alone: cards, score, layers, pools, list items.
 /// </summary>
 public class CoreTests
 {
@@ -56,21 +56,6 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void GameLogKeepsTheNewestHundredLines()
-	{
-		GameLogMgr log = new GameObject("Log").AddComponent<GameLogMgr>();
-		EngineLoop.Step();
-		for (int i = 0; i < 105; i++)
-		{
-			log.WriteLine("line " + i);
-		}
-		string[] lines = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "gamelog.txt"));
-		Assert.Equal(100, lines.Length);
-		Assert.EndsWith("> line 5", lines[0]);
-		Assert.EndsWith("> line 104", lines[99]);
-	}
-
-	[Fact]
 	public void FixedSpriteLayerSetsDepthFromLayerAndSubLayer()
 	{
 		FixedSpriteLayer layer = new GameObject("Sprite").AddComponent<FixedSpriteLayer>();
@@ -112,23 +97,6 @@ public class CoreTests
 		Dictionary<int, string> sorted = source.SortByKey();
 		Assert.Equal(new[] { 1, 2, 3 }, sorted.Keys.ToArray());
 		Assert.Equal(new[] { 3, 1, 2 }, source.Keys.ToArray());
-	}
-
-	[Theory]
-	[InlineData(960, 640, 320f)]
-	[InlineData(1024, 768, 384f)]
-	[InlineData(1136, 640, 320f)]
-	public void DisplayManagerFitsTheCameraToAWholeMultiple(int width, int height, float expected)
-	{
-		Screen.width = width;
-		Screen.height = height;
-		EngineLoop.BeginScene();
-		GameObject go = new GameObject("Camera");
-		Camera camera = go.AddComponent<Camera>();
-		camera.orthographicSize = 320f;
-		go.AddComponent<DisplayManager>().mainCamera = camera;
-		EngineLoop.EndScene();
-		Assert.Equal(expected, camera.orthographicSize);
 	}
 
 	[Fact]

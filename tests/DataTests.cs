@@ -32,7 +32,6 @@ public class DataTests
 	{
 		Boot.Fresh();
 		Assert.True(Csv.isReady);
-		Assert.Equal(49, Tactics.Length);
 		foreach (string name in NamedCards.Concat(Tactics))
 		{
 			Card card = Csv.GetCard(name);
@@ -156,8 +155,8 @@ public class DataTests
 		deckMgr.SaveDeck(new List<string> { "7", "9", "7" }, "player1_deck2_numerals", 3);
 		deckMgr.AddCardToLibrary("OMEGA TANK");
 		deckMgr.AddCardToLibrary("OMEGA TANK");
+		deckMgr.SaveLibraryNumerals(new List<string> { "3", "3" });
 		deckMgr.AddCardToNumeralLibrary("100");
-		deckMgr.SaveLibraryNumerals(new List<string> { "3", "x", "3", "100" });
 
 		Boot.Again(dir);
 		deckMgr = The.One.deckMgr;

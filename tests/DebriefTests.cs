@@ -6,26 +6,16 @@ using Xunit;
 
 /// <summary>
 /// The debrief after a battle (drops, points, medals, XP, level-ups) and the store stand-in it
-/// opens: won and lost battles, then the debrief started directly as the dev option "victory now"
-/// starts it.
+/// opens: won and lost battles, then the debrief started by the dev option "victory now".
 /// </summary>
 public class DebriefTests
 {
 	static Debrief Debrief => Scene.the.debrief;
 
-	static string Run(string command)
-	{
-		StringWriter output = new StringWriter();
-		Program.Command(command, output);
-		return output.ToString();
-	}
-
-	/// <summary>Wins against Shadow Nerd as "victory now" does and waits until the results are in.</summary>
+	/// <summary>Wins against Shadow Nerd through the dev option "victory now" and waits until the results are in.</summary>
 	static void Win()
 	{
-		Scene.the.gameMgr.opposingCommander = EnemyCommander.ShadowNerd;
-		Util.MoveOffParent(The.One.battleMgr.gameObject);
-		Debrief.StartCoroutine(Debrief.Victory());
+		The.One.optionsMenu.VictoryNowButtonTapped();
 		EngineLoop.Run(12f);
 	}
 
@@ -41,39 +31,13 @@ public class DebriefTests
 	#region Jobs
 
 	/// <summary>
-	/// A battle against the commander, picked on the main menu by a player past the tutorial (turbo
-	/// on), up to the player's first turn.
+	/// A battle against the commander, picked on the main menu (turbo on), up to the player's first turn.
 	/// </summary>
 	static BattleMgr StartBattle(EnemyCommander commander)
 	{
-		Application.persistentDataPath = Boot.NewDataFolder();
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
-		PlayerPrefs.SetInt("player1_turbo_mode", 1);
-		PlayerPrefs.Save();
-		Boot.Again(Application.persistentDataPath);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-		Run("tap MainMenu/" + commander);
-		Run("tap BattleConfirm/okButton");
-		BattleMgr battle = The.One.battleMgr;
-		RunUntil(() => battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
-			&& battle.dashboard.fightButton.controlIsEnabled);
-		return battle;
-	}
-
-	/// <summary>Runs frames until the condition holds, tapping to continue when asked.</summary>
-	static void RunUntil(System.Func<bool> condition)
-	{
-		for (int frame = 0; frame < 120 * 60 && !condition(); frame++)
-		{
-			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
-			{
-				Run("tap TapToContinue/button");
-			}
-			EngineLoop.Step();
-		}
-		Assert.True(condition());
+		Boot.StartBattle(commander, true);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		return The.One.battleMgr;
 	}
 
 	[Fact]
@@ -82,8 +46,8 @@ public class DebriefTests
 		BattleMgr battle = StartBattle(EnemyCommander.Fancybot);
 		int copiesBefore = LibraryCopies();
 		battle.CommanderYellow.currentHp = 0;
-		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
-		RunUntil(() => OnScreen(Debrief.MainMenuButton));
+		StartTests.Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		Boot.RunUntil(() => OnScreen(Debrief.MainMenuButton));
 
 		Assert.True(OnScreen(Debrief.defeatedPortraits[(int)EnemyCommander.Fancybot]));
 		Assert.False(Debrief.defeatGO.activeSelf);
@@ -107,7 +71,7 @@ public class DebriefTests
 		Assert.Equal("2", Debrief.levelUpNewLevelText.Text);
 		Assert.Equal("+1 STARTING HEALTH", Debrief.levelUpLootText.Text);
 
-		Assert.Equal("", Run("tap Debrief/victoryGO/MainMenuButton"));
+		Assert.Equal("", StartTests.Run("tap Debrief/victoryGO/MainMenuButton"));
 		EngineLoop.Run(1f);
 		Assert.True(OnScreen(The.One.mainMenu));
 		Assert.Equal("LEVEL 2", The.One.mainMenu.levelLabel.Text);
@@ -121,7 +85,10 @@ public class DebriefTests
 		BattleMgr battle = StartBattle(EnemyCommander.Fancybot);
 		battle.CommanderBlue.currentHp = 1;
 		battle.CommanderBlue.StartCoroutine(battle.CommanderBlue.Damage(3));
-		RunUntil(() => OnScreen(Debrief));
+		Boot.RunUntil(() => OnScreen(Debrief));
+		Assert.True(The.One.gameMgr.isGameOver);
+		Assert.False(battle.dashboard.fightButton.controlIsEnabled);
+		Assert.False(EngineLoop.IsOnScreen(battle.gameObject));
 		EngineLoop.Run(4f);
 
 		Assert.True(OnScreen(Debrief.victoriousPortraits[(int)EnemyCommander.Fancybot]));
@@ -129,7 +96,7 @@ public class DebriefTests
 		Assert.Equal("YOU HAVE BEEN OUT-COMPUTED.", Debrief.avatarSpeechText.Text);
 		Assert.Equal(0, Scene.the.persistenceMgr.xp);
 
-		Assert.Equal("", Run("tap Debrief/defeatGO/tapAnywhereButton"));
+		Assert.Equal("", StartTests.Run("tap Debrief/defeatGO/tapAnywhereButton"));
 		EngineLoop.Run(1f);
 		Assert.True(OnScreen(The.One.mainMenu));
 		Assert.Equal(0, EngineLoop.errorCount);
@@ -140,14 +107,14 @@ public class DebriefTests
 	{
 		Boot.Fresh();
 		Win();
-		Assert.Equal("", Run("tap Debrief/victoryGO/lootGO/clubButton/FunClubJoinButton"));
+		Assert.Equal("", StartTests.Run("tap Debrief/victoryGO/lootGO/clubButton/FunClubJoinButton"));
 		EngineLoop.Run(1f);
 		Assert.True(OnScreen(Scene.the.store));
 
-		Run("tap Store/buyButton");
+		StartTests.Run("tap Store/buyButton");
 		Assert.Equal("NOT PAID: NOTHING WAS BOUGHT", Scene.the.store.answerText.Text);
 		Assert.Empty(Scene.the.persistenceMgr.ownedSkus);
-		Run("tap Store/closeButton");
+		StartTests.Run("tap Store/closeButton");
 		Assert.False(OnScreen(Scene.the.store));
 		Assert.True(OnScreen(The.One.mainMenu));
 		Assert.Equal(0, EngineLoop.errorCount);
@@ -158,7 +125,7 @@ public class DebriefTests
 	{
 		Boot.Fresh();
 		Win();
-		Assert.Equal("", Run("tap Debrief/victoryGO/MainMenuButton/deckEditorButton"));
+		Assert.Equal("", StartTests.Run("tap Debrief/victoryGO/MainMenuButton/deckEditorButton"));
 		EngineLoop.Run(1f);
 		Assert.True(OnScreen(The.One.deckEditor));
 		Assert.Equal(0, EngineLoop.errorCount);

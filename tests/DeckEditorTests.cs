@@ -21,31 +21,22 @@ public class DeckEditorTests
 	static UIScrollList NumeralDeck { get { return Editor.numeralDeckScrollList; } }
 	static UIScrollList NumeralLibrary { get { return Editor.numeralLibraryScrollList; } }
 
-	static void Run(string line)
-	{
-		Program.Command(line, TextWriter.Null);
-	}
-
 	/// <summary>
-	/// Boots a player past the tutorial; setup runs once the scene is up (the stored decks exist).
-	/// Without the overview the editor opens straight on deck 1.
+	/// A player past the tutorial on the main menu; setup runs once the scene is up (the stored
+	/// decks exist). Without the overview the editor opens straight on deck 1.
 	/// </summary>
 	static string Begin(bool overview = false, Action setup = null)
 	{
-		string dir = Boot.Fresh();
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_deck_editor_overview_step", overview ? 1 : 8);
+		string dir = Boot.ToMainMenu(prefs: () => PlayerPrefs.SetInt("player1_deck_editor_overview_step", overview ? 1 : 8));
 		setup?.Invoke();
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-		Run("wait 2");
+		Boot.Run("wait 2");
 		return dir;
 	}
 
 	static void Open()
 	{
-		Run("tap MainMenu/deckEditorButton");
-		Run("wait 1");
+		Boot.Run("tap MainMenu/deckEditorButton");
+		Boot.Run("wait 1");
 	}
 
 	static List<string> Names(UIScrollList list)
@@ -65,7 +56,7 @@ public class DeckEditorTests
 
 	static void TapCard(UIScrollList list, string cardName)
 	{
-		Run("tap " + EngineLoop.PathOf(Row(list, cardName).containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
+		Boot.Run("tap " + EngineLoop.PathOf(Row(list, cardName).containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
 	}
 
 	static List<string> Numerals(UIScrollList list)
@@ -76,7 +67,7 @@ public class DeckEditorTests
 	static void TapNumeral(UIScrollList list, string numeral)
 	{
 		int i = Numerals(list).IndexOf(numeral);
-		Run("tap " + EngineLoop.PathOf(((UIListItemContainer)list.GetItem(i)).GetComponentInChildren<UIButton>().gameObject));
+		Boot.Run("tap " + EngineLoop.PathOf(((UIListItemContainer)list.GetItem(i)).GetComponentInChildren<UIButton>().gameObject));
 	}
 
 	static string[] Stats()
@@ -92,7 +83,7 @@ public class DeckEditorTests
 	static readonly string[] roleOrder = { "COMMANDO", "COSMO CAT", "SECTION EIGHTER", "SMC GRUNT", "COSMIUM PILLBUG", "GUNG HO!", "MAN UP!" };
 
 	[Fact]
-	public void FirstVisitStepsThroughTheOverviewThenLoadsDeckOne()
+	public void FirstVisitStepsThroughTheOverviewThenLoadsDeckOneAndExitReturnsToTheMainMenu()
 	{
 		Begin(overview: true);
 		Open();
@@ -100,9 +91,9 @@ public class DeckEditorTests
 		{
 			Assert.Equal(new[] { "overview" + step }, Editor.overviewSprites.Where(Shows).Select(s => s.name));
 			Assert.Equal(0, Deck.Count);
-			Run("tap DeckEditor/overviewOverlayButton");
+			Boot.Run("tap DeckEditor/overviewOverlayButton");
 		}
-		Run("wait 1");
+		Boot.Run("wait 1");
 
 		Assert.False(Shows(Editor.overviewOverlayButton));
 		Assert.Equal(roleOrder, Names(Deck));
@@ -115,8 +106,12 @@ public class DeckEditorTests
 		Assert.True(Shows(Row(Deck, "MAN UP!").containerGO.GetComponentInChildren<CombatCard>()));
 		Assert.False(Shows(NumeralDeck));
 
-		// The step is kept: the next visit opens on the deck at once.
-		Run("tap DeckEditor/exitButton");
+		// Exit goes back to the main menu; the step is kept: the next visit opens on the deck at once.
+		Assert.True(The.One.starfield.isFlying);
+		Boot.Run("tap DeckEditor/exitButton");
+		Assert.Null(EngineLoop.FindPath("DeckEditor"));
+		Assert.False(The.One.starfield.isFlying);
+		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
 		Open();
 		Assert.False(Shows(Editor.overviewOverlayButton));
 		Assert.Equal(7, Deck.Count);
@@ -154,8 +149,8 @@ public class DeckEditorTests
 		};
 		foreach (var (indicator, order) in steps)
 		{
-			Run("tap DeckEditor/sortButton");
-			Run("wait 0.2");
+			Boot.Run("tap DeckEditor/sortButton");
+			Boot.Run("wait 0.2");
 			Assert.Equal(new[] { indicator.name }, Editor.sortButton.GetComponentsInChildren<SpriteText>().Select(s => s.name));
 			Assert.Equal(order, Names(Deck));
 		}
@@ -167,7 +162,7 @@ public class DeckEditorTests
 	{
 		Begin();
 		Open();
-		Run("tap DeckEditor/numberEditorButton");
+		Boot.Run("tap DeckEditor/numberEditorButton");
 		Assert.Equal(DeckEditor.State.NumberEditor, Editor.state);
 		Assert.True(Shows(NumeralDeck));
 		Assert.False(Shows(Deck));
@@ -182,7 +177,7 @@ public class DeckEditorTests
 		Assert.Empty(Numerals(NumeralLibrary));
 		Assert.Equal("123456789".Select(c => c.ToString()), Numerals(NumeralDeck).OrderBy(n => n));
 
-		Run("tap DeckEditor/backToDeckEditorButton");
+		Boot.Run("tap DeckEditor/backToDeckEditorButton");
 		Assert.Equal(DeckEditor.State.Default, Editor.state);
 		Assert.True(Shows(Deck));
 		Assert.False(Shows(NumeralDeck));
@@ -190,24 +185,32 @@ public class DeckEditorTests
 	}
 
 	[Fact]
-	public void SavedDeckLoadsAfterARestart()
+	public void SavedDeckWritesEveryCopyAndLoadsAfterARestart()
 	{
-		string dir = Begin();
+		string dir = Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
 		Open();
 		TapCard(Deck, "COSMO CAT");
-		Run("tap DeckEditor/numberEditorButton");
+		Boot.Run("tap DeckEditor/numberEditorButton");
 		TapNumeral(NumeralDeck, "9");
-		Run("tap DeckEditor/backToDeckEditorButton");
-		Run("tap DeckEditor/saveButton");
+		TapNumeral(NumeralLibrary, "5");
+		Boot.Run("tap DeckEditor/backToDeckEditorButton");
+		Boot.Run("tap DeckEditor/saveButton");
 		Assert.Equal(DeckEditor.State.Popup, Editor.state);
 		Assert.True(Shows(Editor.saveDeckOkButton));
-		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
+		Boot.Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
+		Dictionary<string, int> deck = The.One.deckMgr.LoadDeckAsCardDict("player1_deck1").ToDictionary(kvp => kvp.Key.cardName, kvp => kvp.Value);
+		Assert.Equal(3, deck["SMC GRUNT"]);
+		Assert.Equal(14, deck.Values.Sum());
+		Dictionary<int, int> numerals = The.One.deckMgr.LoadDeckAsIntDict("player1_deck1_numerals");
+		Assert.Equal(2, numerals[5]);
+		Assert.False(numerals.ContainsKey(9));
+		Assert.Equal(1, PlayerPrefs.GetInt("player1_deck1_edited", 0));
 
 		Boot.Again(dir);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-		Run("wait 2");
+		Boot.Run("wait 1");
+		Boot.Run("tap Title/overlayButton");
+		Boot.Run("wait 2");
 		Open();
 		Assert.Equal(roleOrder.Where(n => n != "COSMO CAT"), Names(Deck));
 		Assert.Equal(new[] { "COSMO CAT" }, Names(Library));
@@ -220,20 +223,20 @@ public class DeckEditorTests
 	{
 		Begin(setup: () => The.One.deckMgr.SaveDeck(new List<string> { "SMC GRUNT", "GUNG HO!", "SMC GRUNT" }, "player1_deck2", 3));
 		Open();
-		Run("tap DeckEditor/loadButton");
-		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
+		Boot.Run("tap DeckEditor/loadButton");
+		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
 		Assert.Equal(DeckEditor.State.PopupLoadConfirm, Editor.state);
 		Assert.StartsWith("Load Deck 2?", Editor.loadChosenDeckLabel.Text);
 
-		Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckCancelButton");
+		Boot.Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckCancelButton");
 		Assert.True(Shows(Editor.loadDeck2Button));
 		Assert.False(Shows(Editor.loadChosenDeckOkButton));
 		Assert.Equal(DeckEditor.defaultLoadChosenDeckLabelText, Editor.loadChosenDeckLabel.Text);
 		Assert.Equal(7, Deck.Count);
 
-		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
-		Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckOkButton");
-		Run("wait 0.2");
+		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck2Button");
+		Boot.Run("tap DeckEditor/popupContainer/loadChosenDeckPopupContainer/loadChosenDeckOkButton");
+		Boot.Run("wait 0.2");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
 		Assert.Equal(new[] { "SMC GRUNT", "GUNG HO!" }, Names(Deck));
 		Assert.Equal(new[] { "0", "2", "1", "3" }, Stats());
@@ -249,54 +252,42 @@ public class DeckEditorTests
 	{
 		Begin(overview: true);
 		Open();
-		Run("key Escape");
+		Boot.Run("key Escape");
 		Assert.Null(EngineLoop.FindPath("DeckEditor"));
 		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
 
 		PlayerPrefs.SetInt("player1_deck_editor_overview_step", 8);
 		Open();
-		Run("tap DeckEditor/saveButton");
-		Run("key Escape");
+		Boot.Run("tap DeckEditor/saveButton");
+		Boot.Run("key Escape");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
 
-		Run("tap DeckEditor/loadButton");
-		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck3Button");
-		Run("key Escape");
+		Boot.Run("tap DeckEditor/loadButton");
+		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck3Button");
+		Boot.Run("key Escape");
 		Assert.True(Shows(Editor.loadDeck3Button));
-		Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeckCancelButton");
+		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeckCancelButton");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
 
-		Run("tap DeckEditor/numberEditorButton");
-		Run("key Escape");
+		Boot.Run("tap DeckEditor/numberEditorButton");
+		Boot.Run("key Escape");
 		Assert.True(Shows(Editor.sortButton));
 		Assert.False(Shows(NumeralDeck));
 
 		// A double tap on a card shows its detail.
-		Run("tap2 " + EngineLoop.PathOf(Row(Deck, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
+		Boot.Run("tap2 " + EngineLoop.PathOf(Row(Deck, "COMMANDO").containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
 		Assert.True(Shows(The.One.expandedCard));
 		Assert.Equal(DeckEditor.State.CardDetail, Editor.state);
-		Run("key Escape");
+		Boot.Run("key Escape");
 		Assert.False(Shows(The.One.expandedCard));
 		Assert.Equal(DeckEditor.State.Default, Editor.state);
 		Assert.True(Shows(Editor.exitButton));
 
-		Run("key Escape");
+		Boot.Run("key Escape");
 		Assert.Null(EngineLoop.FindPath("DeckEditor"));
 		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
 		Assert.False(The.One.mainMenu.exitConfirm.overlayButton.gameObject.activeSelf);
 		Assert.Equal(0, EngineLoop.errorCount);
-	}
-
-	[Fact]
-	public void ExitReturnsToTheMainMenu()
-	{
-		Begin();
-		Open();
-		Assert.True(The.One.starfield.isFlying);
-		Run("tap DeckEditor/exitButton");
-		Assert.Null(EngineLoop.FindPath("DeckEditor"));
-		Assert.False(The.One.starfield.isFlying);
-		Assert.True(EngineLoop.IsOnScreen(EngineLoop.FindPath("MainMenu/deckEditorButton")));
 	}
 
 	[Fact]
@@ -311,18 +302,13 @@ public class DeckEditorTests
 				TapCard(Deck, name);
 			}
 		}
-		Run("tap DeckEditor/saveButton");
-		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
-		Run("tap DeckEditor/exitButton");
-		Run("tap MainMenu/Fancybot");
-		Run("tap BattleConfirm/okButton");
-		List<CombatCard> hand = new List<CombatCard>();
-		for (int frame = 0; frame < 60 * 60 && hand.Count < 3; frame++)
-		{
-			EngineLoop.Step();
-			hand = The.One.battleMgrExists ? The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().ToList() : hand;
-		}
-		Assert.Equal(new[] { "SMC GRUNT", "SMC GRUNT", "SMC GRUNT" }, hand.Select(c => c.card.cardName));
+		Boot.Run("tap DeckEditor/saveButton");
+		Boot.Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
+		Boot.Run("tap DeckEditor/exitButton");
+		Boot.Run("tap MainMenu/Fancybot");
+		Boot.Run("tap BattleConfirm/okButton");
+		Boot.RunUntil(() => The.One.battleMgrExists && Boot.CardsInHand().Count >= 3, 60f);
+		Assert.Equal(new[] { "SMC GRUNT", "SMC GRUNT", "SMC GRUNT" }, Boot.CardsInHand().Select(c => c.card.cardName));
 	}
 
 	[Fact]
@@ -348,7 +334,7 @@ public class DeckEditorTests
 	{
 		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
 		Open();
-		Run("tap DeckEditor/numberEditorButton");
+		Boot.Run("tap DeckEditor/numberEditorButton");
 		TapNumeral(NumeralLibrary, "5");
 		Assert.Equal(9, NumeralDeck.Count);
 		Assert.Equal(new[] { "5" }, Numerals(NumeralLibrary));
@@ -359,27 +345,6 @@ public class DeckEditorTests
 		TapNumeral(NumeralLibrary, "1");
 		Assert.Equal(new[] { "1" }, Numerals(NumeralLibrary));
 		Assert.Equal(9, NumeralDeck.Count);
-	}
-
-	[Fact]
-	public void SaveWritesEveryCopy()
-	{
-		Begin(setup: () => The.One.deckMgr.AddCardToNumeralLibrary("5"));
-		Open();
-		Run("tap DeckEditor/numberEditorButton");
-		TapNumeral(NumeralDeck, "1");
-		TapNumeral(NumeralLibrary, "5");
-		Run("tap DeckEditor/backToDeckEditorButton");
-		Run("tap DeckEditor/saveButton");
-		Run("tap DeckEditor/popupContainer/saveDeckPopupContainer/saveDeckOkButton");
-
-		Dictionary<string, int> deck = The.One.deckMgr.LoadDeckAsCardDict("player1_deck1").ToDictionary(kvp => kvp.Key.cardName, kvp => kvp.Value);
-		Assert.Equal(3, deck["SMC GRUNT"]);
-		Assert.Equal(15, deck.Values.Sum());
-		Dictionary<int, int> numerals = The.One.deckMgr.LoadDeckAsIntDict("player1_deck1_numerals");
-		Assert.Equal(2, numerals[5]);
-		Assert.False(numerals.ContainsKey(1));
-		Assert.Equal(1, PlayerPrefs.GetInt("player1_deck1_edited", 0));
 	}
 
 	[Fact]

@@ -19,16 +19,6 @@ public class DevTests
 		return StartTests.Run(commands);
 	}
 
-	static void ToMainMenu(bool dev, bool turbo = false)
-	{
-		string dir = Boot.NewDataFolder();
-		Application.persistentDataPath = dir;
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_turbo_mode", turbo ? 1 : 0);
-		Boot.Again(dir, dev);
-		Run("wait 2", "tap Title/overlayButton", "wait 0.5");
-	}
-
 	static void OpenDevOptions()
 	{
 		Run("tap MainMenu/optionsButton", "wait 0.2", "tap " + Normal + "DevOptionsButton", "wait 0.1");
@@ -36,7 +26,7 @@ public class DevTests
 
 	static void OpenBattlefieldTest()
 	{
-		ToMainMenu(true);
+		Boot.ToMainMenu(true);
 		OpenDevOptions();
 		Run("tap " + Dev + "ButtonWrapperOtherDev/BattlefieldTestButton", "wait 1");
 	}
@@ -46,12 +36,25 @@ public class DevTests
 		return The.One.battleMgr.battlefield.troopBucketGO.GetComponentsInChildren<TroopSprite>().Length;
 	}
 
-	[Fact]
-	public void DevTogglesAndTheXPFieldAreKeptWhenTheMenuCloses()
+	static bool Shown(string path)
 	{
-		ToMainMenu(true);
+		return EngineLoop.IsOnScreen(EngineLoop.FindPath(path));
+	}
+
+	[Fact]
+	public void DevPanelSwapsWithTheNormalOneAndKeepsItsTogglesAndXPWhenTheMenuCloses()
+	{
+		Boot.ToMainMenu(true, () => PlayerPrefs.SetInt("player1_xp", 500));
 		OpenDevOptions();
-		Run("toggle " + Dev + "UnlockAllEnemiesToggleBtn", "toggle " + Dev + "PayAnyNumeralToggleBtn",
+		Assert.Equal("500", The.One.optionsMenu.XPTextField.Text);
+		Assert.True(Shown(Dev + "ButtonWrapperOtherDev/FillLibraryButton"));
+		Assert.False(Shown(Dev + "ButtonWrapperBattleDev"));
+		Assert.False(Shown(Normal + "DevOptionsButton"));
+		Run("tap " + Dev + "BackToNormalOptionsButton");
+		Assert.True(Shown(Normal + "DevOptionsButton"));
+		Assert.False(Shown(Dev + "XPTextField"));
+
+		Run("tap " + Normal + "DevOptionsButton", "toggle " + Dev + "UnlockAllEnemiesToggleBtn", "toggle " + Dev + "PayAnyNumeralToggleBtn",
 			"toggle " + Dev + "PacifistCommandersToggleBtn", "type " + Dev + "XPTextField 5000", "tap OptionsMenu/overlayButton", "wait 0.2");
 		Assert.True(The.One.persistenceMgr.unlockAllEnemies);
 		Assert.True(The.One.persistenceMgr.payAnyNumeral);
@@ -60,12 +63,18 @@ public class DevTests
 		Assert.Equal(The.One.csvMgr.GetLevelForXP(5000).level, The.One.xpMgr.levelInfo.level);
 		Assert.True(The.One.xpMgr.levelInfo.level > 1);
 		Assert.DoesNotContain("LOCKED", Run("tap MainMenu/Fancybot", "tap BattleConfirm/cancelButton", "show MainMenu"));
+
+		// A non-numeric XP field stores zero.
+		OpenDevOptions();
+		Run("type " + Dev + "XPTextField lots", "tap OptionsMenu/overlayButton");
+		Assert.Equal(0, PlayerPrefs.GetInt("player1_xp", -1));
+		Assert.Equal(1, The.One.xpMgr.levelInfo.level);
 	}
 
 	[Fact]
 	public void FillAndNukeLibraryAskFirst()
 	{
-		ToMainMenu(true);
+		Boot.ToMainMenu(true);
 		int starter = The.One.deckMgr.LoadLibrary().Count;
 		OpenDevOptions();
 		Run("tap " + Dev + "ButtonWrapperOtherDev/FillLibraryButton");
@@ -143,7 +152,7 @@ public class DevTests
 	[Fact]
 	public void NoDevToolShowsWithoutDev()
 	{
-		ToMainMenu(false, true);
+		Boot.ToMainMenu(prefs: () => PlayerPrefs.SetInt("player1_turbo_mode", 1));
 		Assert.DoesNotContain("DEV OPTIONS", Run("tap MainMenu/optionsButton", "wait 0.2", "show OptionsMenu"));
 		Run("tap OptionsMenu/overlayButton", "tap MainMenu/SgtSlam", "tap BattleConfirm/okButton", "wait 6");
 		Assert.True(The.One.battleMgrExists);

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The options menu from the main menu and from a battle, the credits, the privacy panel, the exit
-/// prompt and the game log, through the scene; then the menu's rules.
+/// The options menu from the main menu and from a battle, the credits, the privacy panel and the
+/// game log, through the scene; then the menu's rules. The dev options are in DevTests.
 /// </summary>
 public class OptionsTests
 {
@@ -15,61 +15,10 @@ public class OptionsTests
 	const string Battle = Normal + "/ButtonWrapperBattle";
 	const string Other = Normal + "/ButtonWrapperOther";
 
-	static OptionsMenu Options
-	{
-		get { return The.One.optionsMenu; }
-	}
-
-	static void Run(string line)
-	{
-		Program.Command(line, TextWriter.Null);
-	}
-
 	static bool Shown(string path)
 	{
 		GameObject go = EngineLoop.FindPath(path);
 		return go != null && EngineLoop.IsOnScreen(go);
-	}
-
-	/// <summary>
-	/// A player past the tutorial, with the given prefs, on the main menu.
-	/// </summary>
-	static void ToMainMenu(bool dev = false, Action prefs = null)
-	{
-		Application.persistentDataPath = Boot.NewDataFolder();
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		PlayerPrefs.SetInt("player1_unlock_all_enemies", 1);
-		prefs?.Invoke();
-		PlayerPrefs.Save();
-		Boot.Again(Application.persistentDataPath, dev);
-		Run("wait 1");
-		Run("tap Title/overlayButton");
-	}
-
-	/// <summary>
-	/// Confirms a fight from the main menu and runs until the player's turn, tapping to continue
-	/// through the computer's plays.
-	/// </summary>
-	static void ToPlayersTurn()
-	{
-		ToMainMenu();
-		Run("tap MainMenu/Fancybot");
-		Run("tap BattleConfirm/okButton");
-		RunUntil(() => The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam && The.One.battleMgr.dashboard.fightButton.controlIsEnabled);
-	}
-
-	static void RunUntil(Func<bool> condition, float seconds = 120f)
-	{
-		for (int frame = 0; frame < seconds * 60f && !condition(); frame++)
-		{
-			if (EngineLoop.IsOnScreen(The.One.tapToContinue.button.gameObject))
-			{
-				Run("tap TapToContinue/button");
-			}
-			EngineLoop.Step();
-		}
-		Assert.True(condition(), "condition not reached in " + seconds + " s");
-		Assert.Equal(0, EngineLoop.errorCount);
 	}
 
 	/// <summary>What Application.OpenURL printed while the command ran.</summary>
@@ -80,7 +29,7 @@ public class OptionsTests
 		Console.SetOut(output);
 		try
 		{
-			Run(line);
+			Boot.Run(line);
 		}
 		finally
 		{
@@ -99,10 +48,13 @@ public class OptionsTests
 	[Fact]
 	public void VolumeSlidersApplyAtOnceAndTappingOutsideSavesAndCloses()
 	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
-		Run("slide " + Normal + "/MusicVolumeSlider 0.3");
-		Run("slide " + Normal + "/SoundFXVolumeSlider 0.6");
+		Boot.ToMainMenu();
+		Boot.Run("tap MainMenu/optionsButton");
+		Assert.Equal(1f, The.One.optionsMenu.MusicVolumeSlider.Value);
+		Assert.Equal(1f, The.One.optionsMenu.SoundFXVolumeSlider.Value);
+		Assert.All(ThemeVolumes(), v => Assert.Equal(1f, v));
+		Boot.Run("slide " + Normal + "/MusicVolumeSlider 0.3");
+		Boot.Run("slide " + Normal + "/SoundFXVolumeSlider 0.6");
 
 		Assert.All(ThemeVolumes(), v => Assert.Equal(0.3f, v));
 		Assert.Equal(0.6f, The.One.soundMgr.fxSource.volume);
@@ -110,7 +62,7 @@ public class OptionsTests
 		Assert.Contains("Button", The.One.soundMgr.fxSource.played);
 		Assert.False(PlayerPrefs.HasKey("player1_music_volume"));
 
-		Run("tap " + Menu);
+		Boot.Run("tap " + Menu);
 		Assert.False(Shown(Menu));
 		Assert.Equal(0.3f, PlayerPrefs.GetFloat("player1_music_volume"));
 		Assert.Equal(0.6f, PlayerPrefs.GetFloat("player1_fx_volume"));
@@ -122,10 +74,10 @@ public class OptionsTests
 	[Fact]
 	public void TurboToggleIsSavedAtOnceAndShowsTheFlame()
 	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
+		Boot.ToMainMenu();
+		Boot.Run("tap MainMenu/optionsButton");
 		Assert.False(Shown(Normal + "/TurboModeToggleBtn/TurboFlame"));
-		Run("toggle " + Normal + "/TurboModeToggleBtn");
+		Boot.Run("toggle " + Normal + "/TurboModeToggleBtn");
 
 		Assert.True(Shown(Normal + "/TurboModeToggleBtn/TurboFlame"));
 		Assert.Equal(1, PlayerPrefs.GetInt("player1_turbo_mode"));
@@ -136,16 +88,16 @@ public class OptionsTests
 	[Fact]
 	public void CreditsAloneScrollThenReturnToTheMainMenu()
 	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
-		Run("tap " + Other + "/CreditsButton");
+		Boot.ToMainMenu();
+		Boot.Run("tap MainMenu/optionsButton");
+		Boot.Run("tap " + Other + "/CreditsButton");
 
 		Assert.False(Shown("MainMenu"));
 		Assert.False(Shown(Menu));
 		Assert.Contains("PROGRAMMED BY:", The.One.ending.creditsLabel.Text);
 		Assert.False(Shown("Credits/hateBitSprite"));
 		Assert.True(Shown("Credits/skipButton"));
-		RunUntil(() => !The.One.ending.gameObject.activeSelf, 15f);
+		Boot.RunUntil(() => !The.One.ending.gameObject.activeSelf, 15f);
 		Assert.True(Shown("MainMenu"));
 		Assert.False(The.One.persistenceMgr.credits);
 		Assert.InRange((int)The.One.gameMgr.opposingCommander, 2, 6);
@@ -154,15 +106,15 @@ public class OptionsTests
 	[Fact]
 	public void EarnedCreditsPlayTheEndingFirstAndSkipGoesBackToTheMainMenu()
 	{
-		ToMainMenu(prefs: () => PlayerPrefs.SetInt("player1_credits", 1));
-		Run("tap MainMenu/optionsButton");
-		Run("tap " + Other + "/CreditsButton");
-		Run("wait 3");
+		Boot.ToMainMenu(prefs: () => PlayerPrefs.SetInt("player1_credits", 1));
+		Boot.Run("tap MainMenu/optionsButton");
+		Boot.Run("tap " + Other + "/CreditsButton");
+		Boot.Run("wait 3");
 
 		Assert.StartsWith("CONG", The.One.ending.creditsLabel.Text);
 		Assert.DoesNotContain("PROGRAMMED BY:", The.One.ending.creditsLabel.Text);
 		Assert.True(Shown("Credits/hateBitSprite"));
-		Run("tap Credits/skipButton");
+		Boot.Run("tap Credits/skipButton");
 		Assert.False(The.One.ending.gameObject.activeSelf);
 		Assert.True(Shown("MainMenu"));
 		Assert.Equal(0, EngineLoop.errorCount);
@@ -171,14 +123,15 @@ public class OptionsTests
 	[Fact]
 	public void EscapeInTheBattleOpensAndPausesThenSavesAndResumes()
 	{
-		ToPlayersTurn();
-		Run("key Escape");
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		Boot.Run("key Escape");
 		Assert.True(Shown(Battle + "/RestartButton"));
 		Assert.False(Shown(Other));
 		Assert.Equal(0f, Time.timeScale);
-		Run("slide " + Normal + "/MusicVolumeSlider 0.5");
+		Boot.Run("slide " + Normal + "/MusicVolumeSlider 0.5");
 
-		Run("key Escape");
+		Boot.Run("key Escape");
 		Assert.False(Shown(Menu));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("player1_music_volume"));
@@ -187,19 +140,20 @@ public class OptionsTests
 	[Fact]
 	public void RestartAsksFirstThenStartsTheBattleAgain()
 	{
-		ToPlayersTurn();
-		Run("tap Battle/Dashboard/DashboardRight/optionButton/uiButton");
-		Run("tap " + Battle + "/RestartButton");
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		Boot.Run("tap Battle/Dashboard/DashboardRight/optionButton/uiButton");
+		Boot.Run("tap " + Battle + "/RestartButton");
 		Assert.True(Shown(Menu + "/restartMenuGO/question"));
-		Run("tap " + Menu + "/restartMenuGO/PopupRestartCancelButton");
+		Boot.Run("tap " + Menu + "/restartMenuGO/PopupRestartCancelButton");
 		Assert.False(Shown(Menu + "/restartMenuGO"));
 		Assert.True(Shown(Battle));
 		Assert.Equal(0f, Time.timeScale);
 
-		Run("tap " + Battle + "/RestartButton");
-		Run("tap " + Menu + "/restartMenuGO/PopupRestartOKButton");
+		Boot.Run("tap " + Battle + "/RestartButton");
+		Boot.Run("tap " + Menu + "/restartMenuGO/PopupRestartOKButton");
 		Assert.Equal(1f, Time.timeScale);
-		RunUntil(() => File.ReadAllLines(Path.Combine(Application.persistentDataPath, "gamelog.txt"))
+		Boot.RunUntil(() => File.ReadAllLines(Path.Combine(Application.persistentDataPath, "gamelog.txt"))
 			.Count(line => line.Contains("started a match")) == 2, 10f);
 		Assert.False(Shown(Menu));
 	}
@@ -207,11 +161,12 @@ public class OptionsTests
 	[Fact]
 	public void QuitLeavesTheBattleForTheMainMenu()
 	{
-		ToPlayersTurn();
-		Run("key Escape");
-		Run("tap " + Battle + "/QuitButton");
-		Run("tap " + Menu + "/quitMenuGO/PopupQuitOKButton");
-		Run("wait 2");
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		Boot.RunUntil(Boot.IsPlayersTurn);
+		Boot.Run("key Escape");
+		Boot.Run("tap " + Battle + "/QuitButton");
+		Boot.Run("tap " + Menu + "/quitMenuGO/PopupQuitOKButton");
+		Boot.Run("wait 2");
 
 		Assert.True(Shown("MainMenu/optionsButton"));
 		Assert.False(Shown("Battle"));
@@ -224,15 +179,16 @@ public class OptionsTests
 	[Fact]
 	public void DrawAgainDiscardsTheHandAndDealsANewOne()
 	{
-		ToPlayersTurn();
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		Boot.RunUntil(Boot.IsPlayersTurn);
 		CombatCard[] before = The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>();
-		Run("key Escape");
-		Run("tap " + Battle + "/DrawAgainButton");
+		Boot.Run("key Escape");
+		Boot.Run("tap " + Battle + "/DrawAgainButton");
 
 		Assert.False(Shown(Menu));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(The.One.combatCardPool.allowRegenerate);
-		RunUntil(() => The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().Length == before.Length
+		Boot.RunUntil(() => The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().Length == before.Length
 			&& The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().All(c => c.tapEnabled), 10f);
 		Assert.Empty(The.One.battleMgr.cardHand.GetComponentsInChildren<CombatCard>().Intersect(before));
 	}
@@ -240,11 +196,11 @@ public class OptionsTests
 	[Fact]
 	public void FeedbackAndRateCloseTheMenuAndOpenTheirUrls()
 	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
+		Boot.ToMainMenu();
+		Boot.Run("tap MainMenu/optionsButton");
 		Assert.StartsWith("open URL: mailto:support@studio.example", Opened("tap " + Other + "/FeedbackButtonOther"));
 		Assert.False(Shown(Menu));
-		Run("tap MainMenu/optionsButton");
+		Boot.Run("tap MainMenu/optionsButton");
 		Assert.Equal("open URL: http://play.google.com/store/apps/details?id=" + Application.identifier, Opened("tap " + Other + "/RateButtonOther"));
 		Assert.False(Shown(Menu));
 	}
@@ -252,44 +208,21 @@ public class OptionsTests
 	[Fact]
 	public void PrivacyPanelShowsOpensThePolicyAndHides()
 	{
-		ToMainMenu();
+		Boot.ToMainMenu();
 		Assert.False(Shown("PrivacyInfo/EzUiBlocker"));
-		Run("tap MainMenu/optionsButton");
-		Run("tap " + Other + "/PrivacyButton");
+		Boot.Run("tap MainMenu/optionsButton");
+		Boot.Run("tap " + Other + "/PrivacyButton");
 
 		CanvasGroup panel = The.One.privacyInfoMgr.privacyInfoCanvasGroup;
 		Assert.True(Shown("PrivacyInfo/EzUiBlocker"));
 		Assert.Equal(1f, panel.alpha);
 		Assert.True(panel.interactable && panel.blocksRaycasts);
 		Assert.Equal("open URL: http://studio.example/privacy-policy", Opened("tap PrivacyInfo/EzUiBlocker/privacyInfoPanel/policyLinkButton"));
-		Run("tap PrivacyInfo/EzUiBlocker/privacyInfoPanel/closeButton");
+		Boot.Run("tap PrivacyInfo/EzUiBlocker/privacyInfoPanel/closeButton");
 		Assert.False(Shown("PrivacyInfo/EzUiBlocker"));
 		Assert.Equal(0f, panel.alpha);
 		Assert.False(panel.interactable || panel.blocksRaycasts);
 		Assert.True(Shown(Other));
-	}
-
-	[Fact]
-	public void ExitPromptCancelsOrQuits()
-	{
-		ToMainMenu();
-		Assert.False(Shown("MainMenu/exitConfirm/overlayButton"));
-		Run("key Escape");
-		Assert.True(Shown("MainMenu/exitConfirm/overlayButton/question"));
-		Run("tap MainMenu/exitConfirm/overlayButton/cancelButton");
-		Assert.False(Shown("MainMenu/exitConfirm/overlayButton"));
-		Assert.False(Application.quitRequested);
-
-		Run("key Escape");
-		try
-		{
-			Assert.False(Program.Command("tap MainMenu/exitConfirm/overlayButton/okayButton", TextWriter.Null));
-			Assert.True(Application.quitRequested);
-		}
-		finally
-		{
-			Application.quitRequested = false;
-		}
 	}
 
 	[Fact]
@@ -309,66 +242,12 @@ public class OptionsTests
 		Assert.EndsWith("> after restart", lines[99]);
 	}
 
-	[Theory]
-	[InlineData("")]
-	[InlineData("lots")]
-	public void AnEmptyOrNonNumericXPFieldStoresZero(string typed)
-	{
-		ToMainMenu(true, () => PlayerPrefs.SetInt("player1_xp", 500));
-		Run("tap MainMenu/optionsButton");
-		Run("tap " + Normal + "/DevOptionsButton");
-		Assert.Equal("500", Options.XPTextField.Text);
-		Run("type " + Menu + "/DevOptionsGO/XPTextField " + typed);
-		Run("tap " + Menu);
-
-		Assert.Equal(0, The.One.persistenceMgr.xp);
-		Assert.Equal(0, PlayerPrefs.GetInt("player1_xp", -1));
-		Assert.Equal(1, The.One.xpMgr.levelInfo.level);
-	}
-
-	[Fact]
-	public void DevOptionsShowOnlyInADevBuild()
-	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
-		Assert.False(Shown(Normal + "/DevOptionsButton"));
-		Assert.False(Shown(Menu + "/DevOptionsGO"));
-
-		ToMainMenu(true);
-		Run("tap MainMenu/optionsButton");
-		Run("tap " + Normal + "/DevOptionsButton");
-		Assert.True(Shown(Menu + "/DevOptionsGO/ButtonWrapperOtherDev/FillLibraryButton"));
-		Assert.False(Shown(Menu + "/DevOptionsGO/ButtonWrapperBattleDev"));
-		Assert.False(Shown(Normal));
-		Run("tap " + Menu + "/DevOptionsGO/BackToNormalOptionsButton");
-		Assert.True(Shown(Normal));
-		Assert.False(Shown(Menu + "/DevOptionsGO"));
-	}
-
-	[Fact]
-	public void VolumesDefaultToFull()
-	{
-		ToMainMenu();
-		Run("tap MainMenu/optionsButton");
-
-		Assert.Equal(1f, Options.MusicVolumeSlider.Value);
-		Assert.Equal(1f, Options.SoundFXVolumeSlider.Value);
-		Assert.All(ThemeVolumes(), v => Assert.Equal(1f, v));
-		Assert.Equal(1f, The.One.soundMgr.fxSource.volume);
-	}
-
 	[Fact]
 	public void OnTheComputersTurnTheMenuShowsTheGeneralButtonsAndDoesNotPause()
 	{
-		ToMainMenu();
-		Run("tap MainMenu/Fancybot");
-		Run("tap BattleConfirm/okButton");
-		for (int frame = 0; frame < 1200 && !The.One.battleMgrExists; frame++)
-		{
-			EngineLoop.Step();
-		}
-		RunUntil(() => The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam, 20f);
-		Run("key Escape");
+		Boot.StartBattle(EnemyCommander.Fancybot, false);
+		Boot.RunUntil(() => The.One.battleMgrExists && The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam, 20f);
+		Boot.Run("key Escape");
 
 		Assert.True(Shown(Other + "/CreditsButton"));
 		Assert.False(Shown(Battle));

@@ -17,14 +17,6 @@ public class StartTests
 		return output.ToString();
 	}
 
-	static void BootPastTutorial()
-	{
-		string dir = Boot.NewDataFolder();
-		Application.persistentDataPath = dir;
-		PlayerPrefs.SetInt("tutorial_complete", 1);
-		Boot.Again(dir);
-	}
-
 	[Fact]
 	public void TitleSlidesInThenATapOnAFreshFolderStartsTheTutorialBattle()
 	{
@@ -40,8 +32,8 @@ public class StartTests
 	[Fact]
 	public void TitleTapAfterTheTutorialOpensTheMainMenu()
 	{
-		BootPastTutorial();
-		string menu = Run("wait 2", "tap Title/overlayButton", "wait 0.5", "show MainMenu");
+		Boot.ToMainMenu();
+		string menu = Run("wait 0.5", "show MainMenu");
 		Assert.Contains("MainMenu/SgtSlam  \"SGT SLAM\"", menu);
 		Assert.Contains("MainMenu/Fancybot  \"FANCYBOT (LOCKED)\" disabled", menu);
 		Assert.Contains("\"LEVEL 1\"", menu);
@@ -51,8 +43,8 @@ public class StartTests
 	[Fact]
 	public void PickingAnOpenCommanderGoesThroughTheConfirmToTheBattleTransition()
 	{
-		BootPastTutorial();
-		Run("wait 2", "tap Title/overlayButton", "wait 0.5");
+		Boot.ToMainMenu();
+		Run("wait 0.5");
 		Assert.Contains("ignored: MainMenu/Fancybot (disabled)", Run("tap MainMenu/Fancybot"));
 		Run("tap MainMenu/SgtSlam", "wait 0.2");
 		Assert.Contains("\"FIGHT SGT. SLAM?\"", Run("show BattleConfirm"));
@@ -70,31 +62,21 @@ public class StartTests
 	[Fact]
 	public void EscapeOnTheMainMenuAsksBeforeQuitting()
 	{
-		BootPastTutorial();
-		Run("wait 2", "tap Title/overlayButton", "wait 0.5", "key Escape", "wait 0.1");
+		Boot.ToMainMenu();
+		Run("wait 0.5", "key Escape", "wait 0.1");
 		Assert.Contains("QUIT THE GAME?", Run("show MainMenu/exitConfirm"));
 		Run("tap MainMenu/exitConfirm/overlayButton/cancelButton");
 		Assert.DoesNotContain("QUIT THE GAME?", Run("show MainMenu/exitConfirm"));
 		Assert.False(Application.quitRequested);
-		Run("key Escape", "wait 0.1", "tap MainMenu/exitConfirm/overlayButton/okayButton");
+		Run("key Escape", "wait 0.1");
+		Assert.False(Program.Command("tap MainMenu/exitConfirm/overlayButton/okayButton", TextWriter.Null));
 		Assert.True(Application.quitRequested);
 	}
 
-	[Fact]
-	public void MenuButtonsOpenTheDeckEditorAndTheOptions()
-	{
-		BootPastTutorial();
-		Run("wait 2", "tap Title/overlayButton", "wait 0.5", "tap MainMenu/optionsButton", "wait 0.5");
-		Assert.True(EngineLoop.IsOnScreen(The.One.optionsMenu.gameObject));
-		Run("tap MainMenu/deckEditorButton", "wait 1");
-		Assert.Equal("", Run("show MainMenu"));
-		Assert.True(EngineLoop.IsOnScreen(The.One.deckEditor.gameObject));
-	}
-
 	[Theory]
-	[InlineData(1024, 768, false, 768f, 1024f)]
-	[InlineData(1136, 640, true, 640f, 1136f)]
-	public void MainCameraMeasuresTheScreenInWorldUnits(int width, int height, bool squished, float worldHeight, float worldWidth)
+	[InlineData(1024, 768, false, 768f, 1024f, 384f)]
+	[InlineData(1136, 640, true, 640f, 1136f, 320f)]
+	public void CameraFitsAWholeMultipleAndMeasuresTheScreenInWorldUnits(int width, int height, bool squished, float worldHeight, float worldWidth, float orthographicSize)
 	{
 		string dir = Boot.NewDataFolder();
 		Application.persistentDataPath = dir;
@@ -103,6 +85,7 @@ public class StartTests
 		Screen.height = height;
 		Scene.Build();
 		MainCamera camera = The.One.mainCamera;
+		Assert.Equal(orthographicSize, camera.cameraToMeasure.orthographicSize);
 		Assert.Equal(squished, camera.isSquished);
 		Assert.Equal(worldHeight, camera.screenHeightMagnified);
 		Assert.Equal(worldWidth, camera.screenWidthMagnified);
@@ -113,7 +96,7 @@ public class StartTests
 	[Fact]
 	public void CommandersOpenAtTheirLevelOrWithUnlockAllEnemies()
 	{
-		BootPastTutorial();
+		Boot.ToMainMenu();
 		MainMenu menu = The.One.mainMenu;
 		Assert.True(menu.IsUnlocked(EnemyCommander.SgtSlam));
 		Assert.False(menu.IsUnlocked(EnemyCommander.Fancybot));

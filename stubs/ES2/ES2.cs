@@ -133,11 +133,6 @@ public class ES2Writer : IDisposable
 		_tags[tag] = JsonSerializer.SerializeToElement(param, ES2.Options);
 	}
 
-	public void Write<T>(List<T> param, string tag)
-	{
-		_tags[tag] = JsonSerializer.SerializeToElement(param, ES2.Options);
-	}
-
 	public void Write<TKey, TValue>(Dictionary<TKey, TValue> param, string tag)
 	{
 		_tags[tag] = JsonSerializer.SerializeToElement(param, ES2.Options);

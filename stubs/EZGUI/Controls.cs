@@ -12,29 +12,18 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, TAP, MOVE, MOVE_OFF, RELEASE, RELEASE_OFF, DRAG }
+	public enum INPUT_EVENT { PRESS, TAP, MOVE_OFF, RELEASE, DRAG }
 
 	public INPUT_EVENT evt;
-	public IUIObject targetObj;
+	public EZControl targetObj;
 	public float activeTime;
-}
-
-public interface IUIObject
-{
-	bool controlIsEnabled { get; set; }
-	void SetInputDelegate(EZInputDelegate del);
-	void AddInputDelegate(EZInputDelegate del);
-}
-
-public interface IUIListObject : IUIObject
-{
 }
 
 /// <summary>
 /// What every control shares. Input delegates are kept beside the control, not in a field, so a
 /// copy made by Instantiate starts without them (the engine does not copy delegates either).
 /// </summary>
-public abstract class EZControl : EZSprite, IUIObject
+public abstract class EZControl : EZSprite
 {
 	private static readonly ConditionalWeakTable<EZControl, EZInputDelegate> _delegates =
 		new ConditionalWeakTable<EZControl, EZInputDelegate>();
@@ -43,14 +32,9 @@ public abstract class EZControl : EZSprite, IUIObject
 	public string methodToInvoke = "";
 	public AudioSource soundOnClick;
 
-	private bool _controlIsEnabled = true;
-	private string _text = "";
+	public bool controlIsEnabled = true;
 
-	public bool controlIsEnabled
-	{
-		get => _controlIsEnabled;
-		set => _controlIsEnabled = value;
-	}
+	private string _text = "";
 
 	public string Text
 	{
@@ -68,7 +52,7 @@ public abstract class EZControl : EZSprite, IUIObject
 	}
 
 	/// <summary>Sends one pointer event to the input delegates.</summary>
-	public void SendEvent(POINTER_INFO.INPUT_EVENT evt)
+	internal void SendEvent(POINTER_INFO.INPUT_EVENT evt)
 	{
 		EZInputDelegate del;
 		if (_delegates.TryGetValue(this, out del) && del != null)
@@ -82,7 +66,7 @@ public abstract class EZControl : EZSprite, IUIObject
 	/// What follows the pointer events: methodToInvoke on scriptWithMethodToInvoke (any visibility,
 	/// no arguments; an IEnumerator result runs as a coroutine), then the click sound.
 	/// </summary>
-	public void Fire()
+	internal void Fire()
 	{
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
 		{
@@ -131,11 +115,12 @@ public abstract class EZControl : EZSprite, IUIObject
 
 public class UIButton : EZControl
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public enum CONTROL_STATE { NORMAL, ACTIVE }
 
-	private CONTROL_STATE _controlState = CONTROL_STATE.NORMAL;
-
-	public void SetControlState(CONTROL_STATE s) => _controlState = s;
+	/// <summary>The state only changes the art, which is not drawn.</summary>
+	public void SetControlState(CONTROL_STATE s)
+	{
+	}
 }
 
 /// <summary>A control on a 3D object (a troop on the board).</summary>
@@ -146,30 +131,24 @@ public class UIButton3D : EZControl
 /// <summary>A button that steps through named states on each tap.</summary>
 public class UIStateToggleBtn : EZControl
 {
-	/// <summary>The state names in tap order; the scene may replace them.</summary>
-	public string[] states = { "Unchecked", "Checked" };
+	/// <summary>The state names in tap order.</summary>
+	private static readonly string[] _states = { "Unchecked", "Checked" };
 
 	private int _state;
 
-	public string StateName => states.Length > 0 ? states[Math.Clamp(_state, 0, states.Length - 1)] : "";
+	public string StateName => _states[_state];
 
 	/// <summary>An unknown name leaves the state as it is.</summary>
 	public void SetToggleState(string stateName)
 	{
-		int index = Array.IndexOf(states, stateName);
+		int index = Array.IndexOf(_states, stateName);
 		if (index >= 0)
 		{
 			_state = index;
 		}
 	}
 
-	public void ToggleState()
-	{
-		if (states.Length > 0)
-		{
-			_state = (_state + 1) % states.Length;
-		}
-	}
+	internal void ToggleState() => _state = (_state + 1) % _states.Length;
 }
 
 public class UISlider : EZControl

@@ -1,13 +1,12 @@
 // Stand-in for the EZ GUI scroll list and its item container.
 // Nesting: list object / "mover" (a child the list makes; scrolling moves it) / item container /
 // the item's own objects, so an object parented to a container has transform.parent.parent.parent
-// == the list. Items sit in a row (or a column when vertical) with a fixed step: the item size
-// (itemSize, or the widest sprite in the first item added to an empty list) plus itemSpacing.
+// == the list. Items sit in a row with a fixed step: itemSize plus itemSpacing.
 using System;
 using UnityEngine;
 
 /// <summary>One entry of a scroll list; AddChild registers the controls it holds.</summary>
-public class UIListItemContainer : EZControl, IUIListObject
+public class UIListItemContainer : EZControl
 {
 	private GameObject[] _children = new GameObject[0];
 
@@ -40,23 +39,18 @@ public class UIListItemContainer : EZControl, IUIListObject
 
 public class UIScrollList : MonoBehaviour
 {
-	/// <summary>Items go down in a column instead of right in a row.</summary>
-	public bool vertical;
 	/// <summary>Gap between items.</summary>
 	public float itemSpacing;
-	/// <summary>Item size along the list; 0 takes it from the first item added to an empty list.</summary>
+	/// <summary>Item width.</summary>
 	public float itemSize;
-	/// <summary>The visible part, centred on the list; the first item starts at its edge.</summary>
+	/// <summary>The visible part, centred on the list; the first item starts at its left edge.</summary>
 	public Vector2 viewableArea;
 
 	private UIListItemContainer[] _items = new UIListItemContainer[0];
-	private float _measuredSize;
+	/// <summary>0 shows the start of the list, 1 its end.</summary>
 	private float _scroll;
 
 	public int Count => _items.Length;
-
-	/// <summary>0 shows the start of the list, 1 its end.</summary>
-	public float ScrollPosition => _scroll;
 
 	public void AddItem(GameObject itemGO)
 	{
@@ -68,21 +62,15 @@ public class UIScrollList : MonoBehaviour
 		InsertItem(item, _items.Length);
 	}
 
-	public void InsertItem(IUIListObject item, int position)
+	public void InsertItem(UIListItemContainer container, int position)
 	{
-		UIListItemContainer container = (UIListItemContainer)item;
-		if (_items.Length == 0)
-		{
-			_measuredSize = Measure(container.transform, 1f);
-		}
 		_items = UIListItemContainer.Insert(_items, container, Math.Clamp(position, 0, _items.Length));
 		container.transform.parent = Mover();
 		Layout();
 	}
 
-	public void RemoveItem(IUIListObject item, bool destroy)
+	public void RemoveItem(UIListItemContainer container, bool destroy)
 	{
-		UIListItemContainer container = (UIListItemContainer)item;
 		if (UIListItemContainer.Find(_items, container) < 0)
 		{
 			return;
@@ -112,7 +100,7 @@ public class UIScrollList : MonoBehaviour
 		Layout();
 	}
 
-	public IUIListObject GetItem(int index) => index >= 0 && index < _items.Length ? _items[index] : null;
+	public UIListItemContainer GetItem(int index) => index >= 0 && index < _items.Length ? _items[index] : null;
 
 	public void ScrollListTo(float pos)
 	{
@@ -121,9 +109,9 @@ public class UIScrollList : MonoBehaviour
 	}
 
 	/// <summary>Brings the item to the start of the view, as far as the list can scroll; at once.</summary>
-	public void ScrollToItem(IUIListObject item, float scrollTime)
+	public void ScrollToItem(UIListItemContainer item, float scrollTime)
 	{
-		int index = UIListItemContainer.Find(_items, item as UIListItemContainer);
+		int index = UIListItemContainer.Find(_items, item);
 		if (index >= 0)
 		{
 			float range = ScrollRange();
@@ -132,25 +120,19 @@ public class UIScrollList : MonoBehaviour
 		}
 	}
 
-	private float Size() => itemSize > 0f ? itemSize : _measuredSize > 0f ? _measuredSize : 100f;
+	private float Step() => itemSize + itemSpacing;
 
-	private float Step() => Size() + itemSpacing;
-
-	private float View() => vertical ? viewableArea.y : viewableArea.x;
-
-	private float ScrollRange() => Math.Max(0f, _items.Length * Step() - itemSpacing - View());
+	private float ScrollRange() => Math.Max(0f, _items.Length * Step() - itemSpacing - viewableArea.x);
 
 	private void Layout()
 	{
-		float start = View() > 0f ? -View() / 2f + Size() / 2f : 0f;
+		float start = -viewableArea.x / 2f + itemSize / 2f;
 		for (int i = 0; i < _items.Length; i++)
 		{
 			Transform t = _items[i].transform;
-			float along = start + i * Step();
-			t.localPosition = vertical ? new Vector3(0f, -along, t.localPosition.z) : new Vector3(along, 0f, t.localPosition.z);
+			t.localPosition = new Vector3(start + i * Step(), 0f, t.localPosition.z);
 		}
-		float shift = _scroll * ScrollRange();
-		Mover().localPosition = vertical ? new Vector3(0f, shift, 0f) : new Vector3(-shift, 0f, 0f);
+		Mover().localPosition = new Vector3(-_scroll * ScrollRange(), 0f, 0f);
 	}
 
 	private Transform Mover()
@@ -164,23 +146,5 @@ public class UIScrollList : MonoBehaviour
 			mover.localScale = new Vector3(1f, 1f, 1f);
 		}
 		return mover;
-	}
-
-	// The largest sprite size along the list in the item's tree, scaled by the transforms between.
-	private float Measure(Transform t, float scale)
-	{
-		Vector3 s = t.localScale;
-		scale *= vertical ? s.y : s.x;
-		float size = 0f;
-		EZSprite sprite = t.GetComponent<EZSprite>();
-		if (sprite != null)
-		{
-			size = Math.Abs((vertical ? sprite.height : sprite.width) * scale);
-		}
-		foreach (Transform child in t)
-		{
-			size = Math.Max(size, Measure(child, scale));
-		}
-		return size;
 	}
 }

@@ -16,8 +16,6 @@ public class UVAnimation
 	public UVAnimation(string name) => this.name = name;
 
 	public int GetFrameCount() => _frameCount;
-
-	public float Length => _frameCount / framerate;
 }
 
 /// <summary>
@@ -31,12 +29,10 @@ public abstract class EZSprite : MonoBehaviour
 	/// <summary>Known animations; GetAnim and PlayAnim add a blank one for any new name.</summary>
 	public UVAnimation[] animations = new UVAnimation[0];
 
-	private Color _color = new Color(1f, 1f, 1f, 1f);
 	private bool _hidden;
 	private int _animIndex = -1;
 	private float _animStart;
 	private bool _animating;
-	private bool _reverse;
 
 	public void SetSize(float width, float height)
 	{
@@ -46,7 +42,10 @@ public abstract class EZSprite : MonoBehaviour
 
 	public void SetOffset(Vector3 o) => offset = o;
 
-	public void SetColor(Color c) => _color = c;
+	/// <summary>Colour is not drawn: nothing reads it back.</summary>
+	public void SetColor(Color c)
+	{
+	}
 
 	/// <summary>A hidden sprite or control is not drawn and takes no input.</summary>
 	public void Hide(bool tf) => _hidden = tf;
@@ -70,7 +69,7 @@ public abstract class EZSprite : MonoBehaviour
 
 	public UVAnimation GetCurAnim() => _animIndex >= 0 && _animIndex < animations.Length ? animations[_animIndex] : null;
 
-	public void PlayAnim(string name) => Play(IndexOf(name), false);
+	public void PlayAnim(string name) => Play(IndexOf(name));
 
 	public void PlayAnim(int index)
 	{
@@ -78,15 +77,16 @@ public abstract class EZSprite : MonoBehaviour
 		{
 			Append(new UVAnimation(animations.Length.ToString()));
 		}
-		Play(index, false);
+		Play(index);
 	}
 
-	public void PlayAnimInReverse(string name) => Play(IndexOf(name), true);
+	/// <summary>Takes as long as playing forward.</summary>
+	public void PlayAnimInReverse(string name) => Play(IndexOf(name));
 
 	public bool IsAnimating()
 	{
 		UVAnimation anim = GetCurAnim();
-		return _animating && anim != null && Time.time < _animStart + anim.Length;
+		return _animating && anim != null && Time.time < _animStart + anim.GetFrameCount() / anim.framerate;
 	}
 
 	public void PauseAnim() => _animating = false;
@@ -100,10 +100,6 @@ public abstract class EZSprite : MonoBehaviour
 		if (anim != null)
 		{
 			int frame = Math.Clamp(index, 0, anim.GetFrameCount() - 1);
-			if (_reverse)
-			{
-				frame = anim.GetFrameCount() - 1 - frame;
-			}
 			_animStart = Time.time - frame / anim.framerate;
 		}
 	}
@@ -113,15 +109,13 @@ public abstract class EZSprite : MonoBehaviour
 	{
 		_animIndex = IndexOf(anim);
 		_animating = false;
-		_reverse = false;
 	}
 
-	private void Play(int index, bool reverse)
+	private void Play(int index)
 	{
 		_animIndex = index;
 		_animStart = Time.time;
 		_animating = true;
-		_reverse = reverse;
 	}
 
 	private int IndexOf(string name)

@@ -7,25 +7,17 @@ namespace UnityEngine {
 	/// <summary>Orthographic camera; the first enabled one decides what EngineLoop.IsOnScreen sees.</summary>
 	public class Camera : Behaviour {
 		public float orthographicSize { get; set; } = 5f;
-		public bool orthographic { get; set; } = true;
-
-		/// <summary>The scene's first enabled camera on an active object (no tags here), or null.</summary>
-		public static Camera main { get { return EngineLoop.FirstCamera(); } }
 	}
 
 	public class Renderer : Component {
 		private Material _material;
 
-		public bool enabled { get; set; } = true;
-
-		public Material material {
-			get { return _material ?? (_material = new Material()); }
-			set { _material = value; }
-		}
+		/// <summary>The renderer's own material, made on first use.</summary>
+		public Material material { get { return _material ?? (_material = new Material()); } }
 	}
 
 	public class Material : Object {
-		public Color color { get; set; } = Color.white;
+		public Color color { get; set; }
 	}
 
 	public class CanvasGroup : Behaviour {
@@ -39,7 +31,7 @@ namespace UnityEngine {
 	/// clip plays until stopped; any other "plays" for one second (60 frames).
 	/// </summary>
 	public class AudioSource : Behaviour {
-		public const int clipFrames = 60;
+		private const int clipFrames = 60;
 
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
@@ -48,17 +40,16 @@ namespace UnityEngine {
 		private bool _playing;
 		private int _endFrame;
 
-		public bool isPlaying { get { return _playing && (loop || Time.frameCount < _endFrame); } }
+		public bool isPlaying { get { return _playing && (loop || EngineLoop._frame < _endFrame); } }
 
 		public void Play() {
 			played.Add(clipName);
 			_playing = true;
-			_endFrame = Time.frameCount + clipFrames;
+			_endFrame = EngineLoop._frame + clipFrames;
 		}
 
 		public void Stop() { _playing = false; }
 
 		public void PlayOneShot(string clipName) { played.Add(clipName); }
-		public void PlayOneShot(string clipName, float volumeScale) { played.Add(clipName); }
 	}
 }

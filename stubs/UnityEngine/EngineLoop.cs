@@ -14,7 +14,7 @@ namespace UnityEngine {
 	/// deferred Destroy), then time advances 1/60 s x Time.timeScale.
 	/// </summary>
 	public static class EngineLoop {
-		public const float frameSeconds = 1f / 60f;
+		internal const float frameSeconds = 1f / 60f;
 
 		/// <summary>Texts drawn by GUILayout in the last frame's OnGUI pass, in order.</summary>
 		public static List<string> lastGUI = new List<string>();
@@ -30,7 +30,7 @@ namespace UnityEngine {
 		private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		private static readonly List<Camera> _cameras = new List<Camera>();
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-		private static readonly List<Object> _doomed = new List<Object>();
+		private static readonly List<GameObject> _doomed = new List<GameObject>();
 		private static readonly HashSet<KeyCode> _keysQueued = new HashSet<KeyCode>();
 		private static readonly List<string> _clicksQueued = new List<string>();
 		private static readonly List<string> _clicks = new List<string>();
@@ -202,7 +202,7 @@ namespace UnityEngine {
 			return siblings.FirstOrDefault(s => s.name == part);
 		}
 
-		internal static Camera FirstCamera() {
+		private static Camera FirstCamera() {
 			foreach (Camera cam in _cameras) {
 				if (!cam._destroyed && cam._enabled && cam._gameObject.activeInHierarchy && cam._gameObject.inScene) return cam;
 			}
@@ -325,7 +325,6 @@ namespace UnityEngine {
 		/// <summary>Runs the coroutine up to its next yield and records what it waits for.</summary>
 		private static void Advance(Coroutine c) {
 			while (!c._done) {
-				c._nested = null;
 				object y;
 				try {
 					if (!c._routine.MoveNext()) {
@@ -343,12 +342,7 @@ namespace UnityEngine {
 				c._frame = _frame;
 				c._stamp = ++_stamp;
 				c._waitFor = null;
-				Coroutine child = y as Coroutine;
-				if (y is IEnumerator nested) {
-					child = StartRoutine(c._owner, nested, null);
-					c._nested = child;
-				}
-				if (child != null) {
+				if (y is Coroutine child) {
 					if (child._done) continue;
 					c._wait = Coroutine.Wait.Child;
 					c._waitFor = child;
@@ -370,13 +364,12 @@ namespace UnityEngine {
 
 		/// <summary>
 		/// Ends a coroutine. Coroutines waiting on it resume at once if it finished, or next frame if
-		/// it was stopped. A child started by yielding an IEnumerator is stopped with its parent.
+		/// it was stopped.
 		/// </summary>
 		private static void End(Coroutine c, bool finished) {
 			if (c._done) return;
 			c._done = true;
 			c._owner._coroutineCount--;
-			if (c._nested != null) End(c._nested, false);
 			if (c._waiters == null) return;
 			foreach (Coroutine w in c._waiters.ToArray()) {
 				if (w._done || !ReferenceEquals(w._waitFor, c)) continue;
@@ -425,41 +418,29 @@ namespace UnityEngine {
 
 		// ---- Destroy ----
 
-		internal static void DestroyLater(Object obj) {
-			if (obj is null || obj._destroyed || obj._doomed) return;
-			obj._doomed = true;
-			_doomed.Add(obj);
+		internal static void DestroyLater(GameObject go) {
+			if (go is null || go._destroyed || go._doomed) return;
+			go._doomed = true;
+			_doomed.Add(go);
 		}
 
 		private static void DestroyDoomed() {
 			if (_doomed.Count == 0) return;
 			while (_doomed.Count > 0) {
-				Object[] batch = _doomed.ToArray();
+				GameObject[] batch = _doomed.ToArray();
 				_doomed.Clear();
-				foreach (Object obj in batch) DestroyNow(obj);
+				foreach (GameObject go in batch) DestroyNow(go);
 			}
 			_objects.RemoveAll(go => go._destroyed);
 			_behaviours.RemoveAll(mb => mb._destroyed);
 			_cameras.RemoveAll(cam => cam._destroyed);
 		}
 
-		private static void DestroyNow(Object obj) {
-			if (obj._destroyed) return;
-			if (obj is GameObject go) {
-				DestroyTree(go);
-				Transform t = go.transform;
-				if (t._parent != null) t._parent._children.Remove(t);
-			}
-			else if (obj is Transform) {
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. Destroy the GameObject instead.");
-			}
-			else if (obj is Component c) {
-				DestroyComponent(c);
-				c._gameObject._components.Remove(c);
-			}
-			else {
-				obj._destroyed = true;
-			}
+		private static void DestroyNow(GameObject go) {
+			if (go._destroyed) return;
+			DestroyTree(go);
+			Transform t = go.transform;
+			if (t._parent != null) t._parent._children.Remove(t);
 		}
 
 		private static void DestroyTree(GameObject go) {
@@ -479,36 +460,22 @@ namespace UnityEngine {
 		// ---- Instantiate ----
 
 		/// <summary>
-		/// Deep-copies the GameObject tree of original (root named "name(Clone)"): new components of the
-		/// same types with every instance field copied; references to objects and components inside the
-		/// tree (also inside arrays, List and Dictionary fields, and delegate targets) point to the copies.
-		/// The copy is a root unless parent is given (then its local position is kept). Active copies get
-		/// Awake at once.
+		/// Deep-copies the GameObject tree of original into a new root named "name(Clone)" at the
+		/// original's world position: new components of the same types with every instance field copied;
+		/// references to objects and components inside the tree (also inside arrays, List and Dictionary
+		/// fields) point to the copies. Active copies get Awake at once.
 		/// </summary>
-		internal static Object Copy(Object original, Transform parent) {
+		internal static Object Copy(Object original) {
 			if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject source = original as GameObject ?? (original as Component)?._gameObject;
-			if (source == null) {
-				Object shallow = original.ShallowCopy();
-				shallow._destroyed = false;
-				shallow._doomed = false;
-				shallow.name = original.name + "(Clone)";
-				return shallow;
-			}
+			GameObject source = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> components = new List<Component>();
 			GameObject copy = CopyTree(source, map, components);
 			copy.name = source.name + "(Clone)";
-			if (parent == null) {
-				copy.transform._localPosition = source.transform.position;
-			}
-			else {
-				copy.transform._parent = parent;
-				parent._children.Add(copy.transform);
-			}
+			copy.transform._localPosition = source.transform.position;
 			foreach (Component c in components) CopyFields(c, (Component)map[c], map);
 			RefreshTree(copy);
-			return map[original];
+			return copy;
 		}
 
 		private static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map, List<Component> components) {
@@ -559,13 +526,6 @@ namespace UnityEngine {
 					Array newArray = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
 					for (int i = 0; i < array.Length; i++) newArray.SetValue(Remap(array.GetValue(i), map), i);
 					return newArray;
-				case Delegate d:
-					Delegate result = null;
-					foreach (Delegate part in d.GetInvocationList()) {
-						bool inTree = part.Target is Object target && map.ContainsKey(target);
-						result = Delegate.Combine(result, inTree ? Delegate.CreateDelegate(d.GetType(), map[(Object)part.Target], part.Method) : part);
-					}
-					return result;
 			}
 			Type type = value.GetType();
 			if (!type.IsGenericType) return value;

@@ -34,25 +34,13 @@ namespace UnityEngine {
 			EngineLoop.StopRoutines(this, c => c._methodName == methodName);
 		}
 
-		public void StopCoroutine(Coroutine routine) {
-			EngineLoop.StopRoutines(this, c => ReferenceEquals(c, routine));
-		}
-
-		public void StopCoroutine(IEnumerator routine) {
-			EngineLoop.StopRoutines(this, c => ReferenceEquals(c._routine, routine));
-		}
-
 		public void StopAllCoroutines() {
 			EngineLoop.StopRoutines(this, c => true);
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class YieldInstruction { }
-
 	/// <summary>A running coroutine; yielding it waits until it finishes.</summary>
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal enum Wait { Frame, Seconds, EndOfFrame, Child }
 
 		internal MonoBehaviour _owner;
@@ -64,7 +52,6 @@ namespace UnityEngine {
 		internal int _stamp;
 		internal double _until;
 		internal Coroutine _waitFor;
-		internal Coroutine _nested;
 		internal List<Coroutine> _waiters;
 
 		internal Coroutine() { }
@@ -73,18 +60,12 @@ namespace UnityEngine {
 	}
 
 	/// <summary>Waits for this many seconds of scaled game time.</summary>
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float _seconds;
 
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
 
 	/// <summary>Resumes at the end of the frame, after OnGUI.</summary>
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	/// <summary>Always finished: nothing loads in the background here.</summary>
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-	}
+	public sealed class WaitForEndOfFrame { }
 }

@@ -11,23 +11,18 @@ namespace UnityEngine {
 	public class Object {
 		private string _name = string.Empty;
 		internal bool _destroyed;
-		internal bool _doomed;
 
 		public virtual string name {
 			get { return _name; }
 			set { _name = value; }
 		}
 
-		/// <summary>Copies an object; a GameObject or Component copies its whole tree (see EngineLoop.Copy).</summary>
-		public static Object Instantiate(Object original) { return EngineLoop.Copy(original, null); }
-		public static Object Instantiate(Object original, Transform parent) { return EngineLoop.Copy(original, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)EngineLoop.Copy(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineLoop.Copy(original, parent); }
+		/// <summary>Copies a GameObject with its whole tree (see EngineLoop.Copy).</summary>
+		public static Object Instantiate(Object original) { return EngineLoop.Copy(original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)EngineLoop.Copy(original); }
 
-		/// <summary>Destroys the object at the end of the frame.</summary>
-		public static void Destroy(Object obj) { EngineLoop.DestroyLater(obj); }
-
-		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
+		/// <summary>Destroys the object and its children at the end of the frame.</summary>
+		public static void Destroy(GameObject obj) { EngineLoop.DestroyLater(obj); }
 
 		public static bool operator ==(Object a, Object b) {
 			bool aNull = a is null || a._destroyed, bNull = b is null || b._destroyed;
@@ -36,8 +31,6 @@ namespace UnityEngine {
 		}
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-
-		public static implicit operator bool(Object o) { return !(o is null) && !o._destroyed; }
 
 		public override bool Equals(object other) {
 			return other is Object o ? this == o : other == null && _destroyed;
@@ -61,13 +54,8 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			EngineLoop.Broadcast(_gameObject, methodName, options);
-		}
+		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 	}
 
 	/// <summary>A component that can be switched on and off.</summary>
@@ -81,19 +69,15 @@ namespace UnityEngine {
 				_enabled = value;
 				if (this is MonoBehaviour mb) EngineLoop.Refresh(mb);
 			}
-		}
-
-		public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
-	}
+		}	}
 
 	/// <summary>A node of the scene: a Transform plus components.</summary>
 	public class GameObject : Object {
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
+		internal bool _doomed;
 		internal bool _prefab;
 		private readonly Transform _transform;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) {
 			this.name = name;
@@ -139,20 +123,20 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		/// <summary>Depth first, this object included; only active objects unless includeInactive (as in Unity).</summary>
-		public T GetComponentInChildren<T>(bool includeInactive = false) {
+		/// <summary>Depth first, this object included; only active objects (as in Unity).</summary>
+		public T GetComponentInChildren<T>() {
 			List<T> found = new List<T>();
-			if (includeInactive || activeInHierarchy) Collect(this, includeInactive, found, true);
+			if (activeInHierarchy) Collect(this, found, true);
 			return found.Count > 0 ? found[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+		public T[] GetComponentsInChildren<T>() {
 			List<T> found = new List<T>();
-			if (includeInactive || activeInHierarchy) Collect(this, includeInactive, found, false);
+			if (activeInHierarchy) Collect(this, found, false);
 			return found.ToArray();
 		}
 
-		private static bool Collect<T>(GameObject go, bool includeInactive, List<T> found, bool firstOnly) {
+		private static bool Collect<T>(GameObject go, List<T> found, bool firstOnly) {
 			foreach (Component c in go._components) {
 				if (c is T t) {
 					found.Add(t);
@@ -160,7 +144,7 @@ namespace UnityEngine {
 				}
 			}
 			foreach (Transform child in go._transform._children) {
-				if ((includeInactive || child._gameObject._activeSelf) && Collect(child._gameObject, includeInactive, found, firstOnly)) return true;
+				if (child._gameObject._activeSelf && Collect(child._gameObject, found, firstOnly)) return true;
 			}
 			return false;
 		}

@@ -14,25 +14,20 @@ namespace UnityEngine {
 
 		public static float time { get { return (float)EngineLoop._time; } }
 		public static float deltaTime { get { return _deltaTime; } }
-		public static float unscaledDeltaTime { get { return EngineLoop.frameSeconds; } }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return EngineLoop._frame; } }
 	}
 
 	/// <summary>Screen size in pixels, set by the driver (default 960x640).</summary>
 	public static class Screen {
 		public const int defaultWidth = 960;
-		public const int defaultHeight = 640;
+		internal const int defaultHeight = 640;
 
 		public static int width { get; set; } = defaultWidth;
 		public static int height { get; set; } = defaultHeight;
 	}
 
-	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-	}
+	/// <summary>The one key the game reads.</summary>
+	public enum KeyCode { Escape = 27 }
 
 	/// <summary>Keys come from EngineLoop.KeyDown and are down for exactly one frame.</summary>
 	public static class Input {
@@ -46,8 +41,6 @@ namespace UnityEngine {
 		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
 		public static void LogWarning(object message) { Console.Out.WriteLine("warning: " + Text(message)); }
 		public static void LogError(object message) { Console.Out.WriteLine("error: " + Text(message)); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
 		/// <summary>Prints the exception with its stack and counts it in EngineLoop.errorCount.</summary>
@@ -57,15 +50,10 @@ namespace UnityEngine {
 	}
 
 	public static class Application {
-		private static string _persistentDataPath = DefaultDataPath();
-
 		/// <summary>Where PlayerPrefs and save files live; PlayerPrefs reload when it changes.</summary>
-		public static string persistentDataPath {
-			get { return _persistentDataPath; }
-			set { _persistentDataPath = value; }
-		}
+		public static string persistentDataPath { get; set; } = DefaultDataPath();
 
-		public static string identifier { get; set; } = "com.example.cardgame";
+		public static string identifier { get { return "com.example.cardgame"; } }
 
 		/// <summary>Set by Quit; the program ends when it sees it.</summary>
 		public static bool quitRequested;
@@ -80,11 +68,11 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>Prefabs registered by the scene, and text files under <see cref="folder"/>.</summary>
+	/// <summary>Prefabs registered by the scene, and text files in the Resources folder beside the program.</summary>
 	public static class Resources {
 		private static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
 
-		public static string folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		private static readonly string _folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		/// <summary>
 		/// Makes prefab a prefab under path: it leaves the scene (not a root, never awakened,
@@ -96,19 +84,18 @@ namespace UnityEngine {
 			EngineLoop.RefreshTree(prefab);
 		}
 
-		/// <summary>The prefab registered under path, else a TextAsset of folder/path.csv or .txt, else null.</summary>
+		/// <summary>The prefab registered under path, else a TextAsset of Resources/path.csv or .txt beside the program, else null.</summary>
 		public static Object Load(string path) {
 			if (_prefabs.TryGetValue(path, out GameObject prefab) && !prefab._destroyed) return prefab;
 			foreach (string extension in new[] { ".csv", ".txt" }) {
-				string file = Path.Combine(folder, path + extension);
+				string file = Path.Combine(_folder, path + extension);
 				if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
 			}
 			return null;
 		}
 
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+		/// <summary>Nothing to unload here.</summary>
+		public static void UnloadUnusedAssets() { }
 
 		internal static void Forget() { _prefabs.Clear(); }
 	}
@@ -116,12 +103,9 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		private readonly string _text;
 
-		public TextAsset() : this(string.Empty) { }
-		public TextAsset(string text) { _text = text; }
+		internal TextAsset(string text) { _text = text; }
 
 		public string text { get { return _text; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(_text); } }
-		public override string ToString() { return _text; }
 	}
 
 	/// <summary>
@@ -129,7 +113,7 @@ namespace UnityEngine {
 	/// values survive a restart. Read again when persistentDataPath changes or on EngineLoop.Clear.
 	/// </summary>
 	public static class PlayerPrefs {
-		public const string fileName = "PlayerPrefs.txt";
+		private const string fileName = "PlayerPrefs.txt";
 		private static Dictionary<string, object> _values;
 		private static string _loadedFrom;
 
@@ -157,15 +141,6 @@ namespace UnityEngine {
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
-
-		public static void DeleteKey(string key) {
-			if (Values.Remove(key)) Save();
-		}
-
-		public static void DeleteAll() {
-			Values.Clear();
-			Save();
-		}
 
 		public static void Save() {
 			Dictionary<string, object> values = Values;

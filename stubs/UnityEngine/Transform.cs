@@ -24,7 +24,7 @@ namespace UnityEngine {
 			set { _localScale = value; }
 		}
 
-		public Vector3 lossyScale {
+		private Vector3 lossyScale {
 			get {
 				Vector3 s = _localScale;
 				for (Transform p = _parent; p != null; p = p._parent) s = Vector3.Scale(s, p._localScale);
@@ -40,37 +40,16 @@ namespace UnityEngine {
 		/// <summary>Setting the parent keeps the world position and scale, as Unity does.</summary>
 		public Transform parent {
 			get { return _parent; }
-			set { SetParent(value, true); }
-		}
-
-		public Transform root {
-			get {
-				Transform t = this;
-				while (t._parent != null) t = t._parent;
-				return t;
-			}
-		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
-		/// <summary>With worldPositionStays false the local position and scale are kept instead.</summary>
-		public void SetParent(Transform parent, bool worldPositionStays) {
-			if (ReferenceEquals(parent, _parent)) return;
-			for (Transform p = parent; p != null; p = p._parent) {
-				if (ReferenceEquals(p, this)) {
-					Debug.LogError("Cannot make " + name + " a child of its own descendant " + parent.name);
-					return;
-				}
-			}
-			Vector3 worldPosition = position, worldScale = lossyScale;
-			if (_parent != null) _parent._children.Remove(this);
-			_parent = parent;
-			if (parent != null) parent._children.Add(this);
-			if (worldPositionStays) {
+			set {
+				if (ReferenceEquals(value, _parent)) return;
+				Vector3 worldPosition = position, worldScale = lossyScale;
+				if (_parent != null) _parent._children.Remove(this);
+				_parent = value;
+				if (value != null) value._children.Add(this);
 				position = worldPosition;
-				_localScale = parent == null ? worldScale : Divide(worldScale, parent.lossyScale);
+				_localScale = value == null ? worldScale : Divide(worldScale, value.lossyScale);
+				EngineLoop.RefreshTree(_gameObject);
 			}
-			EngineLoop.RefreshTree(_gameObject);
 		}
 
 		public int childCount { get { return _children.Count; } }
@@ -88,7 +67,6 @@ namespace UnityEngine {
 		}
 
 		public void Translate(Vector3 translation) { position = position + translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
 		/// <summary>Enumerates a snapshot of the children, so the loop may move them elsewhere.</summary>
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
