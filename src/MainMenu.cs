@@ -41,6 +41,8 @@ public class MainMenu : MonoBehaviour
 
 	public void Show()
 	{
+		// Every way out of a battle ends here: outside a battle, no battle is loaded.
+		The.One.UnloadBattle();
 		The.One.xpMgr.RefreshLevelInfo();
 		The.One.persistenceMgr.LoadPrefs();
 		Refresh();

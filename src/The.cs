@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Global service locator: `The.One.xxx`. Screens that are unloaded (main menu, battle confirm,
-/// deck editor), the battle and the debrief are prefabs loaded on first use; UnloadX destroys them.
+/// deck editor, the battle once the main menu shows again) and the debrief are prefabs loaded on
+/// first use; UnloadX destroys them.
 /// (The debrief deletes the autosave when it wakes, so it must not wake before a resume reads it.)
 /// </summary>
 public class The : MonoBehaviour
@@ -132,5 +133,9 @@ public class The : MonoBehaviour
 	public void UnloadBattleConfirm()
 	{
 		Unload(ref _battleConfirm);
+	}
+	public void UnloadBattle()
+	{
+		Unload(ref _battleMgr);
 	}
 }

@@ -31,7 +31,11 @@ public class TutorialMgr : MonoBehaviour
 		_fightTapped = false;
 		_enemyTroopDeployed = false;
 		yield return StartCoroutine(Steps());
-		Hush();
+		// A battle left for the main menu is unloaded with its line.
+		if (The.One.battleMgrExists)
+		{
+			Hush();
+		}
 	}
 
 	/// <summary>

@@ -173,6 +173,11 @@ public class OptionsTests
 		Assert.False(Shown(Menu));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(The.One.soundMgr.GetComponentsInChildren<AudioSource>().Single(s => s.clipName == "ThemeMain").isPlaying);
+		// Outside the battle the options show the general set again.
+		Boot.Run("tap MainMenu/optionsButton");
+		Boot.Run("wait 0.5");
+		Assert.True(Shown(Other + "/TutorialButton"));
+		Assert.False(Shown(Battle));
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 

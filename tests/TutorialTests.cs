@@ -129,7 +129,7 @@ public class TutorialTests
 	[Fact]
 	public void TitleTapLeadsThroughTheTutorialToItsDebriefAndTheMainMenu()
 	{
-		string dir = StartTutorial();
+		StartTutorial();
 		Assert.True(The.One.gameMgr.isTutorial && The.One.gameMgr.isOnRailsTutorial);
 		Assert.Equal(10, Battle.CommanderBlue.maxHp);
 		Assert.Equal(4, Boot.CardsInHand().Count);
@@ -177,10 +177,7 @@ public class TutorialTests
 		Run("tap Debrief/victoryGO/MainMenuButton", "wait 1");
 		Assert.Contains("MainMenu/Fancybot", Run("show MainMenu"));
 
-		// The next launch goes to the main menu, whose options replay the tutorial.
-		Boot.Again(dir);
-		Run("wait 2", "tap Title/overlayButton", "wait 1");
-		Assert.Contains("MainMenu/Fancybot", Run("show MainMenu"));
+		// Back on the main menu no battle is loaded: the options show the general set and replay the tutorial.
 		Assert.False(The.One.battleMgrExists);
 		Run("tap MainMenu/optionsButton", "wait 0.5", "tap OptionsMenu/overlayButton/NormalOptionsGO/ButtonWrapperOther/TutorialButton");
 		RunUntil(() => Hint() == Line("TUTORIAL INTRO"));
