@@ -131,17 +131,32 @@ public class CombatCard : MonoBehaviour
 			}
 			else if (doubleTapEnabled || deckEditor)
 			{
+				StopCoroutine("TapUnlessDoubled");
 				DoubleTapped();
 			}
 		}
 		else
 		{
 			_pickedByLastTap = false;
-			if (tapEnabled)
+			if (tapEnabled && deckEditor)
+			{
+				StartCoroutine("TapUnlessDoubled");
+			}
+			else if (tapEnabled)
 			{
 				Tapped();
 			}
 		}
+	}
+
+	/// <summary>
+	/// In the deck editor a press moves the card only once the double-tap time has passed without
+	/// a second press: a double tap shows the card and moves nothing.
+	/// </summary>
+	private IEnumerator TapUnlessDoubled()
+	{
+		yield return new WaitForSeconds(_doubleTapThreshold);
+		Tapped();
 	}
 
 	/// <summary>

@@ -57,6 +57,7 @@ public class DeckEditorTests
 	static void TapCard(UIScrollList list, string cardName)
 	{
 		Boot.Run("tap " + EngineLoop.PathOf(Row(list, cardName).containerGO.GetComponentInChildren<CombatCard>().button.gameObject));
+		Boot.Run("wait 0.5");
 	}
 
 	static List<string> Numerals(UIScrollList list)
@@ -133,6 +134,48 @@ public class DeckEditorTests
 		Assert.Empty(Names(Library));
 		Assert.Equal(3, Row(Deck, "SMC GRUNT").qty);
 		Assert.Equal(new[] { "2", "9", "4", "15" }, Stats());
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
+	public void DoubleTapOnALastCopyShowsItsDetailAndMovesNothing()
+	{
+		Begin();
+		Open();
+		string cat = "DeckEditor/DeckStuffAnchor/combatCardDeckScrollList/mover/COSMO CAT container/CardShell(Clone)/Button";
+		Boot.Run("tap2 " + cat);
+		Boot.Run("wait 1");
+		Assert.True(Shows(The.One.expandedCard));
+		Assert.Equal(DeckEditor.State.CardDetail, Editor.state);
+		Assert.Equal("15", Stats()[3]);
+
+		Boot.Run("key Escape");
+		Boot.Run("tap " + cat);
+		Assert.Equal("15", Stats()[3]);
+		Boot.Run("wait 0.5");
+		Assert.Equal("14", Stats()[3]);
+		Assert.Equal(new[] { "COSMO CAT" }, Names(Library));
+	}
+
+	[Fact]
+	public void SlidingAFullLibraryBringsItsLastCardsOnScreenToTap()
+	{
+		Begin(setup: () => The.One.optionsMenu.FillLibraryOkTapped());
+		Open();
+		string last = Names(Library).Last();
+		Assert.Null(Row(Library, last).containerGO.GetComponentInChildren<CombatCard>());
+		Boot.Run("slide DeckEditor/LibraryStuffAnchor/combatCardLibraryScrollList 1");
+		TapCard(Library, last);
+		Assert.NotNull(Row(Deck, last));
+		Assert.Equal("16", Stats()[3]);
+
+		Boot.Run("tap DeckEditor/numberEditorButton");
+		TapNumeral(NumeralDeck, "1");
+		TapNumeral(NumeralLibrary, "25");
+		Assert.DoesNotContain("25", Numerals(NumeralDeck));
+		Boot.Run("slide DeckEditor/NumberLibraryStuffAnchor/numeralLibraryScrollList 1");
+		TapNumeral(NumeralLibrary, "25");
+		Assert.Contains("25", Numerals(NumeralDeck));
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 

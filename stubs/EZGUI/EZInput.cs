@@ -23,9 +23,19 @@ public static class EZInput
 	/// <summary>Two taps at the same game time.</summary>
 	public static string DoubleTap(GameObject go) => Tap(go) ?? Tap(go);
 
-	/// <summary>Sets a slider's value; its delegates get DRAG then RELEASE, then the method runs.</summary>
+	/// <summary>Sets a slider's value; its delegates get DRAG then RELEASE, then the method runs. A scroll list scrolls to the value instead.</summary>
 	public static string Slide(GameObject go, float value)
 	{
+		UIScrollList list = go == null ? null : go.GetComponent<UIScrollList>();
+		if (list != null)
+		{
+			if (!EngineLoop.IsOnScreen(go))
+			{
+				return go.activeInHierarchy ? "off screen" : "inactive";
+			}
+			list.ScrollListTo(value);
+			return null;
+		}
 		UISlider slider;
 		string refusal = Check(go, out slider);
 		if (refusal == null)
