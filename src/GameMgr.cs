@@ -82,7 +82,8 @@ public class GameMgr : MonoBehaviour
 
 	/// <summary>
 	/// A base has fallen: play stops, the loser's portrait shows defeat, and the debrief of the
-	/// winner opens. Runs once per battle however many hits find a base at zero.
+	/// winner opens (after the ending, when Hate Bit falls). Runs once per battle however many hits
+	/// find a base at zero.
 	/// </summary>
 	public IEnumerator GameOverMan()
 	{
@@ -112,7 +113,14 @@ public class GameMgr : MonoBehaviour
 		yield return new WaitForSeconds(The.One.persistenceMgr.isTurboMode ? _gameOverDelay / 4f : _gameOverDelay);
 
 		Util.MoveOffScreen(The.One.battleMgr.gameObject);
-		if (isVictory)
+		if (isVictory && opposingCommander == EnemyCommander.HateBit)
+		{
+			// Beating Hate Bit plays the ending, which hands off to the victory debrief.
+			The.One.ending.Reset();
+			The.One.ending.isVictory = true;
+			The.One.ending.PlayEnding();
+		}
+		else if (isVictory)
 		{
 			The.One.debrief.StartCoroutine(The.One.debrief.Victory());
 		}

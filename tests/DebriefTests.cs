@@ -80,6 +80,21 @@ public class DebriefTests
 	}
 
 	[Fact]
+	public void BeatingHateBitPlaysTheEndingThenTheVictoryDebrief()
+	{
+		BattleMgr battle = StartBattle(EnemyCommander.HateBit);
+		battle.CommanderYellow.currentHp = 0;
+		StartTests.Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
+		Boot.RunUntil(() => The.One.ending.creditsLabel.Text.Contains("GALAXY IS RESCUED."));
+		Assert.False(OnScreen(Debrief));
+
+		Boot.RunUntil(() => OnScreen(Debrief.MainMenuButton));
+		Assert.False(The.One.ending.gameObject.activeSelf);
+		Assert.True(OnScreen(Debrief.defeatedPortraits[(int)EnemyCommander.HateBit]));
+		Assert.Equal(1, PlayerPrefs.GetInt("player1_credits"));
+	}
+
+	[Fact]
 	public void DefeatShowsTheWinnerAndATapAnywhereLeadsToTheMenu()
 	{
 		BattleMgr battle = StartBattle(EnemyCommander.Fancybot);
