@@ -14,11 +14,12 @@ public class BonusMgr : MonoBehaviour
 
 	/// <summary>
 	/// Two calculators' worth of numerals (18) spent this turn, as the true-calculord medal counts
-	/// them.
+	/// them, with those paying the card being played (the score reads this before the calculator
+	/// has counted them).
 	/// </summary>
 	public bool doubleCalculordBonus
 	{
-		get { return The.One.battleMgr.calcLogic.numeralsUsedThisTurn >= 18; }
+		get { return The.One.battleMgr.calcLogic.numeralsUsedThisTurn + The.One.battleMgr.calcLogic.tappedCount >= 18; }
 	}
 
 	public void TurnStartedEventHandler()

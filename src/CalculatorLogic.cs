@@ -24,6 +24,8 @@ public class CalculatorLogic : MonoBehaviour
 	private bool _numeralsEnabled;
 	private int _value;
 	private int _tappedCount;
+	/// <summary>Numerals tapped for the value being built (those paying the card being played).</summary>
+	public int tappedCount { get { return _tappedCount; } }
 	private DashboardButton _operatorButton;
 
 	/// <summary>True when the value built equals the cost, or the dev option lets any value pay.</summary>

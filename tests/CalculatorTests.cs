@@ -231,6 +231,24 @@ public class CalculatorTests
 		Assert.False(numbers.doubleCalculordBonusButton.gameObject.activeSelf);
 	}
 
+	/// <summary>
+	/// The score counts a card that empties the hand before the calculator counts its numerals,
+	/// as the deployment and the tactics call them.
+	/// </summary>
+	[Fact]
+	public void EmptyingTheHandEarnsTheStarNerdBonusAndAfterEighteenNumeralsTheDoubleToo()
+	{
+		BlueDeployment();
+		ScoreManager scoreMgr = _battleMgr.scoreMgr;
+		for (int calculator = 1; calculator <= 2; calculator++)
+		{
+			Enter("1", "+", "2", "+", "3", "+", "4", "+", "5", "+", "6", "+", "7", "+", "8", "+", "9");
+			scoreMgr.CardSuccessfullyUsedEventHandler(new Card());
+			_calc.CardSuccessfullyUsedEventHandler(new Card());
+			Assert.Equal(calculator == 1 ? 50 : 50 + 50 + 100, scoreMgr.currentScore);
+		}
+	}
+
 	[Fact]
 	public void RestoreStateReadsBackWhatSaveStateWrote()
 	{
