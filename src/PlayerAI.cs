@@ -175,6 +175,7 @@ public class PlayerAI : MonoBehaviour
 					if (_restoreMidDeployment && combatCard.card.code == _nextCard)
 					{
 						selectedCombatCard = combatCard;
+						selectedLaneID = _nextLaneID;
 						foundRestoredCard = true;
 						break;
 					}

@@ -565,6 +565,12 @@ public class Tactics : MonoBehaviour
 							animated = true;
 						}
 					}
+
+					// A troop that lost MINE LAYER has no mine left to drop.
+					if (!troopSprite.card.HasAbility("MINE LAYER"))
+					{
+						troopSprite.hasLandMine = false;
+					}
 					
 					if (troopSprite.card.role == CardRole.Push)
 					{
@@ -995,6 +1001,7 @@ public class Tactics : MonoBehaviour
 					troopSprite.card.StackAbility("ARMOR", 1);
 					troopSprite.troop.healthPoints += 2;
 					troopSprite.card.healthPoints += 2;
+					troopSprite.card.maxHealthPoints += 2;
 					troopSprite.UpdateApHpText();
 					StartCoroutine(troopSprite.AnimateBuff());
 					troopSprite.ShowBuffIcon();

@@ -47,7 +47,12 @@ public class AITests
 		bm.turnMgr.currentTeam = Team.YellowTeam;
 		bm.turnMgr.phase = TurnManager.Phase.Deployment;
 		bm.turnMgr.currentTurnCounts[2] = turn;
-		bm.AI.StartCoroutine(bm.AI.StartTurnLoop());
+		YellowPlays(bm.AI.StartTurnLoop());
+	}
+
+	void YellowPlays(System.Collections.IEnumerator routine)
+	{
+		bm.AI.StartCoroutine(routine);
 		for (int i = 0; i < 1200 && bm.turnMgr.phase != TurnManager.Phase.None; i++)
 		{
 			Program.Wait(0.05f);
@@ -198,6 +203,35 @@ public class AITests
 		LaneID commandoLane = Assert.Single(YellowTroops("COMMANDO")).zone.LaneID;
 		LaneID catLane = Assert.Single(YellowTroops("COSMO CAT")).zone.LaneID;
 		Assert.Equal(new[] { LaneID.A, LaneID.C }, new[] { commandoLane, catLane }.OrderBy(l => l));
+	}
+
+	[Fact]
+	public void AResumedTurnPlaysTheSavedCardIntoTheSavedLane()
+	{
+		Board(EnemyCommander.CplKrak);
+		Place(Team.BlueTeam, "SMC GRUNT", LaneID.B, ZoneID.Blue2);
+		bm.cardHandYellow.DealCard("COMMANDO");
+		bm.cardHandYellow.DealCard("SECTION EIGHTER");
+		// Saved while SECTION EIGHTER was shown for lane B; COMMANDO, before it in the hand, would go to A or C.
+		using (ES2Writer writer = ES2Writer.Create("ai.txt"))
+		{
+			writer.Write(1, "ai-mptt");
+			writer.Write("SECTION EIGHTER", "ai-nxcd");
+			writer.Write((int)LaneID.B, "ai-nxli");
+			writer.Write(true, "ai-rmdt");
+			writer.Save();
+		}
+		using (ES2Reader reader = ES2Reader.Create("ai.txt"))
+		{
+			bm.AI.RestoreState(reader);
+		}
+		bm.turnMgr.currentTeam = Team.YellowTeam;
+		bm.turnMgr.phase = TurnManager.Phase.Deployment;
+
+		YellowPlays(bm.AI.PlayNextCard());
+
+		Assert.Equal(LaneID.B, Assert.Single(YellowTroops("SECTION EIGHTER")).zone.LaneID);
+		Assert.Empty(YellowTroops("COMMANDO"));
 	}
 
 	[Theory]

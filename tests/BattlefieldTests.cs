@@ -231,6 +231,22 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ElecwaveTakesAMineLayersMineAndManUpsHealthOutlastsAnArmoredHit()
+	{
+		TroopSprite layer = Place(Team.BlueTeam, "COSMIUM PILLBUG", LaneID.B, ZoneID.Blue8);
+		layer.hasLandMine = true;
+		Cast(Team.YellowTeam, "ELECWAVE");
+		Turn(Team.BlueTeam);
+		Assert.Same(layer, Z(LaneID.B, ZoneID.Blue7).Occupant);
+		Assert.False(Z(LaneID.B, ZoneID.Blue8).hasLandMine[Team.BlueTeam]);
+
+		TroopSprite grunt = Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Blue5);
+		Cast(Team.BlueTeam, "MAN UP!", LaneID.A);
+		Run(grunt, grunt.AdjustHealth(-1));
+		Assert.Equal(4, grunt.troop.healthPoints);
+	}
+
+	[Fact]
 	public void LaneAndBoardTacticsResolveForEitherTeam()
 	{
 		TroopSprite titan = Place(Team.BlueTeam, "SMC TITAN", LaneID.B, ZoneID.Blue5);
