@@ -398,7 +398,10 @@ public class OptionsMenu : MonoBehaviour {
 
   public void BattlefieldTestButtonTapped() {
     Hide();
+    The.One.gameMgr.opposingCommander = EnemyCommander.HateBit;
+    The.One.battleMgr.InitLayout();
     battlefieldTests.StartCoroutine(battlefieldTests.OpenDevBattlefield());
+    The.One.battleMgr.CommanderYellow.avatar.Idle();
   }
 
   /// <summary>

@@ -145,6 +145,20 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void AFallenTroopIsGoneBeforeTheNextAttackerInItsChainFires()
+	{
+		// with animations the dying troop leaves its zone before the grunt behind would shoot it
+		The.One.persistenceMgr.isTurboMode = false;
+		TroopSprite reserve = Place(Team.YellowTeam, "RESERVE SOLDIER", LaneID.B, ZoneID.Yellow1);
+		Place(Team.BlueTeam, "SMC GRUNT", LaneID.B, ZoneID.Midway);
+		Place(Team.BlueTeam, "SMC GRUNT", LaneID.B, ZoneID.Blue1);
+		Turn(Team.BlueTeam);
+		Program.Wait(1f);
+		Assert.Null(reserve.card);
+		Assert.Equal(0, EngineLoop.errorCount);
+	}
+
+	[Fact]
 	public void CounterStrikeHitsBackAndBandageHeals()
 	{
 		TroopSprite grunt = Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Blue1);

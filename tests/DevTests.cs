@@ -100,6 +100,15 @@ public class DevTests
 	}
 
 	[Fact]
+	public void BattlefieldTestShowsHateBitAndFightsWithoutError()
+	{
+		OpenBattlefieldTest();
+		Assert.Contains("anim=HATEBIT idle", Run("show Battle/Dashboard/DashboardTop/avatarFrameYellowGO"));
+		Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton", "wait 1");
+		Boot.RunUntil(Boot.IsPlayersTurn);
+	}
+
+	[Fact]
 	public void DebugOverlayPlacesAChosenTroopOnATappedZone()
 	{
 		OpenBattlefieldTest();

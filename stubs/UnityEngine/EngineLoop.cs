@@ -342,6 +342,7 @@ namespace UnityEngine {
 				c._frame = _frame;
 				c._stamp = ++_stamp;
 				c._waitFor = null;
+				c._until = _time;
 				if (y is Coroutine child) {
 					if (child._done) continue;
 					c._wait = Coroutine.Wait.Child;
@@ -380,6 +381,7 @@ namespace UnityEngine {
 				else {
 					w._wait = Coroutine.Wait.Frame;
 					w._frame = _frame;
+					w._until = _time;
 				}
 			}
 			c._waiters = null;
@@ -395,7 +397,9 @@ namespace UnityEngine {
 		private static void ResumeCoroutines(bool endOfFrame) {
 			_coroutines.RemoveAll(c => c._done);
 			int limit = _stamp;
-			foreach (Coroutine c in _coroutines.ToArray()) {
+			// As the engine does: due coroutines resume in the order they became due (a yield's
+			// frame, a wait's end), then in the order they yielded, not the order they started.
+			foreach (Coroutine c in _coroutines.OrderBy(c => c._until).ThenBy(c => c._stamp).ToArray()) {
 				if (c._done || c._stamp > limit) continue;
 				bool due = endOfFrame
 					? c._wait == Coroutine.Wait.EndOfFrame
