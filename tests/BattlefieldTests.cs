@@ -194,12 +194,12 @@ public class BoardTests
 		Assert.Equal("COSMO WRECKER", Z(LaneID.A, ZoneID.YellowTube).Occupant.card.cardName);
 		Assert.Equal("COSMO WRECKER", Z(LaneID.C, ZoneID.YellowTube).Occupant.card.cardName);
 
-		Run(bf, bf.DeployTroop(The.One.csvMgr.GetCard("SMC TITAN"), LaneID.B, Team.BlueTeam));
-		TroopSprite titan = Z(LaneID.B, ZoneID.BlueTube).Occupant;
-		Assert.Same(titan, Z(LaneID.B, ZoneID.BlueBase).Occupant);
+		Run(bf, bf.DeployTroop(The.One.csvMgr.GetCard("OMEGA TANK"), LaneID.B, Team.BlueTeam));
+		TroopSprite tank = Z(LaneID.B, ZoneID.BlueTube).Occupant;
+		Assert.Same(tank, Z(LaneID.B, ZoneID.BlueBase).Occupant);
 		Turn(Team.BlueTeam);
-		Assert.Same(titan, Z(LaneID.B, ZoneID.Blue8).Occupant);
-		Assert.Same(titan, Z(LaneID.B, ZoneID.BlueTube).Occupant);
+		Assert.Same(tank, Z(LaneID.B, ZoneID.Blue8).Occupant);
+		Assert.Same(tank, Z(LaneID.B, ZoneID.BlueTube).Occupant);
 		Assert.Null(Z(LaneID.B, ZoneID.BlueBase).Occupant);
 	}
 
@@ -231,7 +231,7 @@ public class BoardTests
 		Assert.True(Z(LaneID.A, ZoneID.Yellow7).hasLandMine[Team.YellowTeam]);
 		Assert.True(Z(LaneID.A, ZoneID.Yellow6).hasLandMine[Team.YellowTeam]);
 
-		// a mine layer drops its mine as it leaves; a size-two enemy walking in sets it off
+		// a mine layer drops its mine as it leaves; an enemy walking in sets it off
 		TroopSprite layer = Place(Team.BlueTeam, "COSMIUM PILLBUG", LaneID.B, ZoneID.Blue8);
 		layer.hasLandMine = true;
 		Turn(Team.BlueTeam);
@@ -284,9 +284,9 @@ public class BoardTests
 	[Fact]
 	public void SavedBoardRestoresTroopsMinesSealsAndEffects()
 	{
-		TroopSprite titan = Place(Team.YellowTeam, "SMC TITAN", LaneID.C, ZoneID.Yellow4);
-		titan.troop.healthPoints = 3;
-		titan.card.AddAbility("C4");
+		TroopSprite tank = Place(Team.YellowTeam, "OMEGA TANK", LaneID.C, ZoneID.Yellow4);
+		tank.troop.healthPoints = 3;
+		tank.card.AddAbility("C4");
 		Place(Team.BlueTeam, "SMC GRUNT", LaneID.A, ZoneID.Blue2);
 		Z(LaneID.B, ZoneID.Midway).DropLandMine(Team.BlueTeam, 2);
 		bf.SealLane(LaneID.A, Team.YellowTeam);
@@ -308,7 +308,7 @@ public class BoardTests
 		Assert.Same(restored, Z(LaneID.C, ZoneID.Yellow5).Occupant);
 		Assert.Equal(Team.YellowTeam, restored.team);
 		Assert.Equal(3, restored.troop.healthPoints);
-		Assert.Equal(6, restored.maxHealth);
+		Assert.Equal(7, restored.maxHealth);
 		Assert.True(restored.card.HasAbility("C4"));
 		Assert.Equal("SMC GRUNT", Z(LaneID.A, ZoneID.Blue2).Occupant.card.cardName);
 		Assert.Equal(2, Z(LaneID.B, ZoneID.Midway).LandMineDamage(Team.BlueTeam));

@@ -136,6 +136,8 @@ public class DevTests
 			Run("click " + scenario, "wait 1");
 			Assert.True(TroopCount() > 0, scenario);
 		}
+		// Each scenario starts from an empty board: the last one holds only its own six troops.
+		Assert.Equal(6, TroopCount());
 		Run("click Debug Options", "wait 0.1", "click Battlefield Scenarios", "wait 0.1", "click Back", "wait 0.1");
 		Assert.Contains("gui: Battlefield Scenarios", Run("show Battle/BattleDebug"));
 		Run("click Cancel", "wait 0.1");
