@@ -382,6 +382,8 @@ public class Battlefield : MonoBehaviour
 				TroopSprite target = attacker.canAttackBase ? null : attacker.GetNearestTarget();
 				casualties.Clear();
 				yield return attacker.StartCoroutine(attacker.Attack());
+				// A troop killed by this attack (a self-destruct explodes first) leaves before the next attacker aims.
+				yield return StartCoroutine(The.One.gameMgr.WaitForAllTroopEffectAnims());
 				if (target != null && target.troop != null && target.troop.healthPoints > 0 && !target.isStunned
 					&& target.card.HasAbility("COUNTER STRIKE") && attacker.troop != null && !attacker.isStunned)
 				{

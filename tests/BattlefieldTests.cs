@@ -147,14 +147,19 @@ public class BoardTests
 	[Fact]
 	public void AFallenTroopIsGoneBeforeTheNextAttackerInItsChainFires()
 	{
-		// with animations the dying troop leaves its zone before the grunt behind would shoot it
+		// with animations the dying troop leaves its zone before the troop behind would shoot it,
+		// a self-destructing one once it has exploded: each kill counts once
 		The.One.persistenceMgr.isTurboMode = false;
 		TroopSprite reserve = Place(Team.YellowTeam, "RESERVE SOLDIER", LaneID.B, ZoneID.Yellow1);
 		Place(Team.BlueTeam, "SMC GRUNT", LaneID.B, ZoneID.Midway);
 		Place(Team.BlueTeam, "SMC GRUNT", LaneID.B, ZoneID.Blue1);
+		Place(Team.YellowTeam, "COSMO WRECKER", LaneID.A, ZoneID.Blue6);
+		Place(Team.BlueTeam, "SMC TITAN", LaneID.A, ZoneID.Blue7);
+		Place(Team.BlueTeam, "DEATH HAWK", LaneID.A, ZoneID.Blue8);
 		Turn(Team.BlueTeam);
 		Program.Wait(1f);
 		Assert.Null(reserve.card);
+		Assert.Equal(2, bm.scoreMgr.TroopsKilledThisTurn);
 		Assert.Equal(0, EngineLoop.errorCount);
 	}
 
