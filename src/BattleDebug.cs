@@ -94,10 +94,10 @@ public class BattleDebug : MonoBehaviour {
             switch ( _state ) {
 
                 case State.ZoneSelected:
-                    // Each placement step shows nothing once the zone is cleared or filled, so the
-                    // menu disappears until the state changes.
-                    if ( _selectedZone != null && !_selectedZone.IsOccupied ) {
-                        if ( GUILayout.Button( "Place Troop in Lane " + _selectedZone.LaneID.ToString() + " Zone " + _selectedZone.ZoneID.ToString() ) ) {
+                    // Once the zone is filled each placement step shows only its Cancel, so the
+                    // menu can still be left.
+                    if ( _selectedZone != null ) {
+                        if ( !_selectedZone.IsOccupied && GUILayout.Button( "Place Troop in Lane " + _selectedZone.LaneID.ToString() + " Zone " + _selectedZone.ZoneID.ToString() ) ) {
                             SetStateDeferred( State.SelectingTeamToPlace );
                         }
                         if ( GUILayout.Button( "Cancel" ) ) {
@@ -112,13 +112,13 @@ public class BattleDebug : MonoBehaviour {
                     break;
 
                 case State.SelectingTeamToPlace:
-                    if ( _selectedZone != null && !_selectedZone.IsOccupied ) {
+                    if ( _selectedZone != null ) {
                         GUILayout.Box("Choose Team");
-                        if ( GUILayout.Button( "Blue Team" ) ) {
+                        if ( !_selectedZone.IsOccupied && GUILayout.Button( "Blue Team" ) ) {
                             _selectedTeam = Team.BlueTeam;
                             SetStateDeferred( State.SelectingCardToPlace );
                         }
-                        if ( GUILayout.Button( "Yellow Team" ) ) {
+                        if ( !_selectedZone.IsOccupied && GUILayout.Button( "Yellow Team" ) ) {
                             _selectedTeam = Team.YellowTeam;
                             SetStateDeferred( State.SelectingCardToPlace );
                         }
@@ -131,7 +131,7 @@ public class BattleDebug : MonoBehaviour {
                     break;
 
                 case State.SelectingCardToPlace:
-                    if ( _selectedZone != null && !_selectedZone.IsOccupied ) {
+                    if ( _selectedZone != null ) {
                         GUILayout.BeginHorizontal();
                             GUILayout.Label("Filter:", GUILayout.Width(Screen.width/8f));
                             _cardListFilter = GUILayout.TextField(_cardListFilter);
@@ -146,7 +146,7 @@ public class BattleDebug : MonoBehaviour {
                             // case-insensitive substring match, and an empty filter matches every
                             // name.
                             if ( card.role != "T" && card.name.ToLower().Contains(_cardListFilter.ToLower())) {
-                                if ( GUILayout.Button( card.name ) ) {
+                                if ( !_selectedZone.IsOccupied && GUILayout.Button( card.name ) ) {
                                     // The card is fetched again by name instead of passing the
                                     // list entry, so placement gets whatever GetCard returns.
                                     The.One.battleMgr.battlefield.PlaceTroop( _selectedTeam, The.One.csvMgr.GetCard( card.name ), _selectedZone.LaneID, _selectedZone.ZoneID );

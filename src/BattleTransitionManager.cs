@@ -131,7 +131,9 @@ public IEnumerator TransitionIntoSavedBattle() {
 	The.One.persistenceMgr.LoadPrefs();
 	// The game-level state is restored first because the branches below read isTutorial,
 	// opposingCommander and the versus name from it.
-	The.One.gameMgr.RestoreState( The.One.persistenceMgr.GetAutoSaveReader() );
+	using (var gameReader = The.One.persistenceMgr.GetAutoSaveReader()) {
+		The.One.gameMgr.RestoreState( gameReader );
+	}
 	The.One.gameMgr.isGameOver = false;
 	
 	yield return null;
@@ -228,7 +230,9 @@ public IEnumerator TransitionIntoSavedBattle() {
 
 public IEnumerator TransitionIntoSavedVictory() {
 	The.One.persistenceMgr.LoadPrefs();
-	The.One.gameMgr.RestoreState( ES2Reader.Create( "dbv.txt" ) );
+	using (var gameReader = ES2Reader.Create( "dbv.txt" )) {
+		The.One.gameMgr.RestoreState( gameReader );
+	}
 	// A saved victory is marked game over so battle play does not resume.
 	The.One.gameMgr.isGameOver = true;
 	
@@ -272,9 +276,11 @@ public IEnumerator TransitionIntoSavedVictory() {
 	
 	yield return StartCoroutine( ChangeMusic() );
 	
-	The.One.battleMgr.dashboard.EnableAll();
+	if (!The.One.gameMgr.isGameOver) {
+		The.One.battleMgr.dashboard.EnableAll();
+	}
 
-	if (The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam) {
+	if (The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam && !The.One.gameMgr.isGameOver) {
 		The.One.battleMgr.AI.StartCoroutine( "PlayNextCard" );
 	}
 }

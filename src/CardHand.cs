@@ -160,9 +160,8 @@ public class CardHand : MonoBehaviour {
                 emptyCardSlot = discardables[Random.Range(0, discardables.Count)];
             }
             else {
-                // Random.Range with int bounds excludes the upper bound, so this picks slots 0 to
-                // 4 only; BottomRight is never chosen here.
-                int cslot = Random.Range(0, 5);
+                // Random.Range with int bounds excludes the upper bound, so this picks any slot.
+                int cslot = Random.Range(0, (int)CardSlot.Length);
 
                 emptyCardSlot = (CardSlot)cslot;
             }

@@ -172,9 +172,8 @@ public class CardHandYellow : MonoBehaviour
             }
         }
 
-        // Hand is full: a random non-named card is replaced. If every card is a named one, a slot
-        // is picked at random from 0 to 7 (Range's upper bound is exclusive, so BottomRight is
-        // never chosen).
+        // Hand is full: a random non-named card is replaced. If every card is a named one, any
+        // slot is picked at random (Range's upper bound is exclusive).
         if (emptyCardSlot == CardSlot.Length)
         {
             if (discardables.Count > 0)
@@ -183,7 +182,7 @@ public class CardHandYellow : MonoBehaviour
             }
             else
             {
-                emptyCardSlot = (CardSlot)Random.Range(0, 8);
+                emptyCardSlot = (CardSlot)Random.Range(0, (int)CardSlot.Length);
             }
             // The displaced card goes to the discard pile before the new card takes its slot, so
             // the slot never holds two children.
@@ -338,9 +337,6 @@ public class CardHandYellow : MonoBehaviour
 
     public void Discard(GameObject cardGO)
     {
-        // The card is added to the team's discard list before the check below, so the two named
-        // cards also end up in that list even though they get recycled.
-        The.One.battleMgr.cardPileMgr.discardPiles[team].Add(cardGO);
         var cardToDiscard = cardGO.GetComponent<CombatCardYellow>();
         var isCardRemoved = false;
         foreach (var kvp in _cardHandBuckets)
@@ -371,6 +367,7 @@ public class CardHandYellow : MonoBehaviour
         }
         else
         {
+            The.One.battleMgr.cardPileMgr.discardPiles[team].Add(cardGO);
             if (team == Team.BlueTeam)
             {
                 cardGO.transform.parent = The.One.battleMgr.cardPileMgr.discardPileBlueGO.transform;

@@ -71,9 +71,13 @@ public class CommanderAvatar : MonoBehaviour {
 		if (!The.One.persistenceMgr.isTurboMode) {
 			PlayAnim("hurt");
 			_currentAvatarType = CommanderAvatar.AvatarType.Hurt;
-			// Ends early if another call changes the state, e.g. to Defeated, while hurt plays.
+			// Ends early if another call changes the state, e.g. to Defeated, while hurt plays, and
+			// then leaves that state as it is.
 			while (_currentAvatarType == CommanderAvatar.AvatarType.Hurt && sprite.IsAnimating()) {
 				yield return null;
+			}
+			if (_currentAvatarType != CommanderAvatar.AvatarType.Hurt) {
+				yield break;
 			}
 				_currentAvatarType = CommanderAvatar.AvatarType.Idle;
 		}

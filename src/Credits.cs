@@ -48,9 +48,9 @@ public class Credits : MonoBehaviour {
 	public void Update() {
 		if (isScrolling) {
 			timeSinceLastScroll += Time.deltaTime;
-			// The timer is never reset, so once 0.1s has passed the text moves one unit every
-			// frame.
+			// The text moves one unit every 0.1s.
 			if (timeSinceLastScroll >= scrollDelay) {
+				timeSinceLastScroll = 0;
 				hateBitSprite.transform.Translate(Vector3.up);
 				creditsLabel.transform.Translate(Vector3.up);
 			}
@@ -120,6 +120,7 @@ public class Credits : MonoBehaviour {
 		The.One.starfield.SetPosition(new Vector2(0, 350));
 		if (ending) {
 			_isEnding = true;
+			hateBitSprite.gameObject.SetActive(true);
 			yield return new WaitForSeconds(2.0f);
 			string endingStyled = "CONGRATULATION!" + Environment.NewLine;
 			endingStyled += Environment.NewLine;

@@ -714,7 +714,7 @@ public class Debrief : MonoBehaviour
 			{
 				Card card = The.One.csvMgr.GetCard( cardName );
 				if( card.isDlc )
-					return DropCard( cardPosition, funClub, string.Empty, CardRarity.SuperRare );
+					return DropCard( cardPosition, funClub, string.Empty, CardRarity.SuperRare, addToLibrary );
 
 				copyOwned = true;
 			}

@@ -661,7 +661,7 @@ public class DeckEditor : MonoBehaviour
 				cardListItem.Hide();
 				container.RemoveChild(cardListItem.gameObject);
 				cardListItem.gameObject.SetActive(true);
-				The.One.cardListItemPool.Add (cardListItem.gameObject);
+				(The.One.mainCamera.isSquished ? The.One.cardListItemMiniPool : The.One.cardListItemPool).Add (cardListItem.gameObject);
 			} else {
 				Debug.Log (container.name + " has no list item!");
 			}
@@ -679,7 +679,7 @@ public class DeckEditor : MonoBehaviour
 				cardListItem.Hide();
 				container.RemoveChild(cardListItem.gameObject);
 				cardListItem.gameObject.SetActive(true);
-				The.One.cardListItemPool.Add (cardListItem.gameObject);
+				(The.One.mainCamera.isSquished ? The.One.cardListItemMiniPool : The.One.cardListItemPool).Add (cardListItem.gameObject);
 			} else {
 				Debug.Log (container.name + " has no list item!");
 			}
@@ -816,7 +816,7 @@ public class DeckEditor : MonoBehaviour
 	/// </summary>
 	public void LoadChosenDeckCancelTapped() {
 		
-		state = State.Default;
+		state = State.Popup;
 		loadChosenDeckPopupContainer.SetActive(false);
 		loadDeckPopupContainer.SetActive(true);
 		loadChosenDeckLabel.Text = defaultLoadChosenDeckLabelText;
@@ -828,9 +828,9 @@ public class DeckEditor : MonoBehaviour
 	/// </summary>
 	public void PopupCancelTapped() {
 		
-		state = State.Default;
-		
 		LoadChosenDeckCancelTapped();
+		
+		state = State.Default;
 		
 		saveDeckPopupContainer.SetActive(false);
 		loadDeckPopupContainer.SetActive(false);
@@ -950,7 +950,7 @@ public class DeckEditor : MonoBehaviour
 			if (combatCardListItem.qty <= 1) {
 				combatCardListItem.Hide();
 				combatCardListItem.RemoveChildrenRecursively(combatCardListItem.gameObject.transform);
-				The.One.cardListItemPool.Add (combatCardListItem.gameObject);
+				(The.One.mainCamera.isSquished ? The.One.cardListItemMiniPool : The.One.cardListItemPool).Add (combatCardListItem.gameObject);
 				combatCardLibraryScrollList.RemoveItem(container, true);
 			} else {
 				combatCardListItem.HowMany(combatCardListItem.qty - 1);
@@ -1065,7 +1065,7 @@ public class DeckEditor : MonoBehaviour
 				// have to remove all the children gameobjects in the container PLUS the combatCardListItem
 				combatCardListItem.Hide();
 				combatCardListItem.RemoveChildrenRecursively(combatCardListItem.gameObject.transform);
-				The.One.cardListItemPool.Add (combatCardListItem.gameObject);
+				(The.One.mainCamera.isSquished ? The.One.cardListItemMiniPool : The.One.cardListItemPool).Add (combatCardListItem.gameObject);
 				combatCardDeckScrollList.RemoveItem(container, true);
 			} else {
 				combatCardListItem.HowMany(combatCardListItem.qty - 1);

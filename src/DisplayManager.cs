@@ -23,8 +23,8 @@ public class DisplayManager : MonoBehaviour {
 			Mathf.FloorToInt( screenHeight / orthoSize ),		// size if constrained by height
 			Mathf.FloorToInt( screenWidth / ( orthoSize * aspectRatio ) )	// size is contrained by width
 		};
-		float minMultiplier = multipliers.Min();
-		// A multiplier of 0, when the screen is smaller than orthoSize, divides by zero here.
+		// A screen smaller than orthoSize floors a multiplier to 0; the smallest scale is 1.
+		float minMultiplier = Mathf.Max( multipliers.Min(), 1 );
 		float netAdjustment = ( screenHeight - orthoSize * minMultiplier ) / minMultiplier;
 		orthoSize += netAdjustment;
 

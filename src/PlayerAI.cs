@@ -378,7 +378,7 @@ public class PlayerAI : MonoBehaviour
 												{
 													lnid = LaneID.B;
 												}
-												if (laneStatC["friendly non-structures"] < laneStatB["friendly non-structures"] && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.C))
+												if (laneStatC["friendly non-structures"] < (lnid == LaneID.A ? laneStatA : laneStatB)["friendly non-structures"] && !The.One.battleMgr.battlefield.IsLaneSealed(Team.YellowTeam, LaneID.C))
 												{
 													lnid = LaneID.C;
 												}

@@ -1208,6 +1208,10 @@ public class TroopSprite : MonoBehaviour {
 				StartShooting();
 				
 				int damage = _troop.attackPoints;
+				if(overrideAP >= 0)
+				{
+					damage = overrideAP;
+				}
 				if(_card.HasAbility("C4"))
 				{
 					damage += 2;

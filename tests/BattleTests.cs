@@ -128,6 +128,28 @@ public class BattleTests
 		Assert.Empty(Battle.cardPileMgr.discardPiles[Team.BlueTeam]);
 		Assert.DoesNotContain(trap, The.One.gameMgr.allCombatCards);
 		Assert.True(Battle.cardHand.IsEmpty());
+
+		Battle.cardHandYellow.Reset();
+		Battle.StartCoroutine(Battle.cardHandYellow.InsertTrapCard("MUTATE INTRUDER!"));
+		EngineLoop.Step();
+		CombatCardYellow yellowTrap = Battle.cardHandYellow.InstancesOfCard("MUTATE INTRUDER!").Single();
+		Battle.cardHandYellow.Discard(yellowTrap.gameObject);
+		Assert.Same(The.One.combatCardYellowPool.transform, yellowTrap.transform.parent);
+		Assert.Empty(Battle.cardPileMgr.discardPiles[Team.YellowTeam]);
+	}
+
+	[Fact]
+	public void DefeatedPoseStaysWhenAHurtStillPlayingEnds()
+	{
+		StarterPiles();
+		CommanderAvatar avatar = Battle.CommanderYellow.avatar;
+		avatar.commander = EnemyCommander.Fancybot;
+		avatar.StartCoroutine(avatar.Hurt());
+		EngineLoop.Step();
+		avatar.Defeated();
+		Program.Wait(2f);
+		Assert.Equal(CommanderAvatar.AvatarType.Defeated, avatar.currentAvatarType);
+		Assert.Equal("FANCYBOT defeated", avatar.sprite.CurAnimName);
 	}
 
 	[Fact]

@@ -309,6 +309,7 @@ public class DeckEditorTests
 		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeck3Button");
 		Boot.Run("key Escape");
 		Assert.True(Shows(Editor.loadDeck3Button));
+		Assert.Equal(DeckEditor.State.Popup, Editor.state);
 		Boot.Run("tap DeckEditor/popupContainer/loadDeckPopupContainer/loadDeckCancelButton");
 		Assert.False(Editor.popupContainer.gameObject.activeSelf);
 

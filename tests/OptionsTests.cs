@@ -97,10 +97,17 @@ public class OptionsTests
 		Assert.Contains("PROGRAMMED BY:", The.One.ending.creditsLabel.Text);
 		Assert.False(Shown("Credits/hateBitSprite"));
 		Assert.True(Shown("Credits/skipButton"));
-		Boot.RunUntil(() => !The.One.ending.gameObject.activeSelf, 15f);
+		Boot.RunUntil(() => !The.One.ending.gameObject.activeSelf, 80f);
 		Assert.True(Shown("MainMenu"));
 		Assert.False(The.One.persistenceMgr.credits);
 		Assert.InRange((int)The.One.gameMgr.opposingCommander, 2, 6);
+
+		// The full ending played later shows Hate Bit again.
+		PlayerPrefs.SetInt("player1_credits", 1);
+		Boot.Run("tap MainMenu/optionsButton");
+		Boot.Run("tap " + Other + "/CreditsButton");
+		Boot.Run("wait 1");
+		Assert.True(Shown("Credits/hateBitSprite"));
 	}
 
 	[Fact]
