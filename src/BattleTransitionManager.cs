@@ -276,9 +276,7 @@ public IEnumerator TransitionIntoSavedVictory() {
 	
 	yield return StartCoroutine( ChangeMusic() );
 	
-	if (!The.One.gameMgr.isGameOver) {
-		The.One.battleMgr.dashboard.EnableAll();
-	}
+	The.One.battleMgr.dashboard.DisableAll();
 
 	if (The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam && !The.One.gameMgr.isGameOver) {
 		The.One.battleMgr.AI.StartCoroutine( "PlayNextCard" );
