@@ -313,17 +313,17 @@ public class Debrief : MonoBehaviour
 			yield return new WaitForSeconds( 0.12f );
 			if( !The.One.gameMgr.isTutorial )
 			{
-				victoryPointsText.Text = "TURN " + The.One.battleMgr.turnMgr.currentTurnCounts[1] + " VICTORY: ";
-				victoryPointsTextMini.Text = "TURN " + The.One.battleMgr.turnMgr.currentTurnCounts[1] + " VICTORY: ";
+				victoryPointsText.Text = "TURN " + The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] + " VICTORY: ";
+				victoryPointsTextMini.Text = "TURN " + The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] + " VICTORY: ";
 				int victoryPoints = 0;
 
 				// Wins on turns 2 to 10 use VICTORY_IN_<turn>, wins after turn 10 use
 				// VICTORY_IN_OVER_10, and a win on turn 1 or earlier uses VICTORY_IN_1.
-				if( The.One.battleMgr.turnMgr.currentTurnCounts[1] > 1 && The.One.battleMgr.turnMgr.currentTurnCounts[1] <= 10 )
+				if( The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] > 1 && The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] <= 10 )
 				{
-					victoryPoints = (int)Math.Ceiling( The.One.csvMgr.scoreAmountDict["VICTORY_IN_" + The.One.battleMgr.turnMgr.currentTurnCounts[1]] );
+					victoryPoints = (int)Math.Ceiling( The.One.csvMgr.scoreAmountDict["VICTORY_IN_" + The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam]] );
 				}
-				else if( The.One.battleMgr.turnMgr.currentTurnCounts[1] > 10 )
+				else if( The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] > 10 )
 				{
 					victoryPoints = (int)Math.Ceiling( The.One.csvMgr.scoreAmountDict["VICTORY_IN_OVER_10"] );
 				}

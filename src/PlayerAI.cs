@@ -100,7 +100,7 @@ public class PlayerAI : MonoBehaviour
 
 		// Index 2 of currentTurnCounts is used as the turn number for both the speech line and the
 		// points lookup.
-		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[2];
+		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
 
 		if (!The.One.persistenceMgr.isTurboMode && !The.One.persistenceMgr.pacifistCommanders)
 		{

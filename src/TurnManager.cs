@@ -45,8 +45,8 @@ public class TurnManager : MonoBehaviour {
 	public void Reset () {
 		this._currentTeam = Team.None;
 		this.phase = Phase.None;
-		this.currentTurnCounts[1] = 0;
-		this.currentTurnCounts[2] = 0;
+		this.currentTurnCounts[(int)Team.BlueTeam] = 0;
+		this.currentTurnCounts[(int)Team.YellowTeam] = 0;
 		this.yellowDamageDialogThisTurn = false;
 		this.blueDamageDialogThisTurn = false;
 	}

@@ -46,7 +46,7 @@ public class AITests
 	{
 		bm.turnMgr.currentTeam = Team.YellowTeam;
 		bm.turnMgr.phase = TurnManager.Phase.Deployment;
-		bm.turnMgr.currentTurnCounts[2] = turn;
+		bm.turnMgr.currentTurnCounts[(int)Team.YellowTeam] = turn;
 		YellowPlays(bm.AI.StartTurnLoop());
 	}
 

@@ -23,8 +23,8 @@ public class BattleTests
 		int continues = Boot.RunUntil(Boot.IsPlayersTurn);
 
 		Assert.True(continues > 0);
-		Assert.Equal(1, Battle.turnMgr.currentTurnCounts[2]);
-		Assert.Equal(0, Battle.turnMgr.currentTurnCounts[1]);
+		Assert.Equal(1, Battle.turnMgr.currentTurnCounts[(int)Team.YellowTeam]);
+		Assert.Equal(0, Battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam]);
 		Assert.True(EngineLoop.IsOnScreen(Battle.gameObject));
 		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, Boot.CardsInHand().Count);
 		Assert.All(Boot.CardsInHand(), card => Assert.True(card.tapEnabled));
@@ -34,8 +34,8 @@ public class BattleTests
 		Assert.False(EngineLoop.IsOnScreen(The.One.expandedCard.gameObject));
 
 		Boot.Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
-		Boot.RunUntil(() => Boot.IsPlayersTurn() && Battle.turnMgr.currentTurnCounts[1] == 1);
-		Assert.Equal(2, Battle.turnMgr.currentTurnCounts[2]);
+		Boot.RunUntil(() => Boot.IsPlayersTurn() && Battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam] == 1);
+		Assert.Equal(2, Battle.turnMgr.currentTurnCounts[(int)Team.YellowTeam]);
 		Assert.Equal(The.One.xpMgr.levelInfo.maxCardsInHand, Boot.CardsInHand().Count);
 	}
 

@@ -58,7 +58,7 @@ public class DebriefTests
 		Assert.Empty(Scene.the.persistenceMgr.ownedSkus);
 
 		Assert.Equal("COMBAT POINTS: " + battle.scoreMgr.currentScore, Debrief.combatPointsText.Text);
-		Assert.StartsWith("TURN " + battle.turnMgr.currentTurnCounts[1] + " VICTORY: ", Debrief.victoryPointsText.Text);
+		Assert.StartsWith("TURN " + battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam] + " VICTORY: ", Debrief.victoryPointsText.Text);
 		Assert.NotEmpty(Scene.the.medalMgr.medalsWon[EnemyCommander.Fancybot]);
 		Assert.Equal(Scene.the.medalMgr.medalsWon[EnemyCommander.Fancybot], Debrief.medalTexts.Where(t => OnScreen(t)).Select(t => t.Text));
 		string[] left = Debrief.finalScoreLeftText.Text.Split(System.Environment.NewLine);

@@ -23,7 +23,7 @@ public class SaveTests
 		return string.Join("|", Board(),
 			string.Join(",", Boot.CardsInHand().Select(c => c.card.cardName).OrderBy(n => n)),
 			battle.CommanderBlue.currentHp, battle.CommanderYellow.currentHp, battle.scoreMgr.currentScore,
-			battle.turnMgr.currentTurnCounts[1], battle.turnMgr.currentTurnCounts[2], battle.calcLogic.numeralsUsedThisTurn);
+			battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam], battle.turnMgr.currentTurnCounts[(int)Team.YellowTeam], battle.calcLogic.numeralsUsedThisTurn);
 	}
 
 	static List<string> TagPrefixesInFile(string file)
@@ -62,9 +62,9 @@ public class SaveTests
 		Assert.Equal(EnemyCommander.Fancybot, The.One.gameMgr.opposingCommander);
 		Assert.Equal(before, Battle());
 
-		int turns = The.One.battleMgr.turnMgr.currentTurnCounts[1];
+		int turns = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam];
 		Boot.Run("tap Battle/Dashboard/DashboardRight/fightButton/uiButton");
-		Boot.RunUntil(() => Boot.IsPlayersTurn() && The.One.battleMgr.turnMgr.currentTurnCounts[1] == turns + 1);
+		Boot.RunUntil(() => Boot.IsPlayersTurn() && The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] == turns + 1);
 	}
 
 	[Fact]
