@@ -15,7 +15,7 @@ public static partial class Scene
 		BattleLanes lanes = Child<BattleLanes>(battlefield.gameObject, "BattleLanes");
 		battlefield.battleLanes = lanes;
 		lanes.selectLaneSprite = Child<PackedSprite>(lanes.gameObject, "selectLaneSprite");
-		GameObject[] laneGOs = new GameObject[4];
+		GameObject[] laneGOs = new GameObject[(int)LaneID.LENGTH];
 		for (int lane = 1; lane <= 3; ++lane)
 		{
 			laneGOs[lane] = Child(lanes.gameObject, "Lane" + (LaneID)lane, typeof(GameObject)).gameObject;
@@ -32,7 +32,7 @@ public static partial class Scene
 		// Lane-wide explosions, one sprite per lane.
 		LaneSploder laneSploder = Child<LaneSploder>(battleMgr.gameObject, "LaneSploder");
 		battleMgr.laneSploder = laneSploder;
-		laneSploder.splodeSprites = new PackedSprite[4];
+		laneSploder.splodeSprites = new PackedSprite[(int)LaneID.LENGTH];
 		for (int lane = 1; lane <= 3; ++lane)
 		{
 			laneSploder.splodeSprites[lane] = Child<PackedSprite>(laneSploder.gameObject, "Splode" + (LaneID)lane);
@@ -42,10 +42,10 @@ public static partial class Scene
 		// Tactics: phaser beams run along each lane from the caster's tube; the width markers
 		// sit on lane A's tubes, so a beam spans tube to tube.
 		Tactics tactics = battleMgr.tactics;
-		tactics.phasersBlue1 = new BTButton[4];
-		tactics.phasersBlue2 = new BTButton[4];
-		tactics.phasersYellow1 = new BTButton[4];
-		tactics.phasersYellow2 = new BTButton[4];
+		tactics.phasersBlue1 = new BTButton[(int)LaneID.LENGTH];
+		tactics.phasersBlue2 = new BTButton[(int)LaneID.LENGTH];
+		tactics.phasersYellow1 = new BTButton[(int)LaneID.LENGTH];
+		tactics.phasersYellow2 = new BTButton[(int)LaneID.LENGTH];
 		for (int lane = 1; lane <= 3; ++lane)
 		{
 			GameObject blueTube = laneGOs[lane].transform.GetChild((int)ZoneID.BlueTube).gameObject;

@@ -73,7 +73,7 @@ public class BattleDebug : MonoBehaviour {
     public void Start() {
         if ( Debug.isDebugBuild ) {
             for ( int lane = 1; lane <= 3; ++lane ) {
-                for ( int zone = 0; zone <= 20; ++zone ) {
+                for ( int zone = (int)ZoneID.BlueBase; zone <= (int)ZoneID.YellowBase; ++zone ) {
                     Zone z = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)lane][(ZoneID)zone];
                     BTButton btButton = z.GetComponent<BTButton>();
                     if ( btButton != null ) {
@@ -325,7 +325,7 @@ public class BattleDebug : MonoBehaviour {
 
     public void ClearBattlefield() {
         for ( int lane = 1; lane <= 3; ++lane ) {
-            for ( int zone = 1; zone <= 19; ++zone ) {
+            for ( int zone = (int)ZoneID.BlueTube; zone <= (int)ZoneID.YellowTube; ++zone ) {
                 TroopSprite sprite = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)lane][(ZoneID)zone].Occupant;
                 if ( sprite != null ) {
                     sprite.Recycle();

@@ -34,7 +34,7 @@ public class CardHand : MonoBehaviour {
     public void Awake() {
         // Builds slots 0 to 5 in a two-row grid: 0 to 2 sit at twice the card height, 3 to 5 one
         // card height lower, spaced card width plus one unit apart.
-        for (int cardSlotInt = 0; cardSlotInt <= 5; cardSlotInt++) {
+        for (int cardSlotInt = 0; cardSlotInt < (int)CardSlot.Length; cardSlotInt++) {
             CardSlot cardSlot = (CardSlot)cardSlotInt;
             _cardSlotGOs.Add(cardSlot, new GameObject("Card Slot " + cardSlot.ToString()));
             _cardSlotGOs[cardSlot].transform.parent = transform;
