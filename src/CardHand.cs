@@ -161,9 +161,7 @@ public class CardHand : MonoBehaviour {
             }
             else {
                 // Random.Range with int bounds excludes the upper bound, so this picks any slot.
-                int cslot = Random.Range(0, (int)CardSlot.Length);
-
-                emptyCardSlot = (CardSlot)cslot;
+                emptyCardSlot = (CardSlot)Random.Range(0, (int)CardSlot.Length);
             }
 
             GameObject cardToDiscard = _cardSlotGOs[emptyCardSlot].GetComponentInChildren<CombatCard>().gameObject;

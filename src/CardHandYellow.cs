@@ -290,8 +290,7 @@ public class CardHandYellow : MonoBehaviour
             case EnemyCommander.Cosblast:
                 // Random.Range with ints excludes the upper bound, so the value is 1, 2 or 3 and
                 // exactly one case runs.
-                var random = Random.Range(1, 4);
-                switch (random)
+                switch (Random.Range(1, 4))
                 {
                     case 1:
                         The.One.battleMgr.cardHandYellow.DealCard("BRAIN BLAST!", true);
@@ -345,8 +344,7 @@ public class CardHandYellow : MonoBehaviour
             // removed.
             for (var i = kvp.Value.Count - 1; i >= 0; i--)
             {
-                var c = kvp.Value[i];
-                if (c == cardToDiscard)
+                if (kvp.Value[i] == cardToDiscard)
                 {
                     kvp.Value.Remove(cardToDiscard);
                     isCardRemoved = true;

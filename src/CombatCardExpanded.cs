@@ -96,7 +96,7 @@ public class CombatCardExpanded : MonoBehaviour {
 		overlayButton.Hide(!showOverlay);
 		backgroundSprite.PlayAnim(card.role.ToString());
 		rarityLabel.Text = "RARITY:\n" + card.rarity.ToString().ToUpper();
-		ownerLabel.Text = "SOURCE:\n" + card.owner.ToString().ToUpper();
+		ownerLabel.Text = "SOURCE:\n" + card.owner.ToUpper();
 		typeLabel.Text = "TYPE:\n";
 		if (card.troopType == Troop.Type.TargetLane) {
 			typeLabel.Text += "LANE";

@@ -98,7 +98,7 @@ public class DashboardRight : MonoBehaviour {
 		
 		// The clear and fight buttons split the space between the top of add and the bottom of the
 		// mini score box, two units apart. This reads the mini box even when it is hidden.
-		float posOfBottomOfScore = scoreBoxMini.transform.position.y - (((UIButton)scoreBoxMini).height + 1f) / 2f - indent;
+		float posOfBottomOfScore = scoreBoxMini.transform.position.y - (scoreBoxMini.height + 1f) / 2f - indent;
 		float posOfTopOfAdd = addButton.transform.position.y + (addButton.height + 1f) / 2f + indent;
 		float gap = posOfBottomOfScore - posOfTopOfAdd;
 		float clearFightButtonHeight = Mathf.Ceil((gap - 2) / 2f);

@@ -271,7 +271,7 @@ public class OptionsMenu : MonoBehaviour {
 
     XPTextField.Text = The.One.xpMgr.GetStoredXP().ToString();
 
-    Util.MoveOffParent((GameObject)DevOptionsGO);
+    Util.MoveOffParent(DevOptionsGO);
   }
 
   public void Show() {

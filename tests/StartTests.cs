@@ -78,8 +78,7 @@ public class StartTests
 	[InlineData(1136, 640, true, 640f, 1136f, 320f)]
 	public void CameraFitsAWholeMultipleAndMeasuresTheScreenInWorldUnits(int width, int height, bool squished, float worldHeight, float worldWidth, float orthographicSize)
 	{
-		string dir = Boot.NewDataFolder();
-		Application.persistentDataPath = dir;
+		Application.persistentDataPath = Boot.NewDataFolder();
 		EngineLoop.Clear();
 		Screen.width = width;
 		Screen.height = height;

@@ -143,9 +143,8 @@ namespace UnityEngine {
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
 
 		public static void Save() {
-			Dictionary<string, object> values = Values;
 			StringBuilder text = new StringBuilder();
-			foreach (KeyValuePair<string, object> kv in values) {
+			foreach (KeyValuePair<string, object> kv in Values) {
 				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
 				string value = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				text.Append(type).Append(' ').Append(Uri.EscapeDataString(kv.Key)).Append(' ').Append(Uri.EscapeDataString(value)).Append('\n');
