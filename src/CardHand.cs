@@ -141,15 +141,15 @@ public class CardHand : MonoBehaviour {
         CardSlot emptyCardSlot = CardSlot.Length;
         List<CardSlot> discardables = new List<CardSlot>();
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount == 0) {
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount == 0) {
                 emptyCardSlot = kvp.Key;
                 // Scanning stops at the first empty slot, so discardables only covers the slots
                 // scanned before it; it is used only when no empty slot exists.
                 break;
             }
 
-            CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
             if (combatCard.card.cardName != "MUTATE INTRUDER!" && combatCard.card.cardName != "SPACE GARBAGE") {
                 discardables.Add(kvp.Key);
             }
@@ -293,8 +293,8 @@ public class CardHand : MonoBehaviour {
     public bool IsEmpty() {
         bool isEmpty = true;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
                 isEmpty = false;
             }
         }
@@ -304,9 +304,9 @@ public class CardHand : MonoBehaviour {
     public List<CombatCard> InstancesOfCard(string cardName) {
         List<CombatCard> instancesOfCard = new List<CombatCard>();
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null && combatCard.card.cardName == cardName) {
                     instancesOfCard.Add(combatCard);
                 }
@@ -319,9 +319,9 @@ public class CardHand : MonoBehaviour {
     public int HowManyOfThisCardInHand(string cardName) {
         int instancesOfCard = 0;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null && combatCard.card.cardName == cardName) {
                     instancesOfCard++;
                 }
@@ -334,9 +334,9 @@ public class CardHand : MonoBehaviour {
     public List<CombatCard> CardsWithAbility(string abilityName) {
         List<CombatCard> cardsWithAbilityInHand = new List<CombatCard>();
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null && combatCard.card.HasAbility(abilityName)) {
                     cardsWithAbilityInHand.Add(combatCard);
                 }
@@ -348,9 +348,9 @@ public class CardHand : MonoBehaviour {
 
     public void DisableAllCards() {
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null) {
                     combatCard.tapEnabled = false;
                     combatCard.doubleTapEnabled = false;
@@ -361,9 +361,9 @@ public class CardHand : MonoBehaviour {
 
     public void EnableAllCards() {
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null) {
                     combatCard.tapEnabled = true;
                     combatCard.doubleTapEnabled = true;
@@ -397,9 +397,9 @@ public class CardHand : MonoBehaviour {
 
         List<CombatCard> cardsToChooseFrom = new List<CombatCard>();
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null && combatCard.card != null) {
                     if (combatCard.card.cardName != "SPACE GARBAGE" && combatCard.card.cardName != "MUTATE INTRUDER!") {
                         cardsToChooseFrom.Add(combatCard);
@@ -522,9 +522,9 @@ public class CardHand : MonoBehaviour {
     public void PsychicAssault() {
         // The raised cost lasts until Deal or Discard reloads the base cost from the CSV data.
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs) {
-            GameObject cardGO = kvp.Value;
-            if (cardGO.transform.childCount > 0) {
-                CombatCard combatCard = cardGO.GetComponentInChildren<CombatCard>();
+            GameObject cardSlotGO = kvp.Value;
+            if (cardSlotGO.transform.childCount > 0) {
+                CombatCard combatCard = cardSlotGO.GetComponentInChildren<CombatCard>();
                 if (combatCard != null) {
                     combatCard.card.cost += 13;
                     combatCard.Redraw();

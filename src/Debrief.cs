@@ -231,7 +231,7 @@ public class Debrief : MonoBehaviour
 			// player level -- do level and multiplier before adding scores
 			The.One.xpMgr.RefreshLevelInfo();
 			int levelBefore = The.One.xpMgr.levelInfo.level;
-			int xpAfter = 0;
+			int xpEarned = 0;
 			int xpToAfterNext = The.One.xpMgr.NeededForLevelAfterNext();
 
 			// card/numeral drops
@@ -266,7 +266,7 @@ public class Debrief : MonoBehaviour
 					addToLibrary = false;
 				}
 
-				xpAfter += DropCard( _cardPositions[0], false, cardNameToDrop, CardRarity.None, addToLibrary );
+				xpEarned += DropCard( _cardPositions[0], false, cardNameToDrop, CardRarity.None, addToLibrary );
 				yield return new WaitForSeconds( 0.8f );
 				_recursionCount = 0;
 				cardNameToDrop = string.Empty;
@@ -276,7 +276,7 @@ public class Debrief : MonoBehaviour
 					cardNameToDrop = _droppedCardNames[1];
 					addToLibrary = false;
 				}
-				xpAfter += DropCard( _cardPositions[1], false, cardNameToDrop, CardRarity.None, addToLibrary );
+				xpEarned += DropCard( _cardPositions[1], false, cardNameToDrop, CardRarity.None, addToLibrary );
 				yield return new WaitForSeconds( 0.8f );
 				_recursionCount = 0;
 				cardNameToDrop = string.Empty;
@@ -286,7 +286,7 @@ public class Debrief : MonoBehaviour
 					cardNameToDrop = _droppedCardNames[2];
 					addToLibrary = false;
 				}
-				xpAfter += DropCard( _cardPositions[2], true, cardNameToDrop, CardRarity.None, addToLibrary );
+				xpEarned += DropCard( _cardPositions[2], true, cardNameToDrop, CardRarity.None, addToLibrary );
 				yield return new WaitForSeconds( 0.8f );
 			}
 
@@ -296,7 +296,7 @@ public class Debrief : MonoBehaviour
 				if( !The.One.persistenceMgr.tutorialPointsGot )
 					tutorialPointsAmount = (int)Math.Ceiling( The.One.csvMgr.scoreAmountDict["TUTORIAL"] );
 
-				xpAfter += tutorialPointsAmount;
+				xpEarned += tutorialPointsAmount;
 				combatPointsText.Text = "TUTORIAL COMPLETE: " + tutorialPointsAmount;
 				combatPointsTextMini.Text = "TUTORIAL COMPLETE: " + tutorialPointsAmount;
 				// Tutorial points are granted only once, and later tutorials show 0.
@@ -304,7 +304,7 @@ public class Debrief : MonoBehaviour
 			}
 			else
 			{
-				xpAfter += The.One.battleMgr.scoreMgr.currentScore;
+				xpEarned += The.One.battleMgr.scoreMgr.currentScore;
 				combatPointsText.Text = "COMBAT POINTS: " + The.One.battleMgr.scoreMgr.currentScore;
 				combatPointsTextMini.Text = "COMBAT POINTS: " + The.One.battleMgr.scoreMgr.currentScore;
 			}
@@ -332,7 +332,7 @@ public class Debrief : MonoBehaviour
 					victoryPoints = (int)Math.Ceiling( The.One.csvMgr.scoreAmountDict["VICTORY_IN_1"] );
 				}
 
-				xpAfter += victoryPoints;
+				xpEarned += victoryPoints;
 
 				victoryPointsText.Text += victoryPoints.ToString();
 
@@ -400,7 +400,7 @@ public class Debrief : MonoBehaviour
 			finalScoreLeftText.Text += System.Environment.NewLine;
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
 			yield return new WaitForSeconds( 0.12f );
-			finalScoreRightText.Text += xpAfter;
+			finalScoreRightText.Text += xpEarned;
 			finalScoreRightText.Text += System.Environment.NewLine;
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
 			yield return new WaitForSeconds( 0.12f );
@@ -414,7 +414,7 @@ public class Debrief : MonoBehaviour
 
 			// Math.Round rounds halves to even. For example, 135 × 1.5 = 202.5 becomes 202, and
 			// 125 × 1.5 = 187.5 becomes 188.
-			xpAfter = Convert.ToInt32( Math.Round( xpAfter * calculordRatingMultiplier ) );
+			xpEarned = Convert.ToInt32( Math.Round( xpEarned * calculordRatingMultiplier ) );
 			finalScoreRightText.Text += "X " + calculordRatingMultiplier.ToString();
 			finalScoreRightText.Text += System.Environment.NewLine;
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
@@ -429,21 +429,21 @@ public class Debrief : MonoBehaviour
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
 			yield return new WaitForSeconds( 0.12f );
 
-			xpAfter = Convert.ToInt32( Math.Round( xpAfter * levelMultiplier ) );
+			xpEarned = Convert.ToInt32( Math.Round( xpEarned * levelMultiplier ) );
 			finalScoreRightText.Text += "X " + levelMultiplier;
 			finalScoreRightText.Text += System.Environment.NewLine;
 
 			// If the earned XP is more than what is needed to reach the level after next, and the
 			// player is below level 20, only one less than that amount is added. This stops the
 			// player just short of that level. The displayed total still shows the uncapped
-			// xpAfter.
-			if( xpAfter > xpToAfterNext && levelBefore < 20 ) // if we earn more xp than the expected xp to next 2 levels
+			// xpEarned.
+			if( xpEarned > xpToAfterNext && levelBefore < 20 ) // if we earn more xp than the expected xp to next 2 levels
 			{
 				The.One.xpMgr.AddXP( xpToAfterNext - 1 );
 			}
 			else
 			{
-				The.One.xpMgr.AddXP( xpAfter );
+				The.One.xpMgr.AddXP( xpEarned );
 			}
 
 			The.One.xpMgr.RefreshLevelInfo();
@@ -457,7 +457,7 @@ public class Debrief : MonoBehaviour
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
 			yield return new WaitForSeconds( 0.12f );
 			finalScoreRightText.Text += System.Environment.NewLine;
-			finalScoreRightText.Text += xpAfter;
+			finalScoreRightText.Text += xpEarned;
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.DebriefScore );
 			yield return new WaitForSeconds( 0.12f );
 
@@ -638,9 +638,9 @@ public class Debrief : MonoBehaviour
 
 		// A restored name that parses to a positive number is treated as a number card, so
 		// replaying it takes the numeral branch.
-		int tinyResult = 0;
-		int.TryParse( cardName, out tinyResult );
-		if( rarity == CardRarity.Numeral || tinyResult > 0 )
+		int numeralValue = 0;
+		int.TryParse( cardName, out numeralValue );
+		if( rarity == CardRarity.Numeral || numeralValue > 0 )
 		{
 			// Numbers from 1 to 100 that are already held 8 or more times are excluded from the
 			// random pick.
@@ -720,12 +720,12 @@ public class Debrief : MonoBehaviour
 			}
 
 			GameObject cardGO = The.One.combatCardPool.Pop();
-			CombatCard card2 = cardGO.GetComponent<CombatCard>();
-			card2.tapEnabled = true;
-			card2.doubleTapEnabled = true;
-			card2.transform.parent = lootGO.transform;
-			card2.transform.localPosition = cardPosition;
-			_droppedCards.Add( card2 );
+			CombatCard combatCard = cardGO.GetComponent<CombatCard>();
+			combatCard.tapEnabled = true;
+			combatCard.doubleTapEnabled = true;
+			combatCard.transform.parent = lootGO.transform;
+			combatCard.transform.localPosition = cardPosition;
+			_droppedCards.Add( combatCard );
 
 			if( addToLibrary )
 			{
@@ -738,9 +738,9 @@ public class Debrief : MonoBehaviour
 				The.One.persistenceMgr.SaveVictoryInProgress();
 			}
 
-			card2.Configure( cardName, copyOwned, 80, 79 );
+			combatCard.Configure( cardName, copyOwned, 80, 79 );
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.CardLoot );
-			return card2.surplusValue;
+			return combatCard.surplusValue;
 		}
 
 		return 0;
@@ -764,16 +764,16 @@ public class Debrief : MonoBehaviour
 				cardName = finalCardList[UnityEngine.Random.Range( 0, finalCardList.Count )];
 
 			GameObject cardGO = The.One.combatCardPool.Pop();
-			CombatCard card2 = cardGO.GetComponent<CombatCard>();
-			card2.tapEnabled = true;
-			card2.doubleTapEnabled = true;
-			card2.transform.parent = lootGO.transform;
-			card2.transform.localPosition = new Vector3( -70, -77, card2.transform.localPosition.z );
-			card2.Configure( cardName, false, 61, 65 );
+			CombatCard combatCard = cardGO.GetComponent<CombatCard>();
+			combatCard.tapEnabled = true;
+			combatCard.doubleTapEnabled = true;
+			combatCard.transform.parent = lootGO.transform;
+			combatCard.transform.localPosition = new Vector3( -70, -77, combatCard.transform.localPosition.z );
+			combatCard.Configure( cardName, false, 61, 65 );
 			extraLootLabel.gameObject.SetActive( true );
 			The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.CardLoot );
 
-			_droppedCards.Add( card2 );
+			_droppedCards.Add( combatCard );
 			if( addToLibrary )
 			{
 				The.One.deckMgr.AddCardToLibrary( cardName );
@@ -797,16 +797,16 @@ public class Debrief : MonoBehaviour
 					cardName = finalCardList[UnityEngine.Random.Range( 0, finalCardList.Count )];
 
 				GameObject cardGO = The.One.combatCardPool.Pop();
-				CombatCard card2 = cardGO.GetComponent<CombatCard>();
-				card2.tapEnabled = true;
-				card2.doubleTapEnabled = true;
-				card2.transform.parent = lootGO.transform;
-				card2.transform.localPosition = new Vector3( -70, -77, card2.transform.localPosition.z );
-				card2.Configure( cardName, false, 61, 65 );
+				CombatCard combatCard = cardGO.GetComponent<CombatCard>();
+				combatCard.tapEnabled = true;
+				combatCard.doubleTapEnabled = true;
+				combatCard.transform.parent = lootGO.transform;
+				combatCard.transform.localPosition = new Vector3( -70, -77, combatCard.transform.localPosition.z );
+				combatCard.Configure( cardName, false, 61, 65 );
 				extraLootLabel.gameObject.SetActive( true );
 				The.One.soundMgr.PlayOneShot( SoundMgr.SoundName.CardLoot );
 
-				_droppedCards.Add( card2 );
+				_droppedCards.Add( combatCard );
 				if( addToLibrary )
 				{
 					The.One.deckMgr.AddCardToLibrary( cardName );

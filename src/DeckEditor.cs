@@ -507,11 +507,11 @@ public class DeckEditor : MonoBehaviour
 		foreach (KeyValuePair<int, int> kvp in _numeralsInLibrary) {
 			
 			GameObject containerGO = (GameObject) Instantiate (numeralListItemPrefab);
-			GameObject fyi = (GameObject) Instantiate (numeralCardPrefab);
-			fyi.transform.parent = containerGO.transform;
-			fyi.transform.localPosition = new Vector3 (0f, -14f, 0f);
-			fyi.GetComponent<FixedSpriteLayer>().UpdateZ();
-			UIButton numeralCardButton = fyi.GetComponent<UIButton>();
+			GameObject numeralCardGO = (GameObject) Instantiate (numeralCardPrefab);
+			numeralCardGO.transform.parent = containerGO.transform;
+			numeralCardGO.transform.localPosition = new Vector3 (0f, -14f, 0f);
+			numeralCardGO.GetComponent<FixedSpriteLayer>().UpdateZ();
+			UIButton numeralCardButton = numeralCardGO.GetComponent<UIButton>();
 			numeralCardButton.Text = kvp.Key.ToString();
 			numeralCardButton.AddInputDelegate(new EZInputDelegate (NumeralCardButtonDelegate));
 			NumeralCardListItem numeralListItem = containerGO.GetComponent<NumeralCardListItem>();
@@ -528,11 +528,11 @@ public class DeckEditor : MonoBehaviour
 			
 			for (int i = 0; i < kvp.Value; i++) {
 				GameObject containerGO = (GameObject) Instantiate (numeralListItemPrefab);
-				GameObject fyi = (GameObject) Instantiate (numeralCardPrefab);
-				fyi.transform.parent = containerGO.transform;
-				fyi.transform.localPosition = new Vector3 (0f, -14f, 0f);
-				fyi.GetComponent<FixedSpriteLayer>().UpdateZ();
-				UIButton numeralCardButton = fyi.GetComponent<UIButton>();
+				GameObject numeralCardGO = (GameObject) Instantiate (numeralCardPrefab);
+				numeralCardGO.transform.parent = containerGO.transform;
+				numeralCardGO.transform.localPosition = new Vector3 (0f, -14f, 0f);
+				numeralCardGO.GetComponent<FixedSpriteLayer>().UpdateZ();
+				UIButton numeralCardButton = numeralCardGO.GetComponent<UIButton>();
 				numeralCardButton.Text = kvp.Key.ToString();
 				numeralCardButton.AddInputDelegate(new EZInputDelegate (NumeralCardButtonDelegate));
 				

@@ -126,29 +126,29 @@ public class TroopSprite : MonoBehaviour {
 	
 	public Zone getNeighborZone(int distance = 1, bool forward = true)
 	{
-		Zone forwardZone = zone;
+		Zone neighborZone = zone;
 		if(_card != null)
 		{
 			int i = 0;
 			if(forward)
 			{
-				while(i < distance && forwardZone != null)
+				while(i < distance && neighborZone != null)
 				{
-					forwardZone = _team == Team.BlueTeam ? forwardZone.RightNeighbor : forwardZone.LeftNeighbor;
+					neighborZone = _team == Team.BlueTeam ? neighborZone.RightNeighbor : neighborZone.LeftNeighbor;
 					i++;
 				}
 			}
 			else // backward
 			{
 				distance += _card.troopSize - 1; // += 1 if big card
-				while(i < distance && forwardZone != null)
+				while(i < distance && neighborZone != null)
 				{
-					forwardZone = _team == Team.BlueTeam ? forwardZone.LeftNeighbor : forwardZone.RightNeighbor;
+					neighborZone = _team == Team.BlueTeam ? neighborZone.LeftNeighbor : neighborZone.RightNeighbor;
 					i++;
 				}
 			}
 		}
-		return forwardZone;
+		return neighborZone;
 	}
 	
 	public Zone aftZone
@@ -267,26 +267,26 @@ public class TroopSprite : MonoBehaviour {
 		{
 			if(Time.time > _lastBlinkChangeTime + _blinkSpeed)
 			{
-				GameObject safeSpotGO = _team == Team.BlueTeam ? aphpButtonBlue.gameObject : aphpButtonYellow.gameObject;
-				GameObject aliveSpotGO = aphpButtonRed.gameObject;
+				GameObject teamSpotGO = _team == Team.BlueTeam ? aphpButtonBlue.gameObject : aphpButtonYellow.gameObject;
+				GameObject roleSpotGO = aphpButtonRed.gameObject;
 				if(_card.role == CardRole.Push)
 				{
-					aliveSpotGO = aphpButtonGreen.gameObject;
+					roleSpotGO = aphpButtonGreen.gameObject;
 				}
 				if(_card.role == CardRole.Structure)
 				{
-					aliveSpotGO = aphpButtonStructure.gameObject;
+					roleSpotGO = aphpButtonStructure.gameObject;
 				}
 
-				if(safeSpotGO.activeSelf)
+				if(teamSpotGO.activeSelf)
 				{
-					aliveSpotGO.SetActive(true);
-					safeSpotGO.SetActive(false);
+					roleSpotGO.SetActive(true);
+					teamSpotGO.SetActive(false);
 				}
 				else
 				{
-					safeSpotGO.SetActive(true);
-					aliveSpotGO.SetActive(false);
+					teamSpotGO.SetActive(true);
+					roleSpotGO.SetActive(false);
 				}
 
 				_lastBlinkChangeTime = Time.time;
@@ -1096,28 +1096,28 @@ public class TroopSprite : MonoBehaviour {
 	{
 		List<TroopSprite> outList = new List<TroopSprite>();
 		
-		Zone forwardZone = zone;
-		while(forwardZone != null && forwardZone.Occupant != null)
+		Zone chainZone = zone;
+		while(chainZone != null && chainZone.Occupant != null)
 		{
 			// there's a friendly guy available to do some healing
-			if(forwardZone.Occupant.bandagePoints > 0 || forwardZone.Occupant.repairPoints > 0 || forwardZone.Occupant.mutateFeederPoints > 0)
+			if(chainZone.Occupant.bandagePoints > 0 || chainZone.Occupant.repairPoints > 0 || chainZone.Occupant.mutateFeederPoints > 0)
 			{
 				// if it has the required ability
-				if(_card.troopType == Troop.Type.Soldier && forwardZone.Occupant.card.HasAbility("BANDAGE"))
+				if(_card.troopType == Troop.Type.Soldier && chainZone.Occupant.card.HasAbility("BANDAGE"))
 				{
-					outList.Add(forwardZone.Occupant);
+					outList.Add(chainZone.Occupant);
 				}
-				if(_card.troopType == Troop.Type.Vehicle && forwardZone.Occupant.card.HasAbility("REPAIR"))
+				if(_card.troopType == Troop.Type.Vehicle && chainZone.Occupant.card.HasAbility("REPAIR"))
 				{
-					outList.Add(forwardZone.Occupant);
+					outList.Add(chainZone.Occupant);
 				}
-				if(_card.troopType == Troop.Type.Mutate && forwardZone.Occupant.card.HasAbility("MUTATE FEEDER"))
+				if(_card.troopType == Troop.Type.Mutate && chainZone.Occupant.card.HasAbility("MUTATE FEEDER"))
 				{
-					outList.Add(forwardZone.Occupant);
+					outList.Add(chainZone.Occupant);
 				}
 			}
 			
-			forwardZone = forwardZone.Occupant.team == team ? forwardZone.Occupant.aftZone : forwardZone.Occupant.ForwardZone;
+			chainZone = chainZone.Occupant.team == team ? chainZone.Occupant.aftZone : chainZone.Occupant.ForwardZone;
 		}
 		
 		return outList;
@@ -2497,18 +2497,18 @@ public class TroopSprite : MonoBehaviour {
 		StartRunning();
 		
 		// set back to default and make it run
-		GameObject safeSpotGO = _team == Team.BlueTeam ? aphpButtonBlue.gameObject : aphpButtonYellow.gameObject;
-		GameObject aliveSpotGO = aphpButtonRed.gameObject;
+		GameObject teamSpotGO = _team == Team.BlueTeam ? aphpButtonBlue.gameObject : aphpButtonYellow.gameObject;
+		GameObject roleSpotGO = aphpButtonRed.gameObject;
 		if(_card.role == CardRole.Push)
 		{
-			aliveSpotGO = aphpButtonGreen.gameObject;
+			roleSpotGO = aphpButtonGreen.gameObject;
 		}
 		if(_card.role == CardRole.Structure)
 		{
-			aliveSpotGO = aphpButtonStructure.gameObject;
+			roleSpotGO = aphpButtonStructure.gameObject;
 		}
-		aliveSpotGO.SetActive(true);
-		safeSpotGO.SetActive(false);
+		roleSpotGO.SetActive(true);
+		teamSpotGO.SetActive(false);
 	}
 	
 	public void RefreshGameObjectName()
