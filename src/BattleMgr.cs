@@ -16,7 +16,6 @@ public class BattleMgr : MonoBehaviour
 	public LaneSploder laneSploder;
 	public PlayerAI AI;
 
-	// types that do exist in src:
 	public Dashboard dashboard;
 	public DashboardRight dashboardRight;
 	public Commander CommanderBlue;

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The.One.gameMgr (name spelled in src: GameMgr.SpriteNameForCommander): who is being
-/// fought, the battle-wide lists of cards and troops, and the end of a battle.</summary>
+/// <summary>The.One.gameMgr: who is being fought, the battle-wide lists of cards and troops, and
+/// the end of a battle.</summary>
 public class GameMgr : MonoBehaviour
 {
 	/// <summary>

@@ -235,7 +235,7 @@ public class PlayerAI : MonoBehaviour
 									case EnemyCommander.Fancybot:
 
 										// Random.Range with int bounds excludes the upper bound,
-										// so this gives 1 to 3, which the loop at line 425 also
+										// so this gives 1 to 3, which the lane loop further down also
 										// treats as lanes A to C.
 										matchingLaneIDs.Add((LaneID)UnityEngine.Random.Range(1, 4));
 										break;

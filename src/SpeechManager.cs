@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-/// <summary>The.One.speechMgr (name spelled in src: SpeechManager.State): the opposing commander's
-/// lines, in a bubble by the yellow portrait during battle and in the debrief after it. Lines come
-/// from the speech data by commander and key.</summary>
+/// <summary>The.One.speechMgr: the opposing commander's lines, in a bubble by the yellow portrait
+/// during battle and in the debrief after it. Lines come from the speech data by commander and
+/// key.</summary>
 public class SpeechManager : MonoBehaviour
 {
 	public enum State { Silent, Talking }

@@ -1,2 +1,2 @@
-/// <summary>Only used as a Card property type; no value is spelled in src.</summary>
+/// <summary>Only used as a Card property type; no value is named anywhere.</summary>
 public enum TacticTargetType { }

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// First-commit parts that run on the engine alone: cards, score, layers, pools, list items.
+/// Parts that run on the engine alone: cards, score, layers, pools, list items.
 /// </summary>
 public class CoreTests
 {

@@ -28,7 +28,7 @@ public class DebriefTests
 
 	static bool OnScreen(Component c) => EngineLoop.IsOnScreen(c.gameObject);
 
-	#region Jobs
+	#region Screens
 
 	/// <summary>
 	/// A battle against the commander, picked on the main menu (turbo on), up to the player's first turn.
