@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The game's own UIButton subclass (name probably "bordered/tiled button"): adds a
-/// texture tiling offset; otherwise used exactly like UIButton.</summary>
+/// <summary>The game's own UIButton subclass: adds a texture tiling offset; otherwise used exactly
+/// like UIButton.</summary>
 public class BTButton : UIButton
 {
 	public Vector2 tilingOffset;
